@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Comment : MonoBehaviour {
+    public string comment = string.Empty;
+}

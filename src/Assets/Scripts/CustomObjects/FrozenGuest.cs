@@ -1,0 +1,513 @@
+using UnityEngine;
+using System.Collections;
+
+public class FrozenGuest : EnemyScript
+{
+	public Sounds sounds;
+	
+	[System.Serializable]
+	public class  Sounds
+	{
+		public AudioClip chip;
+		public AudioClip crush;
+		public AudioClip[] finish;
+		
+		public AudioClip scoring;
+		public AudioClip scoreSong;
+	}
+	
+	public GameObject[] IceSpriteProgression;
+	public GameObject crushed;
+	
+	private int spriteIndex;
+	private bool finished;
+	
+	private CharacterController control;
+	private Vector3 startPos;
+	
+	public bool isEndOfLevel;
+	public int guestNumber;
+	public string comicName;
+	public DialogContainer dialog;
+	public GameObject guest;
+	public Transform guestFace;
+	
+	public FrozenGuestData data = new FrozenGuestData();
+
+	private FrozenGuestThawed thawed;
+
+	public class FrozenGuestData : EnemyData
+	{
+
+	}
+
+	public override EnemyData DataHolder
+	{
+		get 
+		{
+			return data;
+		}
+	}
+	
+	void Start()
+	{
+		guest.SetActiveRecursively(false);
+		thawed = GetComponentInChildren<FrozenGuestThawed>();
+		hurtFinnOnContact = false;
+		State = EnemyState.Active;
+		foreach(GameObject ff in IceSpriteProgression)
+			ff.SetActiveRecursively(false);
+		
+		crushed.SetActiveRecursively(false);
+		spriteIndex = 0;
+		IceSpriteProgression[0].SetActiveRecursively(true);
+		thawed.collider.enabled = false;
+		finnReference = FinnMovement.Instance;
+		
+		// if guestFace is not set, use the first portrait in the dialog that isn't Jake or Finn
+		if(!guestFace)
+		{
+			foreach(DialogContainer.Paragraph pp in dialog.conversation.paragraphs)
+			{
+				if(!pp.portraitTransform.name.Contains("Jake") && !pp.portraitTransform.name.Contains("Finn") && pp!=null)
+				{
+					guestFace = pp.portraitTransform;
+					break;
+				}
+			}
+		}
+	}
+	
+	public override void SliceCall()
+	{
+		if(finished)
+			return;
+
+		spriteIndex ++;
+		if(spriteIndex == IceSpriteProgression.Length)
+		{
+			SoundPlayer.CreateSourceAtPoint(sounds.crush, finnReference.transform, false);
+			IceBroken();
+		}
+		else
+		{
+			SoundPlayer.CreateSourceAtPoint(sounds.chip, finnReference.transform, false);
+			IceSpriteProgression[spriteIndex].SetActiveRecursively(true);
+		}
+	}
+	
+	public override void GotHitByHurter(Hurter hurter)
+	{
+		if(hurter.killsBigGame)
+		{
+			IceBroken();
+			if(GameCenterHandler.Instance)
+			{
+				string name = GameCenterHandler.Instance.GetAchievementId((int)GameCenterHandler.AchievementType.frozenGuest);
+				GameCenterHandler.Instance.ReportProgress(name, 100.0);
+				Debug.LogWarning("ACHIEVEMENT: " + name);
+			}
+			else
+			{
+				Debug.LogWarning("No GameCenterObject found");
+			}
+		}
+	}
+	
+	void IceBroken()
+	{
+		finished = true;
+
+		SliceHandling.Instance.DisableTrail();
+
+		foreach(GameObject ff in IceSpriteProgression)
+			ff.SetActiveRecursively(false);
+		
+		// set crushed to active
+		crushed.SetActiveRecursively(true);
+		crushed.GetComponent<RealTimeAnimation>().AnimStart();
+		
+		// disable main collider box
+		foreach(Collider cc in GetComponentsInChildren<Collider>())
+			cc.enabled = false;
+		
+		// set current low tide's RESCUED variable
+		if(SettingsContainer.GetGuestRescuedState(guestNumber) <= 0)
+			PersistantInfo.NewGuest = true;
+		else
+			PersistantInfo.NewGuest = false;
+				
+		SettingsContainer.SetGuestRescuedState(guestNumber, 1);
+		PersistantData.Instance.SetData(PersistantData.Save.RescuedGuest, SettingsContainer.GuestsRescuedString());
+		PersistantData.Instance.Write();
+		finnReference.LockMovement();
+		
+		// if it's the end of the levey, go to a map. otherwise, go through a dialog.
+		if(isEndOfLevel)
+		{
+			SoundPlayer.CreateSourceAtPoint(sounds.finish, finnReference.transform, false);
+			StartCoroutine(LevelEnd());
+		}
+		else
+		{
+			StartCoroutine(StartDialog());
+			if(GameCenterHandler.Instance)
+			{
+				string name = GameCenterHandler.Instance.GetAchievementId((int)GameCenterHandler.AchievementType.rescuedGuest);
+				GameCenterHandler.Instance.ReportProgress(name, 100.0);
+				Debug.LogWarning("ACHIEVEMENT: " + name);
+			}
+			else
+			{
+				Debug.LogWarning("No GameCenter object found.");
+			}
+		}
+	}
+	
+	IEnumerator StartDialog()
+	{
+		yield return StartCoroutine(ShowGuest());
+		StartCoroutine(dialog.DialogPlayer());
+	}
+
+
+	public virtual void Restart ()
+	{
+		base.Restart ();
+		StopAllCoroutines();
+		State = EnemyState.Active;
+		foreach(GameObject ff in IceSpriteProgression)
+			ff.SetActiveRecursively(false);
+		
+		crushed.SetActiveRecursively(false);
+		spriteIndex = 0;
+		IceSpriteProgression[0].SetActiveRecursively(true);
+		foreach(Collider cc in GetComponentsInChildren<Collider>())
+			cc.enabled = true;
+		thawed.Reset ();
+		finished = false;
+		crushed.SetActiveRecursively(false);
+	}
+	
+	IEnumerator ShowGuest()
+	{
+		yield return new WaitForSeconds(0.5f);
+		guest.SetActiveRecursively(true);
+		
+		Transform oldParent = null;
+		if(guestFace)
+		{
+			oldParent = guestFace.parent;
+			
+			guestFace.parent = guest.transform;
+			guestFace.localScale = 0.8f * Vector3.one;
+			guestFace.localPosition = new Vector3(0,0,20f);
+		}
+		
+		Vector3 startPos = transform.position + new Vector3(0,15,0);
+		yield return StartCoroutine(GUIHandler.Instance.IconToMidscreen(startPos, guest, guest.animation.clip.length));
+		yield return new WaitForSeconds(1f);
+		
+		float t = 0;
+		while(t < 0.5f)
+		{
+			guest.transform.position += Vector3.down*300f*Time.deltaTime;
+			
+			yield return 0;
+			t+=Time.deltaTime;
+		}
+
+		if(guestFace)
+			guestFace.parent = oldParent;
+	}
+	
+	public IEnumerator LevelEnd()
+	{
+		GUIHandler.Instance.GameIsRunning = false;
+		GUIHandler.Instance.CountupShowing = true;
+		
+		yield return StartCoroutine(ShowGuest());
+		yield return StartCoroutine(dialog.DialogPlayer());
+		
+		GUIHandler.Instance.GameIsRunning = false;
+		yield return StartCoroutine(CountLoot());
+
+		GUIHandler.Instance.TriggerFadeOut();
+		PersistantInfo.FromType = PersistantInfo.FromMenuType.Level;
+		PersistantInfo.FromNumber = guestNumber;
+		
+		// the player must have finished a comic guest to get the comic
+		if(comicName != string.Empty)
+		{
+			PersistantInfo.ToLevelString = "MapMenu";
+			
+			PersistantInfo.FromType = PersistantInfo.FromMenuType.Comic;
+			GUIHandler.Instance.TriggerWaitAndLoad(comicName);
+		}
+		else if(GUIHandler.Instance.ToBlacksmith)
+			GUIHandler.Instance.TriggerWaitAndLoad("BlacksmithMenu");
+		else
+			GUIHandler.Instance.TriggerWaitAndLoad("MapMenu");
+
+		GUIHandler.Instance.CountupShowing = false;
+		yield return null;
+	}
+	
+	public IEnumerator CountLoot()
+	{
+		if(sounds.scoreSong)
+			AudioSource.PlayClipAtPoint(sounds.scoreSong, Vector3.zero);
+		SoundPlayer.CreateSourceAtPoint(sounds.scoring, finnReference.transform, false);
+		SliceHandling.Instance.LockTouch();
+		finnReference.LockMovement();
+		PauseContainer.IsPaused = true;
+
+		UIPanelManager.instance.Dismiss();
+		UIPanelManager.instance.BringIn("GUI_Finish");
+		
+		if(comicName != string.Empty)
+		{
+			GUIHandler.Instance.blacksmithButton.SetActiveRecursively(false);
+		}
+
+		// analytics
+		
+		string appName = Application.loadedLevelName;
+		BangoMapping.Send(
+			"Game_Complete",
+			appName+" Success",
+			"Game",
+			"Game Complete", 
+			"AYAKM",
+			"CN"
+			);
+		
+		
+		
+		Transform childGUI = GUIHandler.Instance.transform.FindChild("GUI_Finish");
+		if(childGUI)
+		{
+			Transform childAnimHolder = childGUI.FindChild("AnimHolder");
+			if(childAnimHolder)
+			{
+				RealTimeAnimation realtimeRef = childAnimHolder.GetComponent<RealTimeAnimation>();
+				if(realtimeRef)
+				{
+					realtimeRef.AnimStart();
+				}
+				else
+				{
+					Debug.LogWarning("No RealTimeAnimtaion script found");
+				}
+			}
+			else
+			{
+				Debug.LogWarning("No AnimHolder object found");
+			}
+		}
+		else
+		{
+			Debug.LogWarning("No GUI_Finish object found");
+		}
+		
+		// candy-numbers
+		int thisLevelCandy = FinnMovement.Instance.CollectedCandy;
+		
+		// diamond-numbers
+		int thisLevelDiamond = FinnMovement.Instance.CollectedDiamond;
+		
+		// fruit-numbers
+		int thisLevelFruit = FinnMovement.Instance.CollectedFruit;
+		
+		// metal-numbers
+		int thisLevelMetal = FinnMovement.Instance.CollectedMetal;
+		
+		// soulless-numbers
+		int thisLevelSoulless = FinnMovement.Instance.CollectedSoulless;
+		
+		// old treasure
+		int totalCandy; 
+		PersistantData.Instance.GetData(PersistantData.Save.Candy, out totalCandy);
+		int totalDiamond;
+		PersistantData.Instance.GetData(PersistantData.Save.Diamonds, out totalDiamond);
+		int totalFruit;
+		PersistantData.Instance.GetData(PersistantData.Save.Fruits, out totalFruit);
+		int totalMetal;
+		PersistantData.Instance.GetData(PersistantData.Save.Metal, out totalMetal);
+		int totalSoulless;
+		PersistantData.Instance.GetData(PersistantData.Save.Soulless, out totalSoulless);
+		
+		GUIHandler.Instance.UpdateCountdown(thisLevelCandy, totalCandy,
+										   thisLevelDiamond, totalDiamond,
+										   thisLevelFruit, totalFruit, 
+										   thisLevelMetal, totalMetal,
+										   thisLevelSoulless, totalSoulless);
+		
+		FinnMovement.Instance.AddCollectedToTreasure();
+		
+		GUIHandler.Instance.CountedJunk = false;
+		Time.timeScale = 0;
+		
+		float waitBeforeCount = NewTime.TotalTime + 1.5f;
+		while(NewTime.TotalTime < waitBeforeCount && !GUIHandler.Instance.CountedJunk)
+			yield return null;
+		
+		int everyXm = 5;
+		int everyX = 0;
+		
+		if(thisLevelDiamond > 0 && !GUIHandler.Instance.CountedJunk)
+			StartCoroutine(DelayedCount(PickupType.Diamonds, thisLevelDiamond, totalDiamond));
+		
+		while(thisLevelDiamond > 0 && !GUIHandler.Instance.CountedJunk)
+		{
+			thisLevelDiamond--;
+			totalDiamond++;
+			
+			if(everyX == 0)
+				StartCoroutine(GUIHandler.Instance.JunkToPosition(PickupType.Diamonds));
+			everyX = (everyX + 1) % everyXm;
+			yield return null;
+		}
+
+		waitBeforeCount = NewTime.TotalTime + 0.5f;
+		while(NewTime.TotalTime < waitBeforeCount && !GUIHandler.Instance.CountedJunk)
+			yield return null;
+
+		everyX = 0;
+		
+		if(thisLevelFruit > 0 && !GUIHandler.Instance.CountedJunk)
+			StartCoroutine(DelayedCount(PickupType.Fruit, thisLevelFruit, totalFruit));
+		
+		while(thisLevelFruit > 0 && !GUIHandler.Instance.CountedJunk)
+		{
+			thisLevelFruit--;
+			totalFruit++;
+			if(everyX == 0)
+				StartCoroutine(GUIHandler.Instance.JunkToPosition(PickupType.Fruit));
+			everyX = (everyX + 1) % everyXm;
+			yield return null;
+		}
+
+		waitBeforeCount = NewTime.TotalTime + 0.5f;
+		while(NewTime.TotalTime < waitBeforeCount && !GUIHandler.Instance.CountedJunk)
+			yield return null;
+		everyX = 0;
+		
+		if(thisLevelMetal > 0 && !GUIHandler.Instance.CountedJunk)
+			StartCoroutine(DelayedCount(PickupType.Metal, thisLevelMetal, totalMetal));
+		
+		while(thisLevelMetal > 0 && !GUIHandler.Instance.CountedJunk)
+		{
+			thisLevelMetal--;
+			totalMetal++;
+			if(everyX == 0)
+				StartCoroutine(GUIHandler.Instance.JunkToPosition(PickupType.Metal));
+			everyX = (everyX + 1) % everyXm;
+			yield return null;
+		}
+
+		waitBeforeCount = NewTime.TotalTime + 0.5f;
+		while(NewTime.TotalTime < waitBeforeCount && !GUIHandler.Instance.CountedJunk)
+			yield return null;
+		everyX = 0;
+		
+		if(thisLevelCandy > 0 && !GUIHandler.Instance.CountedJunk)
+			StartCoroutine(DelayedCount(PickupType.Candy, thisLevelCandy, totalCandy));
+		
+		while(thisLevelCandy > 0 && !GUIHandler.Instance.CountedJunk)
+		{
+			thisLevelCandy--;
+			totalCandy++;
+			if(everyX == 0)
+				StartCoroutine(GUIHandler.Instance.JunkToPosition(PickupType.Candy));
+			everyX = (everyX + 1) % everyXm;
+			yield return null;
+		}
+
+		waitBeforeCount = NewTime.TotalTime + 0.5f;
+		while(NewTime.TotalTime < waitBeforeCount && !GUIHandler.Instance.CountedJunk)
+			yield return null;
+		everyX = 0;
+		if(thisLevelSoulless > 0 && !GUIHandler.Instance.CountedJunk)
+			StartCoroutine(DelayedCount(PickupType.Soulless, thisLevelSoulless, totalSoulless));
+		
+		while(thisLevelSoulless > 0 && !GUIHandler.Instance.CountedJunk)
+		{
+			thisLevelSoulless--;
+			totalSoulless++;
+			if(everyX == 0)
+				StartCoroutine(GUIHandler.Instance.JunkToPosition(PickupType.Soulless));
+			everyX = (everyX + 1) % everyXm;
+			yield return null;
+		}
+
+		while(!GUIHandler.Instance.CountedJunk)
+			yield return null;
+		
+		Time.timeScale = 1;
+	}
+
+	IEnumerator DelayedCount(PickupType type, int thisLevel, int total)
+	{
+		float waitBeforeCount = NewTime.TotalTime + 0.7f;
+		while(NewTime.TotalTime < waitBeforeCount && !GUIHandler.Instance.CountedJunk)
+			yield return null;
+
+		int everyX = 0;
+		int everyXm = 5;
+		while(thisLevel > 0 && !GUIHandler.Instance.CountedJunk)
+		{
+			thisLevel--;
+			total++;
+			GUIHandler.Instance.UpdateCountup(type, total);
+			if(everyX == 0)
+				GUIHandler.Instance.PlayPickupSound(type);
+			everyX = (everyX + 1) % everyXm;
+			yield return null;
+		}
+	}
+}
+
+public class FrozenGuestThawed : MonoBehaviour
+{
+	public Vector3 startPos;
+	private CharacterController control;
+	private bool thawed;
+	
+	public float gravity;
+	public float jumpHeight;
+	
+	// Use this for initialization
+	void Start () 
+	{
+		startPos = transform.position;
+		collider.enabled = false;
+	}
+	
+	public void UnFreeze()
+	{
+		thawed = true;
+		collider.enabled = true;
+	}
+	
+	void Update () 
+	{
+		if(!thawed)
+			return;
+		
+		rigidbody.velocity += new Vector3(0,-gravity * Time.deltaTime, 0);
+	}
+	
+	void OnCollisionEnter () 
+	{
+		rigidbody.velocity += new Vector3(0,jumpHeight,0);
+	}
+	
+	public void Reset()
+	{
+		transform.position = startPos;
+		collider.enabled = false;
+		rigidbody.velocity = Vector3.zero;
+		thawed = false;
+	}
+}
