@@ -1,0 +1,108 @@
+// Stand-in for Unity's legacy Animation: named clips with lengths that play, wrap or stop as time passes; nothing moves.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum QueueMode { CompleteOthers = 0, PlayNow = 5 }
+
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public float floatParameter;
+		public int intParameter;
+		public string stringParameter;
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length = 1f;
+		public WrapMode wrapMode;
+		internal List<AnimationEvent> events = new List<AnimationEvent>();
+		public AnimationClip() { name = "clip"; }
+		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
+		public void AddEvent(AnimationEvent e) { events.Add(e); }
+	}
+
+	public class AnimationState
+	{
+		internal bool playing;
+		public AnimationClip clip { get; internal set; }
+		public string name { get; internal set; }
+		public float time;
+		public float speed = 1f;
+		public float weight = 1f;
+		public bool enabled { get { return playing; } set { playing = value; } }
+		public WrapMode wrapMode;
+		public float length { get { return clip.length; } }
+		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
+	}
+
+	public class Animation : Behaviour, IEnumerable
+	{
+		List<AnimationState> states = new List<AnimationState>();
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+
+		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
+		public int GetClipCount() { return states.Count; }
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			states.RemoveAll(s => s.name == newName);
+			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
+			if (this.clip == null) this.clip = clip;
+		}
+		public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
+		AnimationState Default { get { return clip == null ? null : states.FirstOrDefault(s => s.clip == clip) ?? Added(clip); } }
+		AnimationState Added(AnimationClip c) { AddClip(c, c.name); return this[c.name]; }
+
+		public bool isPlaying { get { return states.Any(s => s.playing); } }
+		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.playing; }
+		public bool Play() { return Start(Default); }
+		public bool Play(string name) { return Start(this[name]); }
+		public bool Play(PlayMode mode) { return Play(); }
+		public bool Play(string name, PlayMode mode) { return Play(name); }
+		public void CrossFade(string name) { Play(name); }
+		public void CrossFade(string name, float fadeLength) { Play(name); }
+		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
+		bool Start(AnimationState s)
+		{
+			if (s == null) return false;
+			foreach (AnimationState other in states) other.playing = false;
+			s.playing = true;
+			s.time = 0;
+			return true;
+		}
+		public void Stop() { foreach (AnimationState s in states) { s.playing = false; s.time = 0; } }
+		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.playing = false; s.time = 0; } }
+		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
+		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
+		public void Sample() { }
+
+		internal override void Tick() { Advance(Time.deltaTime); }
+		// Moves the playing states on by dt, firing the clips' events on the way; a clip that isn't looping stops at its end.
+		internal void Advance(float dt)
+		{
+			if (!enabled) return;
+			foreach (AnimationState s in states.ToArray())
+			{
+				if (!s.playing) continue;
+				float from = s.time;
+				s.time += dt * s.speed;
+				foreach (AnimationEvent e in s.clip.events)
+					if (e.time >= from && e.time < s.time) gameObject.SendMessage(e.functionName, e.stringParameter ?? (object)e.floatParameter);
+				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+				if (s.time < s.length || !s.playing) continue;
+				if (mode == WrapMode.Loop || mode == WrapMode.PingPong) s.time = s.length > 0 ? s.time % s.length : 0;
+				else if (mode == WrapMode.ClampForever) s.time = s.length;
+				else { s.playing = false; s.time = 0; }
+			}
+		}
+	}
+}
