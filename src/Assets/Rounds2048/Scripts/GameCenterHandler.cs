@@ -7,6 +7,9 @@ using UnityEngine.SocialPlatforms.GameCenter;
 	// Public delegates.
 	public delegate void Callback();
 	
+	// Indices into achievementIdStrings.
+	public enum AchievementType { frozenGuest = 20, rescuedGuest = 21 }
+	
 	// Fill in bundle id and achievements ids.
 	public string gameBundleIdString;
 	public string[] leaderboardIdStrings;

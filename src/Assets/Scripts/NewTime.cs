@@ -1,0 +1,22 @@
+using UnityEngine;
+
+// Running time that goes on while Time.timeScale is 0.
+public static class NewTime {
+
+	static float start;
+
+	public static void Init()
+	{
+		start = Time.realtimeSinceStartup;
+	}
+
+	public static void Reset()
+	{
+		start = Time.realtimeSinceStartup;
+	}
+
+	public static float TotalTime
+	{
+		get { return Time.realtimeSinceStartup - start; }
+	}
+}
