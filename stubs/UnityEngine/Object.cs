@@ -28,6 +28,7 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keep = true;
 		}
 
+		internal static Array Typed<T>(Type type, List<T> items) { return Cloner.Typed(type, items); }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -39,7 +40,7 @@ namespace UnityEngine
 				foreach (Component c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
 			}
 			foreach (Object o in Host.assets) if (type.IsInstanceOfType(o) && !o.destroyed) found.Add(o);
-			return found.ToArray();
+			return (Object[])Typed(type, found);
 		}
 
 		public static Object Instantiate(Object original) { return Instantiate(original, null, null); }
@@ -62,6 +63,14 @@ namespace UnityEngine
 
 	static class Cloner
 	{
+		// Unity hands back arrays of the asked type, so that callers may cast them.
+		internal static Array Typed<T>(Type type, List<T> items)
+		{
+			Array a = Array.CreateInstance(type, items.Count);
+			for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+			return a;
+		}
+
 		internal static GameObject CopyHierarchy(GameObject source, Transform parent, Dictionary<object, object> map)
 		{
 			GameObject copy = new GameObject(source.name, false);
@@ -216,7 +225,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
-		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
+		public Component[] GetComponents(Type type) { return (Component[])Typed(type, components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToList()); }
 		public T[] GetComponents<T>() where T : class { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
 		public T GetComponentInChildren<T>() where T : class { return GetComponentInChildren(typeof(T)) as T; }
@@ -225,7 +234,7 @@ namespace UnityEngine
 		{
 			List<Component> found = new List<Component>();
 			Collect(type, includeInactive, found);
-			return found.ToArray();
+			return (Component[])Typed(type, found);
 		}
 		public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren(typeof(T)).Cast<T>().ToArray(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
@@ -238,7 +247,9 @@ namespace UnityEngine
 
 		public void SendMessage(string method) { SendMessage(method, null); }
 		public void SendMessage(string method, object value) { foreach (Component c in components.ToArray()) { MonoBehaviour m = c as MonoBehaviour; if (m != null) m.Send(method, value); } }
+		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null); }
 		public void BroadcastMessage(string method) { foreach (Transform t in transform.children.ToArray()) t.gameObject.BroadcastMessage(method); SendMessage(method); }
+		public void BroadcastMessage(string method, SendMessageOptions options) { BroadcastMessage(method); }
 
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -384,6 +395,8 @@ namespace UnityEngine
 		public static void print(object message) { Debug.Log(message); }
 		public bool useGUILayout;
 	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class YieldInstruction { }
 
