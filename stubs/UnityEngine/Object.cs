@@ -104,6 +104,26 @@ namespace UnityEngine
 					yield return f;
 		}
 
+		// What Unity's serializer does for a new component: no serialized string, array, list or serializable class is null.
+		internal static void FillSerialized(object target, int depth = 0)
+		{
+			if (depth > 8) return;
+			foreach (FieldInfo f in Fields(target.GetType()))
+			{
+				if (f.IsInitOnly || f.IsNotSerialized || f.IsLiteral || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null) continue;
+				Type t = f.FieldType;
+				if (t == typeof(string)) f.SetValue(target, "");
+				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+				else if (t.IsClass && !t.IsGenericType && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					object made = Activator.CreateInstance(t);
+					FillSerialized(made, depth + 1);
+					f.SetValue(target, made);
+				}
+			}
+		}
+
 		internal static void CopyFields(object from, object to, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo f in Fields(from.GetType()))
@@ -212,6 +232,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
+			if (c is MonoBehaviour) Cloner.FillSerialized(c);
 			components.Add(c);
 			if (active && woken && !Host.building && Host.objects.Contains(this))
 			{
