@@ -24,6 +24,7 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool playOnAwake = true;
 		public bool mute;
+		public bool ignoreListenerVolume;
 		public float minDistance = 1f, maxDistance = 500f;
 		public bool isPlaying { get { return playing; } }
 		public float time { get { return playedFor; } set { playedFor = value; } }

@@ -11,6 +11,7 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public bool Resize(int width, int height) { this.width = width; this.height = height; return true; }
 	}
 
 	public class Shader : Object

@@ -3,24 +3,15 @@ using UnityEngine;
 // Plays sounds from sources made as children of a transform, so that they move with it.
 public static class SoundPlayer {
 
-	public static AudioSource CreateSourceAtPoint(AudioClip[] clips, Transform at, bool loop)
-	{
-		return CreateSourceAtPoint(clips, at, loop, 1f, 1f);
-	}
-
-	public static AudioSource CreateSourceAtPoint(AudioClip[] clips, Transform at, bool loop, float volume, float pitch)
+	// One of the clips, at random.
+	public static AudioSource CreateSourceAtPoint(AudioClip[] clips, Transform at, bool loop = false, float volume = 1f, float pitch = 1f)
 	{
 		if (clips == null || clips.Length == 0)
 			return null;
 		return CreateSourceAtPoint(clips[Random.Range(0, clips.Length)], at, loop, volume, pitch);
 	}
 
-	public static AudioSource CreateSourceAtPoint(AudioClip clip, Transform at, bool loop)
-	{
-		return CreateSourceAtPoint(clip, at, loop, 1f, 1f);
-	}
-
-	public static AudioSource CreateSourceAtPoint(AudioClip clip, Transform at, bool loop, float volume, float pitch)
+	public static AudioSource CreateSourceAtPoint(AudioClip clip, Transform at, bool loop = false, float volume = 1f, float pitch = 1f)
 	{
 		if (clip == null || at == null)
 			return null;
