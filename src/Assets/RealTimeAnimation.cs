@@ -1,40 +1,53 @@
 using UnityEngine;
 
-// Plays the object's animation in real time, so that it runs while Time.timeScale is 0.
+// Plays the object's current animation (or its default one) in real time, so that it runs while Time.timeScale is 0,
+// and stops it at its end.
 public class RealTimeAnimation : MonoBehaviour {
 
 	AnimationState state;
+	float speed;
 	float startTime;
 	bool playing;
 
 	public void AnimStart()
 	{
-		if (!animation || !animation.clip)
+		if (!animation)
 			return;
-		state = animation[animation.clip.name];
+		if (playing)
+			state.speed = speed;
+		state = null;
+		foreach (AnimationState s in animation)
+		{
+			if (s.enabled)
+				state = s;
+		}
+		if (state == null && animation.clip)
+		{
+			animation.Play(animation.clip.name);
+			state = animation[animation.clip.name];
+		}
+		if (state == null)
+			return;
+		speed = state.speed;
+		state.speed = 0;
+		state.time = 0;
 		startTime = Time.realtimeSinceStartup;
 		playing = true;
-		Sample(0);
 	}
 
 	void Update()
 	{
 		if (!playing)
 			return;
-		float t = Time.realtimeSinceStartup - startTime;
-		if (t >= state.length && state.wrapMode != WrapMode.Loop)
+		float t = (Time.realtimeSinceStartup - startTime) * speed;
+		if (!state.enabled || (t >= state.length && state.wrapMode != WrapMode.Loop))
 		{
-			t = state.length;
 			playing = false;
+			state.speed = speed;
+			animation.Stop(state.name);
+			return;
 		}
-		Sample(t);
-	}
-
-	void Sample(float t)
-	{
-		state.enabled = true;
-		state.time = t;
+		state.time = state.length > 0 ? t % state.length : 0;
 		animation.Sample();
-		state.enabled = false;
 	}
 }

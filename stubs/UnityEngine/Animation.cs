@@ -85,6 +85,7 @@ namespace UnityEngine
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
 		public void Sample() { }
 
+		internal override void Wake() { base.Wake(); if (playAutomatically && clip != null) Play(); }
 		internal override void Tick() { Advance(Time.deltaTime); }
 		// Moves the playing states on by dt, firing the clips' events on the way; a clip that isn't looping stops at its end.
 		internal void Advance(float dt)

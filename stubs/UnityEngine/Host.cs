@@ -141,6 +141,13 @@ namespace UnityEngine
 			assets.Remove(obj);
 		}
 
+		/// Takes an object out of the scene to serve as a prefab: it doesn't run, and Instantiate copies it.
+		public static GameObject MakePrefab(GameObject go)
+		{
+			foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) objects.Remove(t.gameObject);
+			return go;
+		}
+
 		/// Destroys every object and clears time, input, loaded levels and saved settings' cache; for tests.
 		public static void Reset()
 		{

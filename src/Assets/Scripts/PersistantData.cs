@@ -19,12 +19,7 @@ public class PersistantData {
 		EquippedHilt,
 		RescuedGuest,
 		SeenComic1,
-		SeenComic2,
-		SeenComic3,
-		SeenComic4,
-		SeenComic5,
-		SeenComic6,
-		SeenComic7
+		SeenComic2
 	}
 
 	static PersistantData instance;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 // The blacksmith's table of blades and hilts, what he works on, and what the player owns.
 // Item indices point into blades and hilts; table indices are places in the list of owned items,
 // in the order they were made (the first of each table is the one the player starts with).
-// The state is kept in PlayerPrefs so that it lasts.
+// The state is kept in PlayerPrefs so that it lasts; each menu scene has the table.
 public class BlacksmithDB : MonoBehaviour {
 
 	public delegate void BlacksmithCallback(int lastItemIndex, bool hilt);
@@ -51,13 +51,7 @@ public class BlacksmithDB : MonoBehaviour {
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
-		{
-			Destroy(gameObject);
-			return;
-		}
 		instance = this;
-		DontDestroyOnLoad(gameObject);
 		Load();
 	}
 
