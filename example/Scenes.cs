@@ -31,6 +31,9 @@ public static class Scenes
 		}
 		if (name.StartsWith("Comic"))
 			return () => Menus.Comic(name);
+		int number;
+		if (name.StartsWith("Level_") && int.TryParse(name.Substring(6), out number))
+			return () => Level.Layout(name);
 		return null;
 	}
 }

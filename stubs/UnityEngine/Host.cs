@@ -34,7 +34,8 @@ namespace UnityEngine
 		}
 		internal static void Report(Exception e)
 		{
-			Print("Exception: " + e);
+			string where = (e.StackTrace ?? "").Split('\n')[0].Trim();
+			Print("Exception: " + e.GetType().Name + ": " + e.Message + " " + where);
 			errors.Add(e.ToString());
 		}
 

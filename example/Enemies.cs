@@ -1,0 +1,52 @@
+using UnityEngine;
+
+// The enemy groups the levels and tests place: each a group, its trigger and its enemies.
+public static class Enemies
+{
+	public static EnemyGroup Group(string name, float x, float y, float triggerWidth = 120)
+	{
+		GameObject go = Build.Obj(name, null, x, y);
+		EnemyGroup group = go.AddComponent<EnemyGroup>();
+		GameObject trigger = Build.Obj(name + "Trigger", null, x - 60, y);
+		Build.Box(trigger, triggerWidth, 200, true);
+		Build.Add<EnemyGroupTrigger>(trigger, t => t.enemyGroup = group);
+		return group;
+	}
+
+	// An enemy's look: its normal and sliced sprites; the collider slicing finds is on the enemy itself.
+	public static GameObject Enemy(string name, Transform parent, float x, float y, string layer = "Destroyable", float size = 16)
+	{
+		GameObject go = Build.Obj(name, parent, x, y);
+		go.layer = LayerMask.NameToLayer(layer);
+		Build.Box(go, size, size, true);
+		Build.Add<Rigidbody>(go, r => { r.isKinematic = true; r.useGravity = false; });
+		return go;
+	}
+
+	public static void Looks(EnemyScript e, int candy = 1, int diamonds = 1)
+	{
+		e.normal = Build.Obj("Normal", e.transform);
+		e.sliced = Build.Obj("Sliced", e.transform);
+		Build.Anim(e.sliced, false, "Sliced 1", 0.5f, "Sliced 2", 0.5f);
+		e.junkValue.candy = candy;
+		e.junkValue.diamonds = diamonds;
+	}
+
+	public static EnemyGroup StaticGroup(string name, float x, float y)
+	{
+		EnemyGroup group = Group(name, x, y);
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject go = Enemy("Bat" + i, group.transform, 30 * i, 0);
+			StaticAttackBehaviour e = go.AddComponent<StaticAttackBehaviour>();
+			Looks(e);
+			e.specializedDataHolder.useAsGroupData = i == 0;
+			e.specializedDataHolder.waitToStart = 0.5f;
+			e.specializedDataHolder.waitToStartDiff = 0.5f;
+			e.specializedDataHolder.chargeTime = 0.5f;
+			e.specializedDataHolder.chargeLength = 10;
+			e.specializedDataHolder.attackTime = 1f;
+		}
+		return group;
+	}
+}

@@ -1,0 +1,258 @@
+using UnityEngine;
+
+// The level scenes: one layout for every Level_ scene, and the parts every level and boss fight has
+// (Finn with his touch zone and sword, the camera, the HUD, touch input, slicing, shots, dialogs).
+public static class Level
+{
+	public static int Layer(string name) { return LayerMask.NameToLayer(name); }
+
+	// A solid block of the level, on the "Collision" layer.
+	public static GameObject Block(string name, float x, float y, float w, float h, string tag = "Untagged")
+	{
+		GameObject go = Build.Obj(name, null, x, y);
+		go.layer = Layer("Collision");
+		go.tag = tag;
+		Build.Box(go, w, h);
+		return go;
+	}
+
+	// The physics layers the project settings keep apart: slicing layers don't block Finn.
+	static void LayerMatrix()
+	{
+		foreach (string l in new[] { "Destroyable", "Shielded", "SliceOnly", "LumpClouds", "Touchable" })
+			Physics.IgnoreLayerCollision(Layer(l), Layer("Player"));
+	}
+
+	public static FinnMovement Finn(float x, float y)
+	{
+		LayerMatrix();
+		GameObject root = Build.Obj("Finn", null, x, y);
+		GameObject body = Build.Obj("Finn2", root.transform);
+		body.tag = "Player";
+		body.layer = Layer("Player");
+		CharacterController controller = Build.Add<CharacterController>(body, c => { c.radius = 6; c.height = 20; c.slopeLimit = 45; });
+		GameObject zone = Build.Obj("FinnMovement", body.transform);
+		zone.layer = Layer("Touchable");
+		Build.Add<SphereCollider>(zone, s => { s.radius = 30; s.isTrigger = true; });
+		GameObject fist = Build.Obj("Fist", zone.transform, 10, 0);
+		fist.tag = "Player";
+		SphereCollider fistCollider = Build.Add<SphereCollider>(fist, s => { s.radius = 8; s.isTrigger = true; });
+		GameObject slider = Build.Obj("WallSlider", body.transform);
+		Build.Box(slider, 16, 10, true);
+		Build.Add<Rigidbody>(slider, r => { r.isKinematic = true; r.useGravity = false; });
+		WallSlider wallSlider = slider.AddComponent<WallSlider>();
+		AnimationHolder holder = (AnimationHolder)System.Activator.CreateInstance(typeof(AnimationHolder), true);
+		holder.idle = Node("Idle", body);
+		holder.run = Node("Run", body);
+		holder.jump = Node("Jump", body);
+		holder.fall = Node("Fall", body);
+		holder.doubleJump = Node("DoubleJump", body);
+		holder.dash = Node("Dash", body);
+		holder.dashDown = Node("DashDown", body);
+		holder.glide = Node("Glide", body);
+		holder.wallSlide = Node("WallSlide", body);
+		holder.slice1 = Node("Slice1", body);
+		holder.slice2 = Node("Slice2", body);
+		holder.slice3 = Node("Slice3", body);
+		holder.top = body;
+		holder.sliceTime = 0.3f;
+		CharacterSubCollider sub = body.AddComponent<CharacterSubCollider>();
+		FinnMovement finn = Build.Add<FinnMovement>(zone, f =>
+		{
+			f.charControllerRef = controller;
+			f.wallSlider = wallSlider;
+			f.fistCollider = fistCollider;
+			f.animHolder = holder;
+			f.runSpeed = 80;
+			f.jumpSpeed = 120;
+			f.gravity = -300;
+			f.fallVelocityCap = -250;
+			f.slideVelocity = -40;
+			f.glideVelocity = -30;
+			f.dashTime = 0.5f;
+			f.dashDownSpeed = -200;
+			f.maxDashDownSpeed = -300;
+			f.damageJump = new Vector2(60, 80);
+			f.invincibilityTime = 1.5f;
+			f.wallHugThreshold = 200;
+			f.floatAcc = 5;
+			f.lumpyTime = 10;
+			f.gravityCurve = Build.Curve(0, 1, 1, 1);
+			f.dashSpeedCurve = Build.Curve(0, 0, 1, 1);
+			f.invincibilityBlinkCurve = Build.Curve(0, 0, 1, 1);
+			f.standardColor = Color.white;
+			f.damageColor = Color.red;
+			f.controlVisual = Build.Plane("ControlVisual", zone.transform);
+			f.visualStandard = new Material();
+			f.visualArrow = new Material();
+			f.jumpParticles = Build.Obj("JumpParticles", root.transform).AddComponent<ParticleSystem>();
+			f.stompParticles = Build.Obj("StompParticles", root.transform).AddComponent<ParticleSystem>();
+			f.stickyParticles = Build.Obj("StickyParticles", root.transform).AddComponent<ParticleSystem>();
+			f.sounds.begin = new[] { Build.Clip("Begin") };
+			f.sounds.land = Build.Clip("Land", 0.2f);
+			f.sounds.jump = Build.Clip("Jump", 0.3f);
+			f.sounds.walk = Build.Clip("Walk", 0.4f);
+			f.sounds.wallHug = Build.Clip("WallHug", 0.5f);
+			f.sounds.doubleJump = Build.Clip("DoubleJump", 0.3f);
+			f.sounds.helicopter = Build.Clip("Helicopter", 0.5f);
+			f.sounds.dash = Build.Clip("Dash", 0.3f);
+			f.sounds.dashDown = Build.Clip("DashDown", 0.3f);
+			f.sounds.damage = Build.Clip("Damage", 0.3f);
+			f.sounds.death = Build.Clip("Death", 1f);
+			f.sounds.fall = Build.Clip("Fall", 0.5f);
+		});
+		sub.finnRef = finn;
+		// The sword Finn holds: the blade and hilt he has equipped.
+		GameObject sword = Build.Obj("Sword", body.transform);
+		Build.Add<IngameSwordHandler>(sword, h =>
+		{
+			h.blades = new GameObject[4];
+			h.hilts = new GameObject[3];
+			for (int i = 0; i < h.blades.Length; i++) h.blades[i] = Build.Obj("Blade" + i, sword.transform);
+			for (int i = 0; i < h.hilts.Length; i++) h.hilts[i] = Build.Obj("Hilt" + i, sword.transform);
+		});
+		return finn;
+	}
+
+	// An animation node of Finn's: a sprite that its starter sets playing when the node is shown.
+	static GameObject Node(string name, GameObject body)
+	{
+		GameObject node = Build.Obj(name, body.transform);
+		node.AddComponent<SpriteAnimationStarter>();
+		Build.Add<PackedSprite>(Build.Obj(name + "Sprite", node.transform), p => p.animations = new[] { name });
+		return node;
+	}
+
+	// The camera, the level's camera box, input, slicing, shots, the HUD and the dialog box.
+	public static GUIHandler Common(FinnMovement finn, float spawnX, float spawnY, Bounds camBox)
+	{
+		Camera cam = Build.Camera("Main Camera", 100, spawnX, spawnY);
+		Build.Add<CamFollow>(cam.gameObject, c =>
+		{
+			c.target = finn.charControllerRef.transform.parent;
+			c.targetOffset = new Vector3(0, -20, 0);
+			c.horizontalOffset = new Vector3(30, 0, 0);
+			c.followX = 4; c.followXIdle = 2; c.followY = 3; c.followYFalling = 6; c.followYSoaring = 4;
+			c.dashScaleSpeed = 2; c.glideScaleSpeed = 2; c.floatOffset = 20;
+		});
+		GameObject box = Build.Obj("CamBox", null, camBox.center.x, camBox.center.y);
+		Build.Box(box, camBox.size.x, camBox.size.y, true, 1000);
+		Build.Add<RespawnHandling>(Build.Obj("Respawn", null, spawnX, spawnY));
+		Build.Obj("Input").AddComponent<InputHandler>();
+		GameObject trail = Build.Obj("Trail");
+		trail.AddComponent<NewTrail>();
+		Build.Add<SliceHandling>(Build.Obj("Slicing"), s =>
+		{
+			s.trail = trail;
+			s.metalParticles = Build.Obj("MetalParticles").AddComponent<ParticleSystem>();
+			s.sounds.slice = new[] { Build.Clip("Slice", 0.2f) };
+			s.sounds.sliceMetal = Build.Clip("SliceMetal", 0.2f);
+		});
+		GameObject shot = Build.Prefab(Build.Obj("Shot"));
+		Build.Add<SphereCollider>(shot, s => { s.radius = 4; s.isTrigger = true; });
+		shot.AddComponent<Projectile>();
+		Build.Add<ShotsHandler>(Build.Obj("Shots", null, 0, -1000), s => { s.shotPrefab = shot; s.shotSpeed = 120; s.shotTime = 3; s.numberOfShots = 10; });
+		Menus.DialogHandler();
+		return Hud();
+	}
+
+	static GUIHandler Hud()
+	{
+		GameObject gui = Build.Obj("GUI");
+		gui.AddComponent<UIPanelManager>();
+		GameObject ingame = Build.Obj("GUI_Ingame", gui.transform);
+		GameObject finish = Build.Obj("GUI_Finish", gui.transform);
+		GameObject animHolder = Build.Obj("AnimHolder", finish.transform);
+		Build.Anim(animHolder, false, "Finish_BringIn", 1f);
+		animHolder.AddComponent<RealTimeAnimation>();
+		GameObject corner = Build.Obj("ControlCorner", ingame.transform, -100, -60);
+		corner.AddComponent<EZScreenPlacement>();
+		Build.Obj("ControlNode", corner.transform, 10, 10);
+		Build.Add<IngameButtonCallbacks>(gui, b => b.pauseMenu = Build.Obj("PauseMenu", gui.transform));
+		GUIHandler hud = Build.Add<GUIHandler>(gui, g =>
+		{
+			g.numberOfLives = 3;
+			g.lifeIcons = new[] { Build.Obj("Life1", ingame.transform), Build.Obj("Life2", ingame.transform), Build.Obj("Life3", ingame.transform) };
+			g.fadePlane = Build.Plane("FadePlane", gui.transform, 0, 0, -50);
+			g.blacksmithButton = Build.Obj("BlacksmithButton", finish.transform);
+			g.gameOverAnim = Build.Obj("GameOver", gui.transform);
+			Build.Anim(g.gameOverAnim, false, "GameOver", 1.5f);
+			g.backpack = Build.Obj("Backpack", ingame.transform, 120, 80).transform;
+			g.heartIcon = Build.Prefab(Build.Obj("HeartIcon"));
+			g.bonusIcons = new[] { Build.Prefab(Build.Obj("Bonus2Icon")), Build.Prefab(Build.Obj("Bonus3Icon")) };
+			g.junkIcons = new GameObject[5];
+			g.levelTexts = new SpriteText[5];
+			g.totalTexts = new SpriteText[5];
+			g.pickupSounds = new AudioClip[5];
+			for (int i = 0; i < 5; i++)
+			{
+				string kind = ((PickupType)i).ToString();
+				g.junkIcons[i] = Build.Prefab(Build.Obj(kind + "Icon"));
+				g.levelTexts[i] = Build.Text(kind + "Level", finish.transform, "0");
+				g.totalTexts[i] = Build.Text(kind + "Total", finish.transform, "0");
+				g.pickupSounds[i] = Build.Clip(kind + "Pickup", 0.1f);
+			}
+		});
+		finish.active = false;
+		return hud;
+	}
+
+	// The one level layout: ground and walls, a ledge, spikes, a heart, a group of enemies, a drop to fall out of,
+	// and the frozen guest at the end.
+	public static void Layout(string name)
+	{
+		int number = int.Parse(name.Substring("Level_".Length));
+		FinnMovement finn = Finn(0, 20);
+		Common(finn, 0, 20, new Bounds(new Vector3(500, 60, 0), new Vector3(1400, 400, 1000)));
+		Menus.MusicPlayer("LevelMusic", false);
+		Block("Ground", 250, -10, 700, 20);
+		Block("Ground2", 900, -10, 400, 20);
+		Block("WallLeft", -110, 100, 20, 240);
+		Block("WallRight", 1110, 100, 20, 240);
+		Block("Ledge", 300, 60, 80, 10);
+		Block("Pillar", 450, 40, 20, 80);
+		GameObject drop = Build.Obj("Outside", null, 650, -120);
+		Build.Box(drop, 200, 40, true);
+		drop.AddComponent<Outside>();
+		GameObject spikes = Build.Obj("Spikes", null, 780, 5);
+		Build.Box(spikes, 30, 10, true);
+		spikes.AddComponent<Hurter>();
+		GameObject heart = Build.Obj("Heart", null, 300, 80);
+		Build.Add<SphereCollider>(heart, s => { s.radius = 8; s.isTrigger = true; });
+		Build.Obj("HeartSprite", heart.transform);
+		Build.Add<HeartPickup>(heart, h => h.pickupSound = Build.Clip("HeartPickup", 0.3f));
+		Enemies.StaticGroup("Group1", 200, 40);
+		FrozenGuest("Guest", 1000, 20, number, number == 0 ? "Comic02" : "");
+	}
+
+	public static FrozenGuest FrozenGuest(string name, float x, float y, int guestNumber, string comicName)
+	{
+		GameObject go = Build.Obj(name, null, x, y);
+		go.layer = Layer("Destroyable");
+		Build.Box(go, 30, 40, true);
+		GameObject guest = Build.Obj("GuestSprite", go.transform, 0, 30);
+		Build.Anim(guest, false, "Guest_Jump", 1f);
+		GameObject crushed = Build.Obj("Crushed", go.transform);
+		Build.Anim(crushed, true, "Ice_Crush", 0.5f);
+		crushed.AddComponent<RealTimeAnimation>();
+		GameObject thawed = Build.Obj("Thawed", go.transform);
+		Build.Box(thawed, 10, 10);
+		Build.Add<Rigidbody>(thawed, r => r.useGravity = false);
+		Build.Add<FrozenGuestThawed>(thawed, t => { t.gravity = 300; t.jumpHeight = 100; });
+		DialogContainer dialog = Menus.Dialog("GuestDialog", go.transform, "Thank you for freeing me!", "No problem, let's go!");
+		return Build.Add<FrozenGuest>(go, f =>
+		{
+			f.IceSpriteProgression = new[] { Build.Obj("Ice1", go.transform), Build.Obj("Ice2", go.transform), Build.Obj("Ice3", go.transform) };
+			f.crushed = crushed;
+			f.isEndOfLevel = true;
+			f.guestNumber = guestNumber;
+			f.comicName = comicName;
+			f.dialog = dialog;
+			f.guest = guest;
+			f.sounds.chip = Build.Clip("Chip", 0.2f);
+			f.sounds.crush = Build.Clip("Crush", 0.4f);
+			f.sounds.finish = new[] { Build.Clip("Finish", 1f) };
+			f.sounds.scoring = Build.Clip("Scoring", 1f);
+		});
+	}
+}
