@@ -287,7 +287,7 @@ namespace UnityEngine
 			{
 				if (!go.active || go.destroyed || go.name != parts[0] || (path.StartsWith("/") && go.transform.parent != null)) continue;
 				Transform found = parts.Length == 1 ? go.transform : go.transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-				if (found != null) return found.gameObject;
+				if (found != null && found.gameObject.active) return found.gameObject;
 			}
 			return null;
 		}
