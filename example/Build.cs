@@ -71,13 +71,19 @@ public static class Build
 		return cam;
 	}
 
-	// A UIPanelManager with an inactive child panel for each name.
+	// A UIPanelManager with a child panel for each name; HidePanels hides them once they are filled.
 	public static UIPanelManager Panels(params string[] names)
 	{
 		UIPanelManager manager = Obj("Panels").AddComponent<UIPanelManager>();
 		foreach (string n in names)
-			Obj(n, manager.transform).active = false;
+			Obj(n, manager.transform);
 		return manager;
+	}
+
+	public static void HidePanels(UIPanelManager manager)
+	{
+		foreach (Transform panel in manager.transform)
+			panel.gameObject.SetActiveRecursively(false);
 	}
 
 	public static Transform Panel(UIPanelManager manager, string name)

@@ -193,7 +193,7 @@ public static class Level
 				g.pickupSounds[i] = Build.Clip(kind + "Pickup", 0.1f);
 			}
 		});
-		finish.active = false;
+		finish.SetActiveRecursively(false);
 		return hud;
 	}
 

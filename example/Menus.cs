@@ -126,6 +126,7 @@ public static class Menus
 			m.urlGoogleMoreCN = "market://search?q=pub:Cartoon+Network";
 			m.urlGoogleRateGame = "market://details?id=com.cartoonnetwork.finn";
 		});
+		Build.HidePanels(panels);
 	}
 
 	public static void LoadLevel()
@@ -168,6 +169,7 @@ public static class Menus
 			for (int i = 0; i < g.guests.Length; i++)
 				g.guests[i] = Build.Obj("Guest" + (i + 1), g.transform);
 		});
+		Build.HidePanels(panels);
 	}
 
 	static void LevelButton(string name, Transform parent, MapMenuControl menu, int index, string levelName, float x)
@@ -230,6 +232,7 @@ public static class Menus
 			m.allGUI = allGUI;
 			m.helloDialog = Dialog("HelloDialog", null, "Hello there, hero!", "Bring me junk and I'll make you swords.");
 		});
+		Build.HidePanels(panels);
 	}
 
 	static UIScrollList ScrollList(string name, Transform parent, int count)
