@@ -239,7 +239,7 @@ public class ComicHandler : Touchable {
         } else {
             // watching intro comic
             // no level chosen in story mode
-            TriggerWaitAndLoad("MapLevel");
+            TriggerWaitAndLoad("MapMenu");
         }
     }
  
