@@ -26,10 +26,13 @@ public abstract class Scene : IDisposable
 		SettingsContainer.OptionsControl = 0;
 	}
 
+	// A script that threw fails the test, as it would show in Unity's console.
 	public void Dispose()
 	{
+		string[] errors = Host.errors.ToArray();
 		Host.Reset();
 		if (Directory.Exists(data)) Directory.Delete(data, true);
+		Assert.Empty(errors);
 	}
 
 	/// Starts the game at a scene, as the example does.
