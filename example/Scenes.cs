@@ -28,6 +28,7 @@ public static class Scenes
 			case "MapMenu": return Menus.MapMenu;
 			case "BlacksmithMenu": return Menus.BlacksmithMenu;
 			case "LoadLevel": return Menus.LoadLevel;
+			case "Boss_01": return Bosses.Ash;
 		}
 		if (name.StartsWith("Comic"))
 			return () => Menus.Comic(name);

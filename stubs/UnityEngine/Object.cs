@@ -220,6 +220,7 @@ namespace UnityEngine
 		}
 		void Deactivate()
 		{
+
 			foreach (Component c in components.ToArray())
 			{
 				MonoBehaviour m = c as MonoBehaviour;

@@ -219,7 +219,6 @@ public class GUIHandler : MonoBehaviour {
 
 	void SetCount(PickupType type, int thisLevel, int total)
 	{
-		total = Mathf.Max(total, 0);
 		shown[(int)type] = total;
 		target[(int)type] = total + thisLevel;
 		SpriteText level = Text(levelTexts, type);

@@ -1,0 +1,81 @@
+using UnityEngine;
+
+// The boss fights, each on a floor of its own with Finn, the HUD and the loot count at the end.
+public static class Bosses
+{
+	static GUIHandler Arena(float width, float height)
+	{
+		FinnMovement finn = Level.Finn(0, 20);
+		GUIHandler hud = Level.Common(finn, 0, 20, new Bounds(new Vector3(0, height / 2 - 20, 0), new Vector3(width, height, 1000)));
+		Level.Block("Ground", 0, -10, width, 20);
+		Level.Block("WallLeft", -width / 2, height / 2, 20, height);
+		Level.Block("WallRight", width / 2, height / 2, 20, height);
+		EndLevelTrigger end = Build.Obj("LevelEnd").AddComponent<EndLevelTrigger>();
+		end.sounds.scoring = Build.Clip("Scoring", 1f);
+		return hud;
+	}
+
+	// Ash's tower: hitting his amplifier starts the fight and moves it on a stage; the last hit beats him.
+	public static void Ash()
+	{
+		Arena(400, 300);
+		Menus.MusicPlayer("BossMusic", false);
+		GameObject holder = Build.Obj("AshHolder", null, 0, 0);
+		MoveUpwards mover = holder.AddComponent<MoveUpwards>();
+		GameObject ashObject = Enemies.Enemy("Ash", holder.transform, 110, 80, "Destroyable", 30);
+		ashObject.AddComponent<MeshRenderer>();
+		GameObject amp = Enemies.Enemy("Amplifier", null, -120, 15, "Destroyable", 24);
+		Amplifier amplifier = Build.Add<Amplifier>(amp, a => { a.onVisual = Build.Obj("AmpOn", amp.transform); a.sliced = Build.Obj("AmpBroken", amp.transform); });
+		GameObject wind = Build.Obj("Wind");
+		Fan fan = wind.AddComponent<Fan>();
+		Ash ash = Build.Add<Ash>(ashObject, a =>
+		{
+			a.wind = fan;
+			a.mover = mover;
+			a.amp = amplifier;
+			a.anim = Build.Anim(ashObject, false, "Death", 1f, "DeathLoop", 1f, "PlayLoop", 2f, "CheerLoop", 2f);
+			a.deathPos = Build.Obj("AshDeathPosition", null, 60, 20).transform;
+			a.disappearParticles = Build.Obj("Disappear", ashObject.transform).AddComponent<ParticleSystem>();
+			a.appearParticles = Build.Obj("Appear", ashObject.transform).AddComponent<ParticleSystem>();
+			a.musicPlayer = Build.Obj("AshMusic").AddComponent<AudioSource>();
+			a.musicPlayer.playOnAwake = false;
+			a.winMusic = Build.Clip("WinMusic", 10);
+			a.leftSpeaker = Build.Obj("LeftSpeaker", null, -150, 120);
+			a.rightSpeaker = Build.Obj("RightSpeaker", null, 150, 120);
+			a.middleSpeaker = Build.Obj("MiddleSpeaker", null, 0, 140);
+			a.endGamePlatform = Level.Block("EndPlatform", 0, -10, 60, 4);
+			a.introDialog = Menus.Dialog("AshIntro", null, "Finn! You broke my amp!");
+			a.introDialog2 = Menus.Dialog("AshIntro2", null, "Now feel the music!");
+			a.outroDialog = Menus.Dialog("AshOutro", null, "Noooo!");
+			a.outroDialog2 = Menus.Dialog("AshOutro2", null, "My hair!");
+			a.hairCollider = Build.Box(Build.Obj("Hair", ashObject.transform, 0, 20), 10, 10, true);
+			a.hairCollider.enabled = false;
+			a.positionYOffset = 40;
+			a.sounds.warpLaugh = Build.Clip("WarpLaugh", 0.5f);
+			a.sounds.death = Build.Clip("AshDeath", 1f);
+			a.sounds.appear = Build.Clip("AshAppear", 0.5f);
+			a.sounds.attack = Build.Clip("AshAttack", 0.3f);
+			a.sounds.damage = Build.Clip("AshDamage", 0.5f);
+			a.sounds.pause = Build.Clip("AshPause", 0.5f);
+			a.sounds.pauseLoop = Build.Clip("AshPauseLoop", 1f);
+			a.stages = new[] { Stage("Intro", 0, 0, 0), Stage("Verse", 3, 30, 20), Stage("Chorus", 4, 40, 25) };
+			a.junkValue.candy = 5;
+			a.junkValue.metal = 3;
+		});
+		amplifier.ash = ash;
+		GameObject button = Enemies.Enemy("WindButton", null, 150, 15, "Destroyable", 16);
+		Build.Add<Button>(button, b =>
+		{
+			b.ash = ash;
+			b.zone = Build.Box(Build.Obj("WindButtonZone", null, 150, -100), 40, 20, true);
+			b.wind = Build.Obj("ButtonWind", button.transform);
+			b.ceiling = Build.Obj("Ceiling", null, 150, 200);
+			b.nextButtonCeiling = Build.Obj("NextCeiling", null, 150, 400);
+		});
+	}
+
+	static Ash.AshSettings Stage(string name, int shots, float blowPower, float ascendSpeed)
+	{
+		return new Ash.AshSettings { name = name, numberOfShots = shots, timeBetweenShots = 0.3f, timeBetweenSalves = 1f, blowPower = blowPower, maxBlowSpeed = 40, soloLength = 4, breakLength = 2, ascendSpeed = ascendSpeed, music = Build.Clip("Ash" + name, 20), moveSpeed = 0.3f };
+	}
+}
