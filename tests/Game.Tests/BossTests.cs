@@ -49,4 +49,21 @@ public class BossTests : Scene
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(42));
 		Assert.Equal("MapMenu", Application.loadedLevelName);
 	}
+
+	[Fact]
+	public void TheHydraRegrowsTwoHeadsForOneAndFallsWhenAllHaveGrown()
+	{
+		StartFight("Boss_05");
+		HydraGroup hydra = Find<HydraGroup>();
+		Assert.Equal(2, hydra.heads.Count);
+		SwipeAcross(hydra.heads[0].neck.bounds.center);
+		Assert.Equal(3, hydra.heads.Count);
+		Play(2.5f);
+		Assert.NotEmpty(ShotsHandler.Instance.activeLasers);
+		SwipeAcross(hydra.heads[1].neck.bounds.center);
+		Assert.Equal(4, hydra.heads.Count);
+		Play(6f);
+		Assert.Equal(EnemyState.Dead, hydra.State);
+		Assert.True(hydra.transform.position.y < 40);
+	}
 }
