@@ -126,4 +126,96 @@ public static class Bosses
 		Build.Add<Laser>(laser, l => { l.beam = beam.transform; l.maxLength = 300; l.thickness = 4; });
 		((ShotsHandler)Object.FindObjectOfType(typeof(ShotsHandler))).laserPrefab = laser;
 	}
+
+	// The Ice King's bus: ice attacks and penguins; a penguin knocked into the king drops his barrier,
+	// and slicing his drums takes his health stage by stage; then the princess's frozen guest ends the level.
+	public static void IceKing()
+	{
+		Arena(600, 300);
+		GameObject boss = Build.Obj("IceBoss", null, 120, 0);
+		GameObject bus = Build.Obj("IceBussBoss", boss.transform);
+		Animation carAnim = Build.Anim(bus, false, "IdleBuss", 1f, "DoorOpen", 1.5f);
+		GameObject cube = Build.Obj("IceCube", boss.transform, 0, 50);
+		cube.layer = Level.Layer("Collision");
+		Build.Box(cube, 80, 10);
+		GameObject holder = Build.Obj("KingHolder", boss.transform, 0, 70);
+		GameObject kingObject = Build.Obj("IceKing", holder.transform);
+		Build.Box(kingObject, 30, 30, true);
+		Build.Add<Rigidbody>(kingObject, r => { r.isKinematic = true; r.useGravity = false; });
+		GameObject barrier = Build.Obj("Barrier", kingObject.transform, 0, 0, -5);
+		barrier.layer = Level.Layer("Shielded");
+		Build.Box(barrier, 60, 60, true);
+		GameObject icicleHolder = Build.Obj("Icicles", boss.transform, 0, 200);
+		IceKing king = Build.Add<IceKing>(kingObject, k =>
+		{
+			k.barrier = barrier;
+			k.anim = Build.Anim(kingObject, false, "Idle1", 1f, "Idle2", 1f, "Idle3", 1f, "Idle4", 1f, "Idle5", 1f, "FallOff", 0.5f, "FallOffIdle", 1f, "GetBack", 0.5f);
+			k.iceAttack = IceHazard("IceStorm", boss.transform, 0, 200);
+			k.icicles = new System.Collections.Generic.List<Transform> { IceHazard("Icicle1", icicleHolder.transform, 0, 0), IceHazard("Icicle2", icicleHolder.transform, 20, 0) };
+			k.icicleHolder = icicleHolder.transform;
+			k.snowballs = new[] { Snowball("Snowball1", boss.transform), Snowball("Snowball2", boss.transform) };
+			k.attackHeight = -60;
+			k.waitHeight = 150;
+			k.leftAttackPos = -200;
+			k.rightAttackPos = -60;
+			k.sounds.death = Build.Clip("KingDeath", 1f);
+			k.sounds.damage = Build.Clip("KingDamage", 0.5f);
+			k.sounds.penguinHit = Build.Clip("PenguinHit", 0.3f);
+		});
+		GameObject penguin = Build.Prefab(Enemies.Enemy("Penguin", null, 0, 0));
+		Enemies.Looks(Build.Add<BounceBehaviour>(penguin, b =>
+		{
+			b.specializedDataHolder.iceKingPenguin = true;
+			b.specializedDataHolder.startVelocity = new Vector3(-60, 80, 0);
+			b.specializedDataHolder.harmlessWhenBounced = true;
+		}));
+		GameObject group = Build.Obj("Penguins");
+		EnemyGroup eGroup = group.AddComponent<EnemyGroup>();
+		FrozenGuest princess = Level.FrozenGuest("PrincessBubblegum", -1000, -500, 44, "");
+		IceKingDrum[] drums = new IceKingDrum[5];
+		for (int i = 0; i < drums.Length; i++)
+		{
+			GameObject drum = Enemies.Enemy(i < 4 ? "Drum" + (i + 1) : "CowBell", kingObject.transform, -30 + 15 * i, -10);
+			drums[i] = Build.Add<IceKingDrum>(drum, d => { d.graphics = Build.Obj("DrumGraphics", drum.transform); d.shakeCurve = Build.Curve(0, 0, 1, 1); d.sound = Build.Clip("Drum", 0.2f); });
+		}
+		Build.Add<IceKingSettings>(boss, s =>
+		{
+			s.maxPenguins = 3;
+			s.iceCube = cube.transform;
+			s.carAnim = carAnim;
+			s.drums = new[] { drums[0], drums[1], drums[2], drums[3] };
+			s.cowBell = drums[4].gameObject;
+			s.penguinPrefab = penguin;
+			s.eGroup = eGroup;
+			s.shakePowerCurve = Build.Curve(0, 0, 1, 1);
+			s.princessBubblegum = princess;
+			s.penguinSpawnPoint = Build.Obj("PenguinSpawn", boss.transform, -40, 30).transform;
+			s.musicPlayer = Build.Obj("KingMusic").AddComponent<AudioSource>();
+			s.musicPlayer.playOnAwake = false;
+			s.winMusic = Build.Clip("WinMusic", 10);
+			s.startDialog = Menus.Dialog("KingIntro", null, "Give me back my princess!");
+			s.States = new IceKingSettings.IceKingState[5];
+			for (int i = 0; i < 5; i++)
+				s.States[i] = new IceKingSettings.IceKingState { name = "Stage" + i, moveSpeed = 5, timeBeforePenguin = 1, vulnerableTime = 6, iceAttacks = 1, waitForPenguinMaxTime = 6, timeBeforeIceAttack = 0.5f, icePositionTime = 0.5f, iceWaitTime = 0.3f, iceFallTime = 0.3f, drumHealth = 2, stormLeftChance = 1, icicleRandomChance = 1, snowballChance = 1, music = Build.Clip("KingMusic" + i, 20) };
+		});
+	}
+
+	// An ice storm or icicle: a hurter that falls on Finn.
+	static Transform IceHazard(string name, Transform parent, float x, float y)
+	{
+		GameObject go = Build.Obj(name, parent, x, y);
+		GameObject ice = Build.Obj(name + "Ice", go.transform);
+		Build.Box(ice, 20, 20, true);
+		ice.AddComponent<Hurter>().enabled = false;
+		Build.Add<PackedSprite>(ice, p => p.animations = new[] { "Fall", "Broken" });
+		return go.transform;
+	}
+
+	static Snowball Snowball(string name, Transform parent)
+	{
+		GameObject go = Build.Obj(name, parent);
+		Build.Add<SphereCollider>(go, c => { c.radius = 6; c.isTrigger = true; });
+		Build.Add<Rigidbody>(go, r => { r.isKinematic = true; r.useGravity = false; });
+		return go.AddComponent<Snowball>();
+	}
 }

@@ -29,6 +29,7 @@ public static class Scenes
 			case "BlacksmithMenu": return Menus.BlacksmithMenu;
 			case "LoadLevel": return Menus.LoadLevel;
 			case "Boss_01": return Bosses.Ash;
+			case "Boss_02": return Bosses.IceKing;
 			case "Boss_05": return Bosses.Hydra;
 		}
 		if (name.StartsWith("Comic"))

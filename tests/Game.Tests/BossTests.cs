@@ -66,4 +66,39 @@ public class BossTests : Scene
 		Assert.Equal(EnemyState.Dead, hydra.State);
 		Assert.True(hydra.transform.position.y < 40);
 	}
+
+	[Fact]
+	public void TheIceKingLosesHisDrumsToPenguinsAndSlicesThenFliesOffAndFreesThePrincess()
+	{
+		StartFight("Boss_02");
+		Play(2f);
+		IceKingSettings settings = IceKingSettings.Instance;
+		IceKing king = Find<IceKing>();
+		for (int stage = 0; stage < 5; stage++)
+		{
+			for (int tries = 0; tries < 40 && king.barrier.active; tries++)
+			{
+				BounceBehaviour penguin = Find<BounceBehaviour>();
+				if (penguin != null && penguin.Alive && penguin.State == EnemyState.Bouncy)
+				{
+					Vector3 from = Camera.main.WorldToViewportPoint(penguin.transform.position);
+					Vector3 to = Camera.main.WorldToViewportPoint(king.transform.position);
+					Swipe(from.x - (to.x - from.x) * 0.2f, from.y - (to.y - from.y) * 0.2f, from.x + (to.x - from.x) * 0.2f, from.y + (to.y - from.y) * 0.2f, 3);
+				}
+				Play(0.5f);
+			}
+			Assert.False(king.barrier.active);
+			IceKingDrum drum = stage < 4 ? settings.drums[stage] : settings.cowBell.GetComponent<IceKingDrum>();
+			SwipeAcross(drum.transform.position);
+			SwipeAcross(drum.transform.position);
+			Play(1.5f);
+		}
+		Play(6f);
+		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(44));
+		FrozenGuest princess = settings.princessBubblegum;
+		for (int i = 0; i < 3; i++)
+			SwipeAcross(princess.transform.position);
+		Play(20f);
+		Assert.Equal("MapMenu", Application.loadedLevelName);
+	}
 }
