@@ -218,4 +218,72 @@ public static class Bosses
 		Build.Add<Rigidbody>(go, r => { r.isKinematic = true; r.useGravity = false; });
 		return go.AddComponent<Snowball>();
 	}
+
+	// The Witch follows Finn, unrolls her nose, grows leaves in the formations and charges them;
+	// slicing her exposed nose takes her down segment by segment.
+	public static void Witch()
+	{
+		Arena(1200, 300);
+		GameObject leaf = Build.Prefab(Enemies.Enemy("Leaf", null, 0, 0, "Destroyable", 10));
+		Leaf leafScript = leaf.AddComponent<Leaf>();
+		leafScript.closed = Build.Obj("LeafClosed", leaf.transform);
+		Enemies.Looks(leafScript, 0, 0);
+		Build.Add<LeavesHandler>(Build.Obj("Leaves", null, 0, -300), h => { h.leafPrefab = leaf; h.numberOfLeaves = 12; });
+		GameObject collection = Build.Obj("Formations");
+		for (int stage = 0; stage < 3; stage++)
+		{
+			GameObject st = Build.Obj("Stage" + stage, collection.transform);
+			FH_Stage fhStage = Build.Add<FH_Stage>(st, f => { f.waitTime = 1; f.growTime = 1; f.formationTime = 0.5f; f.chargeTime = 0.5f; f.attackTime = 0.5f; });
+			fhStage.stageIndex = stage;
+			GameObject formation = Build.Obj("Formation0", st.transform);
+			for (int i = 0; i < 3; i++)
+				Build.Obj("Position" + i, formation.transform, 20 * i, 10 * i);
+			Build.Add<FH_Formation>(formation, f => f.calculateAgainst = fhStage);
+		}
+		collection.AddComponent<FH_Collection>();
+		GameObject witchObject = Build.Obj("Witch", null, 100, 120);
+		NoseSegment[] nose = new NoseSegment[3];
+		for (int i = 0; i < nose.Length; i++)
+		{
+			GameObject segment = Enemies.Enemy("Nose" + i, witchObject.transform, -25 * (i + 1), 0, "Destroyable", 20);
+			nose[i] = Build.Add<NoseSegment>(segment, n =>
+			{
+				n.pivot = Build.Obj("Pivot", segment.transform);
+				n.sprite = Build.Obj("NoseSprite", n.pivot.transform);
+				n.closed = Build.Obj("NoseClosed", segment.transform);
+				n.leafPositions = new[] { Build.Obj("LeafPosition0", segment.transform, 0, 15).transform, Build.Obj("LeafPosition1", segment.transform, 0, -15).transform };
+				n.shakeCurve = Build.Curve(0, 0, 1, 1);
+				n.shakePowerCurve = Build.Curve(0, 0, 1, 1);
+				n.specializedDataHolder.health = 2;
+				n.specializedDataHolder.healthPerSlice = 1;
+			});
+			Enemies.Looks(nose[i], 1, 0);
+		}
+		GameObject forceField = Build.Obj("ForceField", witchObject.transform);
+		Build.Anim(forceField, false, "WitchForceField_BringOut", 0.5f);
+		Witch witch = Build.Add<Witch>(witchObject, w =>
+		{
+			w.nose = nose;
+			w.moveSpeed = 2;
+			w.followSpeed = 4;
+			w.leafStorage = Build.Obj("LeafStorage").transform;
+			w.animObject = Build.Anim(Build.Obj("WitchAnimation", witchObject.transform), false, "Boss_A_Idle", 1f, "Boss_A_NoseIdle", 1f, "Boss_A_NoseIn", 0.5f, "Boss_A_NoseOut", 0.5f, "Boss_A_Death", 3f);
+			w.forceField = forceField;
+			w.deathDialog = Menus.Dialog("WitchDeath", null, "You haven't seen the last of me!");
+			w.musicPlayer = Build.Obj("WitchMusic").AddComponent<AudioSource>();
+			w.musicPlayer.playOnAwake = false;
+			w.winMusic = Build.Clip("WinMusic", 10);
+			w.sounds.growLeaves = new[] { Build.Clip("GrowLeaves", 0.5f) };
+			w.sounds.damage = Build.Clip("WitchDamage", 0.5f);
+			w.sounds.death = Build.Clip("WitchDeath", 1f);
+			w.specializedDataHolder.noseSegments = 3;
+			w.specializedDataHolder.directionalOffset = new Vector3(80, 40, 100);
+			w.specializedDataHolder.standStillOffset = new Vector3(0, 20, 0);
+			w.specializedDataHolder.timeFollowAndWait = 1;
+			w.specializedDataHolder.timeChangeDirection = 1;
+		});
+		GameObject turn = Build.Obj("SwitchDirection", null, 450, 50);
+		Build.Box(turn, 20, 200, true);
+		Build.Add<SwitchDirection>(turn, t => { t.witch = witch; t.goRight = false; });
+	}
 }

@@ -101,4 +101,34 @@ public class BossTests : Scene
 		Play(20f);
 		Assert.Equal("MapMenu", Application.loadedLevelName);
 	}
+
+	[Fact]
+	public void TheWitchLosesHerNoseSegmentBySegmentToSlices()
+	{
+		StartFight("Boss_04");
+		Witch witch = Find<Witch>();
+		Vector3 finn = Camera.main.WorldToViewportPoint(FinnMovement.Instance.charControllerRef.transform.position);
+		Swipe(finn.x, finn.y, finn.x + 0.25f, finn.y);
+		bool leavesCharged = false;
+		for (int i = 0; i < 20 && witch.Direction > 0; i++)
+		{
+			Play(0.5f);
+			leavesCharged |= LeavesHandler.Instance.ActiveList.Exists(l => l.hurting);
+		}
+		Assert.True(leavesCharged);
+		Assert.Equal(-1f, witch.Direction);
+		for (int round = 0; round < 60 && !(witch.CurrentState is StateLeaveOrDie) && !(witch.CurrentState is StateDoNothing); round++)
+		{
+			NoseSegment segment = witch.nose[witch.CurrentNoseIndex];
+			if (segment.collider.enabled)
+			{
+				SwipeAcross(segment.collider.bounds.center);
+				SwipeAcross(segment.collider.bounds.center);
+			}
+			Play(0.5f);
+		}
+		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(41));
+		Play(20f);
+		Assert.Equal("MapMenu", Application.loadedLevelName);
+	}
 }
