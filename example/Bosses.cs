@@ -286,4 +286,69 @@ public static class Bosses
 		Build.Box(turn, 20, 200, true);
 		Build.Add<SwitchDirection>(turn, t => { t.witch = witch; t.goRight = false; });
 	}
+
+	// The Earl of Lemongrab: the intro cages Finn, the skydive starts the fight; the two Lemongrabs attack in turn
+	// with sound waves and lemons, and one's attack hitting the other deals damage.
+	public static void Lemongrab()
+	{
+		Arena(600, 300);
+		Level.Block("Floor", 40, 100, 160, 20);
+		Level.Block("FloorWall", 125, 116, 10, 12);
+		GameObject intro = Build.Obj("Ambush", null, 60, 130);
+		Build.Box(intro, 20, 40, true);
+		GameObject lemons = Build.Obj("Lemongrabs", null, 200, 40);
+		Build.Add<LemonGrabIntroEvent>(intro, e =>
+		{
+			e.cage = Build.Anim(Build.Obj("Cage", null, 110, 130), false, "CageDrop", 0.5f);
+			e.lemongrabs = Build.Anim(lemons, false, "Boss_B_StartFall", 1f, "Boss_B_Ambush", 1f);
+			e.dialog = Menus.Dialog("AmbushDialog", null, "What's this?");
+			e.dialog2 = Menus.Dialog("AmbushDialog2", null, "UNACCEPTABLE!");
+			e.cam = Camera.main.GetComponent<CamFollow>();
+		});
+		GameObject lemon = Build.Prefab(Enemies.Enemy("Lemon", null, 0, 0, "Destroyable", 10));
+		Enemies.Looks(lemon.AddComponent<Lemon>(), 0, 0);
+		Build.Add<LemonHandler>(Build.Obj("LemonHandler", null, 0, -500), h => { h.lemonPrefab = lemon; h.numberOfLemons = 6; });
+		for (int i = 0; i < 2; i++)
+			Build.Add<LoopingParallax>(Build.Obj("Parallax" + i, null, 200, 100 * i), p => { p.loopHeight = 200; p.speed = 60; }).enabled = false;
+		Collider frame = Build.Box(Build.Obj("Frame", null, 290, 0), 10, 600);
+		frame.enabled = false;
+		GameObject sky = Build.Obj("Skydive", null, 200, 40);
+		Build.Box(sky, 140, 20, true);
+		LemongrabSettings settings = Build.Add<LemongrabSettings>(lemons, s =>
+		{
+			s.stages = new LemongrabSettings.Stage[4];
+			for (int i = 0; i < 4; i++)
+				s.stages[i] = new LemongrabSettings.Stage { name = "Stage" + i, moveSpeed = 40, lemonCooldown = 1, swordCooldown = 1, lemonAttacksBeforeSword = 1, lemonsPerAttack = 2, lemonSpeed = 60, damagePause = 1, chargeTime = 0.5f, lemonPause = 0.5f, pauseAfterAttack = 0.5f, music = Build.Clip("LemonMusic" + i, 20) };
+			s.endDialog = Menus.Dialog("LemongrabEnd", null, "Unacceptable...");
+			s.musicPlayer = Build.Obj("LemonMusic").AddComponent<AudioSource>();
+			s.musicPlayer.playOnAwake = false;
+			s.winMusic = Build.Clip("WinMusic", 10);
+		});
+		Build.Add<SkydiveTrigger>(sky, t => { t.lemonGrabs = settings; t.framing = new[] { frame }; });
+		Earl("Lemongrab", lemons.transform, -15, -40, 1, EarlOfLemongrab.AttackStyle.LemonThrow);
+		Earl("Lemongrab2", lemons.transform, 15, 40, -1, EarlOfLemongrab.AttackStyle.None);
+	}
+
+	static EarlOfLemongrab Earl(string name, Transform parent, float x, float y, float facing, EarlOfLemongrab.AttackStyle style)
+	{
+		GameObject go = Build.Obj(name, parent, x, y);
+		go.transform.localScale = new Vector3(facing, 1, 1);
+		Build.Add<Rigidbody>(go, r => r.useGravity = false);
+		return Build.Add<EarlOfLemongrab>(go, e =>
+		{
+			e.normal = Build.Obj(name + "Body", go.transform);
+			e.normal.layer = Level.Layer("SliceOnly");
+			Build.Add<CapsuleCollider>(e.normal, c => { c.radius = 10; c.height = 30; c.isTrigger = true; });
+			e.swordPivot = Build.Obj("SwordPivot", go.transform);
+			e.sword = Build.Obj("Sword", e.swordPivot.transform, 10, 0);
+			e.soundWave = Build.Obj(name + "SoundWave", go.transform);
+			Build.Box(e.soundWave, 10, 20, true);
+			e.rockShot = Build.Obj(name + "RockShot", go.transform);
+			Build.Add<SphereCollider>(e.rockShot, c => { c.radius = 6; c.isTrigger = true; });
+			e.soundWaveSpeed = 150;
+			e.attackStyle = style;
+			e.anim = Build.Anim(go, false, "LemonIdleFly", 1f, "LemonStandIdle", 1f, "LemonHit", 0.5f, "LemonDeath", 1f, "LemonDeadIdle", 1f, "LemonCharge", 0.5f, "LemonShoot", 0.5f, "LemonThrow", 0.8f);
+			e.junkValue.fruit = 3;
+		});
+	}
 }

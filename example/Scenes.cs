@@ -30,6 +30,7 @@ public static class Scenes
 			case "LoadLevel": return Menus.LoadLevel;
 			case "Boss_01": return Bosses.Ash;
 			case "Boss_02": return Bosses.IceKing;
+			case "Boss_03": return Bosses.Lemongrab;
 			case "Boss_04": return Bosses.Witch;
 			case "Boss_05": return Bosses.Hydra;
 		}

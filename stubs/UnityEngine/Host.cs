@@ -172,6 +172,7 @@ namespace UnityEngine
 			Physics.Forget();
 			Social.Forget();
 			AudioListener.volume = 1f;
+			Random.seed = 0;
 			PlayHaven.PlayHavenContentRequester.requests.Clear();
 			log.Clear();
 			errors.Clear();

@@ -288,6 +288,7 @@ namespace UnityEngine
 					Collider a = all[i], b = all[j];
 					if (!(a.isTrigger || b.isTrigger) || !boxes[i].Intersects(boxes[j]) || a.gameObject == b.gameObject) continue;
 					if (!(HasBody(a) || HasBody(b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+					if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
 					KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(a, b);
 					now.Add(pair);
 					string message = overlapping.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter";

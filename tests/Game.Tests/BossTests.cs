@@ -11,9 +11,9 @@ public class BossTests : Scene
 	}
 
 	// Starts a fight with Finn made invulnerable by the game's debug key, so that he stands through the attacks.
-	static void StartFight(string scene)
+	static void StartFight(string scene, System.Action more = null)
 	{
-		Start(scene);
+		Start(scene, more ?? (() => { }));
 		Host.KeyDown(KeyCode.I);
 		Host.KeyUp(KeyCode.I);
 		Run(0.5f);
@@ -128,6 +128,62 @@ public class BossTests : Scene
 			Play(0.5f);
 		}
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(41));
+		Play(20f);
+		Assert.Equal("MapMenu", Application.loadedLevelName);
+	}
+
+	// Finn walks into the Lemongrabs' ambush, then jumps over the wall into the skydive that starts the fight.
+	static FinnMovement Ambushed(System.Action more = null)
+	{
+		StartFight("Boss_03", more);
+		FinnMovement finn = FinnMovement.Instance;
+		finn.charControllerRef.transform.position = new Vector3(20, 120, 0);
+		Vector3 at = Camera.main.WorldToViewportPoint(finn.charControllerRef.transform.position);
+		Swipe(at.x, at.y, at.x + 0.25f, at.y);
+		for (int i = 0; i < 40 && !finn.IsSkydiving; i++)
+		{
+			Play(0.5f);
+			at = Camera.main.WorldToViewportPoint(finn.charControllerRef.transform.position);
+			if (finn.HasInput && finn.IsOnGround)
+			{
+				Swipe(at.x, at.y, at.x + 0.02f, at.y + 0.25f);
+				at = Camera.main.WorldToViewportPoint(finn.charControllerRef.transform.position);
+				Swipe(at.x, at.y, at.x + 0.25f, at.y);
+			}
+		}
+		Assert.True(finn.IsSkydiving);
+		Assert.True(Find<LoopingParallax>().enabled);
+		return finn;
+	}
+
+	[Fact]
+	public void MissedLemonsGoBackToThePool()
+	{
+		// The second Lemongrab is too far for the first one's throws to reach, so lemons keep coming.
+		FinnMovement finn = Ambushed(() => GameObject.Find("Lemongrab2").transform.localPosition += new Vector3(120, 0, 0));
+		for (int i = 0; i < 80; i++)
+		{
+			Play(0.5f);
+			// Finn is elsewhere by the time the lemons fall.
+			if (LemonHandler.Instance.ActiveList.Count > 0)
+				finn.charControllerRef.transform.position += new Vector3(i % 2 == 0 ? 60 : -60, 0, 0);
+		}
+		Assert.True(Host.log.FindAll(l => l.StartsWith("nonActiveLemons:")).Count > 6);
+		Assert.True(LemonHandler.Instance.ActiveList.Count <= 2);
+	}
+
+	[Fact]
+	public void TheLemongrabsHurtEachOtherUntilGuest43IsSaved()
+	{
+		FinnMovement finn = Ambushed();
+		for (int i = 0; i < 240 && SettingsContainer.GetGuestRescuedState(43) == 0; i++)
+		{
+			foreach (Lemon lemon in LemonHandler.Instance.ActiveList.ToArray())
+				if (Camera.main.WorldToViewportPoint(lemon.transform.position).y < 1f)
+					SwipeAcross(lemon.transform.position);
+			Play(0.5f);
+		}
+		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(43));
 		Play(20f);
 		Assert.Equal("MapMenu", Application.loadedLevelName);
 	}

@@ -37,6 +37,8 @@ public class Lemon : EnemyScript {
     {  
         transform.position += velocity * Time.deltaTime;
         transform.Rotate(new Vector3(0, 0, spinSpeed) * Time.deltaTime * velocity.magnitude);
+        if (transform.position.y < cam.transform.position.y - cam.orthographicSize - 50)
+            LemonHandler.Instance.RemoveLemon(this);
     }
 
     public void SetRandomPosition()
