@@ -49,6 +49,46 @@ public abstract class Scene : IDisposable
 		Host.LoadLevel(name);
 	}
 
+	/// Starts the game at a scene laid out by the test from the example's builders.
+	protected static void Layout(string name, Action build)
+	{
+		Host.SceneBuilder = n => { if (n == name) build(); else Scenes.Load(n); };
+		Host.LoadLevel(name);
+	}
+
+	/// A practice room: Finn, the camera, the HUD and a long floor, with whatever else the test puts in it.
+	protected static void Room(Action more = null)
+	{
+		Layout("Level_900", () =>
+		{
+			FinnMovement finn = Level.Finn(0, 20);
+			Level.Common(finn, 0, 20, new Bounds(new Vector3(0, 150, 0), new Vector3(3000, 800, 1000)));
+			Level.Block("Floor", 0, -10, 3000, 20);
+			if (more != null) more();
+		});
+		Run(0.5f);
+	}
+
+	protected static FinnMovement Finn { get { return FinnMovement.Instance; } }
+	protected static Vector3 FinnPosition { get { return FinnMovement.Instance.charControllerRef.transform.position; } }
+
+	/// A finger drawn on Finn's touch zone.
+	protected static void OnFinn(float dx, float dy)
+	{
+		Vector3 at = Camera.main.WorldToViewportPoint(FinnMovement.Instance.transform.position);
+		Swipe(at.x, at.y, at.x + dx, at.y + dy, 3);
+	}
+
+	/// A finger held still on Finn's touch zone for a moment.
+	protected static void TapFinn()
+	{
+		Vector3 at = Camera.main.WorldToViewportPoint(FinnMovement.Instance.transform.position);
+		Host.TouchBegin(0, Host.Screen(at.x, at.y));
+		Run(0.1f);
+		Host.TouchEnd(0, Host.Screen(at.x, at.y));
+		Run(0.1f);
+	}
+
 	protected static void Run(float seconds) { Host.Run(seconds); }
 
 	protected static void Press(string name, string method) { Host.Press(GameObject.Find(name), method); Host.Step(1f / 30f); }
