@@ -26,6 +26,8 @@ public static class Level
 	public static FinnMovement Finn(float x, float y)
 	{
 		LayerMatrix();
+		// The camera comes first in the scene, so that it finds Finn's touch zone before the zone moves to a corner.
+		Build.Camera("Main Camera", 100, x, y);
 		GameObject root = Build.Obj("Finn", null, x, y);
 		GameObject body = Build.Obj("Finn2", root.transform);
 		body.tag = "Player";
@@ -126,8 +128,7 @@ public static class Level
 	// The camera, the level's camera box, input, slicing, shots, the HUD and the dialog box.
 	public static GUIHandler Common(FinnMovement finn, float spawnX, float spawnY, Bounds camBox)
 	{
-		Camera cam = Build.Camera("Main Camera", 100, spawnX, spawnY);
-		Build.Add<CamFollow>(cam.gameObject, c =>
+		Build.Add<CamFollow>(GameObject.Find("Main Camera"), c =>
 		{
 			c.target = finn.charControllerRef.transform.parent;
 			c.targetOffset = new Vector3(0, -20, 0);
@@ -158,16 +159,18 @@ public static class Level
 
 	static GUIHandler Hud()
 	{
-		GameObject gui = Build.Obj("GUI");
+		// The HUD has a camera of its own, away from the level.
+		GameObject gui = Build.Obj("GUI", null, 0, -5000);
 		gui.AddComponent<UIPanelManager>();
+		Camera guiCamera = Build.Camera("GUI Camera", 100, 0, -5000, -100, "Untagged");
 		GameObject ingame = Build.Obj("GUI_Ingame", gui.transform);
 		GameObject finish = Build.Obj("GUI_Finish", gui.transform);
 		GameObject animHolder = Build.Obj("AnimHolder", finish.transform);
 		Build.Anim(animHolder, false, "Finish_BringIn", 1f);
 		animHolder.AddComponent<RealTimeAnimation>();
-		GameObject corner = Build.Obj("ControlCorner", ingame.transform, -100, -60);
-		corner.AddComponent<EZScreenPlacement>();
-		Build.Obj("ControlNode", corner.transform, 10, 10);
+		GameObject corner = Build.Obj("ControlCorner", ingame.transform);
+		Build.Add<EZScreenPlacement>(corner, p => { p.renderCamera = guiCamera; p.screenPos = new Vector3(0, 120, 100); p.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_BOTTOM; });
+		Build.Obj("ControlNode", corner.transform, 40, 0);
 		Build.Add<IngameButtonCallbacks>(gui, b => b.pauseMenu = Build.Obj("PauseMenu", gui.transform));
 		GUIHandler hud = Build.Add<GUIHandler>(gui, g =>
 		{

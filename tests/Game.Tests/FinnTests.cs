@@ -126,4 +126,20 @@ public class FinnTests : Scene
 		Assert.True(FinnPosition.x > 28);
 		Assert.Equal(stillDashing, Finn.IsDashing);
 	}
+
+	[Theory]
+	[InlineData(1, EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT)]
+	[InlineData(2, EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_RIGHT)]
+	public void TheCornerControlsSitInTheirCornerAndMoveFinn(int option, EZScreenPlacement.HORIZONTAL_ALIGN side)
+	{
+		SettingsContainer.OptionsControl = option;
+		Room();
+		Assert.Equal("ControlCorner", Finn.transform.parent.name);
+		Assert.Equal(side, Find<EZScreenPlacement>().relativeTo.horizontal);
+		Assert.True(Finn.controlVisual.active);
+		Assert.Equal(option == 1, Viewport(Finn.transform.position).x < 0.5f);
+		OnFinn(0.2f, 0);
+		Run(0.5f);
+		Assert.True(FinnPosition.x > 20);
+	}
 }

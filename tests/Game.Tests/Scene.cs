@@ -72,17 +72,29 @@ public abstract class Scene : IDisposable
 	protected static FinnMovement Finn { get { return FinnMovement.Instance; } }
 	protected static Vector3 FinnPosition { get { return FinnMovement.Instance.charControllerRef.transform.position; } }
 
+	/// Where a point shows on the screen, through the camera that sees it (the level's or the HUD's).
+	protected static Vector3 Viewport(Vector3 world)
+	{
+		foreach (Camera cam in UnityEngine.Object.FindObjectsOfType(typeof(Camera)))
+		{
+			Vector3 v = cam.WorldToViewportPoint(world);
+			if (v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1)
+				return v;
+		}
+		return Camera.main.WorldToViewportPoint(world);
+	}
+
 	/// A finger drawn on Finn's touch zone.
 	protected static void OnFinn(float dx, float dy)
 	{
-		Vector3 at = Camera.main.WorldToViewportPoint(FinnMovement.Instance.transform.position);
+		Vector3 at = Viewport(FinnMovement.Instance.transform.position);
 		Swipe(at.x, at.y, at.x + dx, at.y + dy, 3);
 	}
 
 	/// A finger held still on Finn's touch zone for a moment.
 	protected static void TapFinn()
 	{
-		Vector3 at = Camera.main.WorldToViewportPoint(FinnMovement.Instance.transform.position);
+		Vector3 at = Viewport(FinnMovement.Instance.transform.position);
 		Host.TouchBegin(0, Host.Screen(at.x, at.y));
 		Run(0.1f);
 		Host.TouchEnd(0, Host.Screen(at.x, at.y));
