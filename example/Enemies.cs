@@ -35,6 +35,7 @@ public static class Enemies
 	public static EnemyGroup StaticGroup(string name, float x, float y)
 	{
 		EnemyGroup group = Group(name, x, y);
+		group.activationState = EnemyState.HangingHard;
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject go = Enemy("Bat" + i, group.transform, 30 * i, 0);
@@ -46,6 +47,22 @@ public static class Enemies
 			e.specializedDataHolder.chargeTime = 0.5f;
 			e.specializedDataHolder.chargeLength = 10;
 			e.specializedDataHolder.attackTime = 1f;
+		}
+		return group;
+	}
+
+	// A row of bouncers that die at one slice, hanging where they are until the group wakes.
+	public static EnemyGroup Bouncers(string name, float x, float y, int count, float triggerX)
+	{
+		EnemyGroup group = Group(name, x, y);
+		group.groupGravity = Vector3.zero;
+		GameObject.Find(name + "Trigger").transform.position = new Vector3(triggerX, y, 0);
+		for (int i = 0; i < count; i++)
+		{
+			BounceBehaviour b = Enemy("Bouncer" + i, group.transform, 20 * i, 0).AddComponent<BounceBehaviour>();
+			Looks(b, 1, 0);
+			b.specializedDataHolder.useAsGroupData = i == 0;
+			b.specializedDataHolder.dieImmediately = true;
 		}
 		return group;
 	}

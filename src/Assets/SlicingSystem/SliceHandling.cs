@@ -441,6 +441,7 @@ public class SliceHandling : Touchable {
 		}
 		
 		multiplier = 0;	
+		ComboCandy = ComboDiamond = ComboFruit = ComboMetal = ComboSoulless = 0;
 	}
 	
 	public void IncreaseCombo()
