@@ -36,10 +36,12 @@ public static class Enemies
 	{
 		EnemyGroup group = Group(name, x, y);
 		group.activationState = EnemyState.HangingHard;
+		group.enemies = new EnemyScript[2];
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject go = Enemy("Bat" + i, group.transform, 30 * i, 0);
 			StaticAttackBehaviour e = go.AddComponent<StaticAttackBehaviour>();
+			group.enemies[i] = e;
 			Looks(e);
 			e.specializedDataHolder.useAsGroupData = i == 0;
 			e.specializedDataHolder.waitToStart = 0.5f;

@@ -224,7 +224,12 @@ public static class Level
 		Build.Add<SphereCollider>(heart, s => { s.radius = 8; s.isTrigger = true; });
 		Build.Obj("HeartSprite", heart.transform);
 		Build.Add<HeartPickup>(heart, h => h.pickupSound = Build.Clip("HeartPickup", 0.3f));
-		Enemies.StaticGroup("Group1", 200, 40);
+		Enemies.StaticGroup("Group1", 200, 40).enemies[0].forceCameraRight = true;
+		GameObject zone = Build.Obj("HighCamera", null, 300, 100);
+		Build.Box(zone, 100, 200, true);
+		Build.Add<CameraTrigger>(zone, c => { c.enterOffset = new Vector3(0, -60, 0); c.smoothTimeEnter = c.smoothTimeExit = 0.5f; c.smoothCurveEnter = c.smoothCurveExit = Build.Curve(0, 0, 1, 1); c.onExit = CameraTrigger.CameraTriggerVariants.RevertToOriginal; });
+		Build.Add<Parallaxer>(Build.Obj("Hills", null, 0, 50, 50), p => { p.camReference = Camera.main; p.layerScale = 0.5f; p.discardY = true; });
+		Build.Obj("Sky").AddComponent<AttachBackgroundToMainCam>();
 		FrozenGuest("Guest", 1000, 20, number, number == 0 ? "Comic02" : "");
 	}
 
