@@ -68,4 +68,35 @@ public static class Enemies
 		}
 		return group;
 	}
+
+	// Lump clouds Finn can stand on: slicing one breaks it and its neighbours, and it grows back later.
+	public static EnemyGroup LumpClouds(string name, float x, float y, int count, float triggerX)
+	{
+		EnemyGroup group = Group(name, x, y);
+		GameObject.Find(name + "Trigger").transform.position = new Vector3(triggerX, y, 0);
+		for (int i = 0; i < count; i++)
+		{
+			GameObject go = Build.Obj("Cloud" + i, group.transform, 20 * i, 0);
+			go.layer = LumpLayer;
+			Build.Add<SphereCollider>(go, c => { c.radius = 12; c.isTrigger = true; });
+			Build.Add<Rigidbody>(go, r => { r.isKinematic = true; r.useGravity = false; });
+			LumpCloud cloud = go.AddComponent<LumpCloud>();
+			Looks(cloud, 0, 0);
+			GameObject top = Level.Block("CloudTop" + i, 0, 0, 20, 6);
+			top.transform.parent = cloud.normal.transform;
+			top.transform.localPosition = Vector3.zero;
+			cloud.physicalCollider = top.collider;
+			cloud.sprite = Build.Obj("CloudSprite", go.transform);
+			cloud.idleAnimation = new AnimationClip("CloudIdle", 1f);
+			cloud.growAnimation = new AnimationClip("CloudGrow", 1f);
+			Animation anim = cloud.sprite.AddComponent<Animation>();
+			anim.AddClip(cloud.idleAnimation, "CloudIdle");
+			anim.AddClip(cloud.growAnimation, "CloudGrow");
+			cloud.data.growBackTime = 2f;
+			cloud.regrower = i == 0;
+		}
+		return group;
+	}
+
+	static int LumpLayer { get { return LayerMask.NameToLayer("LumpClouds"); } }
 }

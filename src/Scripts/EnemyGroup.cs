@@ -14,6 +14,7 @@ public class EnemyGroup : MonoBehaviour {
 	public Vector3 groupGravity = new Vector3(0, -100, 0);
 	public Vector3 followCamOffset = new Vector3(0, 0, 0);
 	public float startDelay = 0.0f;
+	// The state the enemies start from when the group wakes; NotActive leaves them as they are.
 	public EnemyState activationState = EnemyState.NotActive;
 	private bool caresAboutExit;
 	private int enemiesAlive;
@@ -147,7 +148,7 @@ public class EnemyGroup : MonoBehaviour {
 			ControlledStart();
 		}
 		
-		if (!groupIsActivated) OverrideStateOnGroup(activationState);
+		if (!groupIsActivated && activationState != EnemyState.NotActive) OverrideStateOnGroup(activationState);
 		SetStateOnGroup(player, EnemyState.StaticAttackingHard);
 	}
 	

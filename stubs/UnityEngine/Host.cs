@@ -51,9 +51,9 @@ namespace UnityEngine
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
 			ApplyInput();
-			Physics.Simulate();
 			foreach (MonoBehaviour m in Behaviours())
 				if (!m.started && m.enabled) { m.started = true; m.Send("Start"); }
+			Physics.Simulate();
 			foreach (MonoBehaviour m in Behaviours())
 				if (m.started && m.enabled) m.Send("Update");
 			foreach (GameObject go in objects.ToArray())
