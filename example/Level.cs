@@ -171,7 +171,7 @@ public static class Level
 		GameObject corner = Build.Obj("ControlCorner", ingame.transform);
 		Build.Add<EZScreenPlacement>(corner, p => { p.renderCamera = guiCamera; p.screenPos = new Vector3(0, 120, 100); p.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_BOTTOM; });
 		Build.Obj("ControlNode", corner.transform, 40, 0);
-		Build.Add<IngameButtonCallbacks>(gui, b => b.pauseMenu = Build.Obj("PauseMenu", gui.transform));
+		Build.Add<IngameButtonCallbacks>(gui, b => { b.pauseMenu = Build.Obj("PauseMenu", gui.transform); b.pauseMenu.active = false; });
 		GUIHandler hud = Build.Add<GUIHandler>(gui, g =>
 		{
 			g.numberOfLives = 3;
