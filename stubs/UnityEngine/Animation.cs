@@ -87,7 +87,7 @@ namespace UnityEngine
 
 		internal override void Wake() { base.Wake(); if (playAutomatically && clip != null) Play(); }
 		internal override void Tick() { Advance(Time.deltaTime); }
-		// Moves the playing states on by dt, firing the clips' events on the way; a clip that isn't looping stops at its end.
+		// Moves the playing states on by dt, firing the clips' events on the way (to the object and its parents); a clip that isn't looping stops at its end.
 		internal void Advance(float dt)
 		{
 			if (!enabled) return;
@@ -97,7 +97,7 @@ namespace UnityEngine
 				float from = s.time;
 				s.time += dt * s.speed;
 				foreach (AnimationEvent e in s.clip.events)
-					if (e.time >= from && e.time < s.time) gameObject.SendMessage(e.functionName, e.stringParameter ?? (object)e.floatParameter);
+					if (e.time >= from && e.time < s.time) gameObject.SendMessageUpwards(e.functionName, e.stringParameter ?? (object)e.floatParameter);
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
 				if (s.time < s.length || !s.playing) continue;
 				if (mode == WrapMode.Loop || mode == WrapMode.PingPong) s.time = s.length > 0 ? s.time % s.length : 0;

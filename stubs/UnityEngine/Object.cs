@@ -270,6 +270,7 @@ namespace UnityEngine
 		public void SendMessage(string method) { SendMessage(method, null); }
 		public void SendMessage(string method, object value) { foreach (Component c in components.ToArray()) { MonoBehaviour m = c as MonoBehaviour; if (m != null) m.Send(method, value); } }
 		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null); }
+		public void SendMessageUpwards(string method, object value) { for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(method, value); }
 		public void BroadcastMessage(string method) { foreach (Transform t in transform.children.ToArray()) t.gameObject.BroadcastMessage(method); SendMessage(method); }
 		public void BroadcastMessage(string method, SendMessageOptions options) { BroadcastMessage(method); }
 

@@ -150,11 +150,16 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
-			Collider own = GetComponents<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger);
+			Collider own = GetComponentsInChildren<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger && c.attachedRigidbody == this);
 			Vector3 before = velocity;
 			List<KeyValuePair<Collider, Physics.Contact>> hits = new List<KeyValuePair<Collider, Physics.Contact>>();
 			if (own == null) transform.position += velocity * dt;
 			else Physics.Sweep(own, velocity * dt, hits);
+			// A body moved into a collider by its script meets it too.
+			if (own != null)
+				foreach (Collider c in Physics.Solids(own))
+					if (own.bounds.Intersects(c.bounds) && !hits.Any(h => h.Key == c))
+						hits.Add(new KeyValuePair<Collider, Physics.Contact>(c, new Physics.Contact { point = own.bounds.center, normal = Vector3.zero }));
 			HashSet<Collider> now = new HashSet<Collider>();
 			foreach (KeyValuePair<Collider, Physics.Contact> h in hits)
 			{
@@ -232,11 +237,17 @@ namespace UnityEngine
 						if (c is Collider && ((Collider)c).enabled && !c.destroyed) yield return (Collider)c;
 		}
 
+		internal static Collider[] Solids(Collider mover)
+		{
+			Transform root = mover is CharacterController || mover.attachedRigidbody == null ? mover.transform : mover.attachedRigidbody.transform;
+			return All().Where(c => !c.isTrigger && !c.transform.IsChildOf(root) && !GetIgnoreLayerCollision(mover.gameObject.layer, c.gameObject.layer)).ToArray();
+		}
+
 		// Moves the collider's object by motion, one axis at a time, stopping at the first solid collider met on each.
 		internal static CollisionFlags Sweep(Collider mover, Vector3 motion, List<KeyValuePair<Collider, Contact>> hits)
 		{
-			Transform root = mover.transform;
-			Collider[] solids = All().Where(c => !c.isTrigger && !c.transform.IsChildOf(root) && !GetIgnoreLayerCollision(mover.gameObject.layer, c.gameObject.layer)).ToArray();
+			Transform root = mover is CharacterController || mover.attachedRigidbody == null ? mover.transform : mover.attachedRigidbody.transform;
+			Collider[] solids = Solids(mover);
 			CollisionFlags flags = CollisionFlags.None;
 			for (int axis = 0; axis < 3; axis++)
 			{
