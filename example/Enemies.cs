@@ -99,4 +99,69 @@ public static class Enemies
 	}
 
 	static int LumpLayer { get { return LayerMask.NameToLayer("LumpClouds"); } }
+
+	// A group of one enemy of a kind, made by the setup given, its trigger around triggerX.
+	public static T One<T>(string name, float x, float y, float triggerX, System.Action<T> setup = null, string layer = "Destroyable", float size = 16) where T : EnemyScript
+	{
+		EnemyGroup group = Group(name + "Group", x, y);
+		GameObject.Find(name + "GroupTrigger").transform.position = new Vector3(triggerX, y, 0);
+		T e = Enemy(name, group.transform, 0, 0, layer, size).AddComponent<T>();
+		Looks(e);
+		e.DataHolder.useAsGroupData = true;
+		if (setup != null)
+			setup(e);
+		return e;
+	}
+
+	public static AvoidBehaviour Avoider(float x, float y, float triggerX)
+	{
+		return One<AvoidBehaviour>("Avoider", x, y, triggerX, a =>
+		{
+			a.data.speed = 40; a.data.activeTime = 4; a.data.escapeVector = new Vector3(0.5f, 0.5f, 0); a.data.detectRadius = 40; a.data.randomSpeed = 0.2f; a.data.maxSpeed = 3;
+			a.rigidbody.drag = 1;
+		});
+	}
+
+	public static Tumbleweed Tumbleweed(float x, float y, float triggerX)
+	{
+		Tumbleweed t = One<Tumbleweed>("Tumbleweed", x, y, triggerX, w =>
+		{
+			w.data.startSpeed = 60; w.data.gravity = -5; w.data.knockPower = 1; w.data.maxKnockSpeed = 200;
+		});
+		Build.Add<CharacterController>(t.gameObject, c => { c.radius = 8; c.height = 16; });
+		return t;
+	}
+
+	public static BombKnight BombKnight(float x, float y, float triggerX)
+	{
+		BombKnight knight = One<BombKnight>("BombKnight", x, y, triggerX, k =>
+		{
+			k.data.timeBeforeFirstBomb = 0.5f; k.data.timeToReload = 1f; k.data.throwPower = new Vector2(-60, 120);
+			k.arm = Build.Obj("Arm", k.transform, -10, 10).transform;
+			AnimationClip throwClip = new AnimationClip("BombKnight_Throw", 0.5f);
+			throwClip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "ThrowBomb" });
+			Animation anim = Build.Anim(k.normal, false, "BombKnight_Idle", 1f);
+			anim.AddClip(throwClip, throwClip.name);
+		});
+		GameObject bombObject = Build.Obj("Bomb", knight.arm);
+		Build.Add<Rigidbody>(bombObject, r => r.useGravity = false);
+		Bomb bomb = bombObject.AddComponent<Bomb>();
+		Looks(bomb, 0, 0);
+		bomb.normal.layer = LayerMask.NameToLayer("Destroyable");
+		Build.Box(bomb.normal, 8, 8, true);
+		bomb.gravity = 150;
+		bomb.explosion = Build.Obj("Explosion", bombObject.transform);
+		Build.Box(bomb.explosion, 40, 40, true);
+		bomb.explosion.AddComponent<Hurter>();
+		bomb.firePosition = Build.Obj("FirePosition", bombObject.transform).transform;
+		bomb.fires = new Fire[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject fire = Build.Obj("Fire" + i, bombObject.transform);
+			Build.Box(fire, 10, 10, true);
+			bomb.fires[i] = Build.Add<Fire>(fire, f => { f.sounds.fireLoop = Build.Clip("FireLoop", 1f); f.burnTime = 2f; });
+		}
+		knight.myBomb = bomb;
+		return knight;
+	}
 }

@@ -16,16 +16,8 @@ public static class Level
 		return go;
 	}
 
-	// The physics layers the project settings keep apart: slicing layers don't block Finn.
-	static void LayerMatrix()
-	{
-		foreach (string l in new[] { "Destroyable", "Shielded", "SliceOnly", "LumpClouds", "Touchable" })
-			Physics.IgnoreLayerCollision(Layer(l), Layer("Player"));
-	}
-
 	public static FinnMovement Finn(float x, float y)
 	{
-		LayerMatrix();
 		// The camera comes first in the scene, so that it finds Finn's touch zone before the zone moves to a corner.
 		Build.Camera("Main Camera", 100, x, y);
 		GameObject root = Build.Obj("Finn", null, x, y);

@@ -94,6 +94,7 @@ public class BombKnight : EnemyScript {
 		
 		myBomb.lit = false;
 		myBomb.transform.parent = arm;
+		myBomb.transform.localPosition = Vector3.zero;
 		myBomb.gameObject.active = true;
 		myBomb.transform.localScale = Vector3.one;
 		myBomb.normal.collider.isTrigger = true;

@@ -1,0 +1,133 @@
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests : Scene
+{
+	static void SliceAt(Vector3 world)
+	{
+		Vector3 v = Camera.main.WorldToViewportPoint(world);
+		Swipe(v.x - 0.06f, v.y + 0.02f, v.x + 0.06f, v.y - 0.02f, 3);
+		Run(0.1f);
+	}
+
+	static void Invulnerable()
+	{
+		Host.KeyDown(KeyCode.I);
+		Host.KeyUp(KeyCode.I);
+		Run(0.1f);
+	}
+
+	[Fact]
+	public void AGroupWakesAfterItsDelayCountsItsDeadAndRegroupsWhenLeft()
+	{
+		EnemyGroup group = null;
+		Room(() => { group = Enemies.StaticGroup("Bats", 300, 40); group.startDelay = 0.5f; Enemies.LumpClouds("Clouds", -300, 60, 2, -300); });
+		Invulnerable();
+		StaticAttackBehaviour bat = (StaticAttackBehaviour)group.enemies[0];
+		Finn.charControllerRef.transform.position = new Vector3(240, 10, 0);
+		Run(0.3f);
+		Assert.Equal(EnemyState.NotActive, bat.State);
+		Run(0.5f);
+		Assert.NotEqual(EnemyState.NotActive, bat.State);
+		SliceAt(bat.transform.position);
+		Assert.Equal(EnemyState.Dead, bat.State);
+		Assert.Equal(1, group.EnemiesAlive);
+		// The lump clouds' group cares about Finn leaving it.
+		Finn.charControllerRef.transform.position = new Vector3(-300, 10, 0);
+		Run(0.5f);
+		Assert.NotNull(GameObject.Find("Cloud0"));
+		Finn.charControllerRef.transform.position = new Vector3(-600, 10, 0);
+		Run(0.5f);
+		Assert.Null(GameObject.Find("Cloud0"));
+		Assert.False(GameObject.Find("Clouds").GetComponent<EnemyGroup>().GroupIsActivated);
+	}
+
+	[Fact]
+	public void StaticAttackersChargeAndAttackFinn()
+	{
+		EnemyGroup group = null;
+		Room(() => group = Enemies.StaticGroup("Bats", 100, 40));
+		StaticAttackBehaviour bat = (StaticAttackBehaviour)group.enemies[0];
+		Vector3 start = bat.transform.position;
+		Finn.charControllerRef.transform.position = new Vector3(60, 10, 0);
+		Run(3f);
+		Assert.Equal(EnemyState.StaticAttackingHard, bat.State);
+		Assert.True(Vector3.Distance(start, bat.transform.position) > 20);
+		Assert.True(Finn.Health < 3);
+	}
+
+	[Fact]
+	public void AnAvoiderBuzzesShiesFromTheFingerAndCountsWhenSliced()
+	{
+		AvoidBehaviour avoider = null;
+		Room(() => { avoider = Enemies.Avoider(60, 80, 0); });
+		Run(0.5f);
+		Assert.Equal(EnemyState.Active, avoider.State);
+		Vector3 start = avoider.transform.position;
+		Run(0.5f);
+		Assert.NotEqual(start, avoider.transform.position);
+		SliceAt(avoider.transform.position);
+		Assert.Equal(EnemyState.Dead, avoider.State);
+		Assert.Equal(1, Saved(PersistantData.Save.AvoidersDestroyed));
+	}
+
+	[Fact]
+	public void AnAvoiderLeftAloneEscapes()
+	{
+		AvoidBehaviour avoider = null;
+		Room(() => { avoider = Enemies.Avoider(60, 80, 0); });
+		Run(6f);
+		Assert.False(avoider.normal.active);
+	}
+
+	[Fact]
+	public void ABouncerIsKnockedAwayByASliceAndDiesOnItsNextBounce()
+	{
+		BounceBehaviour bouncer = null;
+		Room(() =>
+		{
+			bouncer = Enemies.One<BounceBehaviour>("Bouncer", 80, 40, 0, b => b.specializedDataHolder.startVelocity = new Vector3(-30, 60, 0));
+		});
+		Invulnerable();
+		Run(0.3f);
+		Assert.Equal(EnemyState.Bouncy, bouncer.State);
+		SliceAt(bouncer.transform.position);
+		Assert.Equal(EnemyState.Bouncy, bouncer.State);
+		Run(3f);
+		Assert.Equal(EnemyState.Dead, bouncer.State);
+	}
+
+	[Fact]
+	public void ATumbleweedRollsBouncesAndIsKnockedBySlices()
+	{
+		Tumbleweed weed = null;
+		Room(() => weed = Enemies.Tumbleweed(200, 20, 0));
+		Invulnerable();
+		Run(1f);
+		Assert.True(weed.transform.position.x < 180);
+		float x = weed.transform.position.x;
+		SliceAt(weed.transform.position + new Vector3(-10, 0, 0));
+		Run(0.2f);
+		Assert.True(weed.transform.position.x > x);
+	}
+
+	[Fact]
+	public void TheBombKnightThrowsBombsThatBurnAndASlicedBombKillsHim()
+	{
+		BombKnight knight = null;
+		Room(() => knight = Enemies.BombKnight(150, 15, 0));
+		Invulnerable();
+		Run(1f);
+		Assert.True(knight.myBomb.lit || knight.myBomb.exploding || knight.myBomb.fires[0].gameObject.active);
+		Run(2f);
+		Assert.Contains(knight.myBomb.fires, f => f.hasHitGround);
+		for (int i = 0; i < 40 && knight.State != EnemyState.Dead; i++)
+		{
+			Bomb bomb = knight.myBomb;
+			if (bomb.lit && bomb.transform.position.x < 130)
+				SliceAt(bomb.transform.position);
+			Run(0.05f);
+		}
+		Assert.Equal(EnemyState.Dead, knight.State);
+	}
+}
