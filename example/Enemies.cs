@@ -164,4 +164,32 @@ public static class Enemies
 		knight.myBomb = bomb;
 		return knight;
 	}
+
+	// A robot on a pogo leg: hops, fires from its foot, and falls and explodes when its leg is cut.
+	public static RobotPogo RobotPogo(float x, float y, float triggerX)
+	{
+		return One<RobotPogo>("RobotPogo", x, y, triggerX, r =>
+		{
+			r.rigidbody.isKinematic = false;
+			r.rigidbody.useGravity = false;
+			Build.Anim(r.gameObject, false, "RoboShoot", 0.6f);
+			Build.Anim(r.normal, false, "RoboBounce", 0.3f);
+			GameObject leg = Build.Obj("Leg", r.transform, 0, -12);
+			leg.layer = LayerMask.NameToLayer("SliceOnly");
+			Build.Box(leg, 6, 8, true);
+			GameObject foot = Build.Obj("Foot", leg.transform, 0, -6);
+			foot.layer = LayerMask.NameToLayer("Shielded");
+			Build.Box(foot, 10, 4);
+			GameObject damage = Build.Obj("FootDamage", foot.transform);
+			Build.Box(damage, 12, 6, true);
+			damage.AddComponent<Hurter>();
+			r.leg = leg.transform;
+			r.foot = foot.transform;
+			r.footDamage = damage.collider;
+			r.legSlice = Build.Obj("LegSlice", r.transform);
+			r.bounceHeight = 150;
+			r.gravity = 300;
+			r.bounceLength = 30;
+		});
+	}
 }

@@ -130,4 +130,26 @@ public class EnemyTests : Scene
 		}
 		Assert.Equal(EnemyState.Dead, knight.State);
 	}
+
+	[Fact]
+	public void ARobotPogoHopsAndShootsAndFallsAndExplodesWhenItsLegIsCut()
+	{
+		RobotPogo pogo = null;
+		Room(() => pogo = Enemies.RobotPogo(120, 40, 0));
+		Invulnerable();
+		bool shot = false, hopped = false;
+		for (int i = 0; i < 40; i++)
+		{
+			Run(0.1f);
+			shot |= ShotsHandler.Instance.activeProjectiles.Count > 0;
+			hopped |= pogo.rigidbody.velocity.y > 0;
+		}
+		Assert.True(shot);
+		Assert.True(hopped);
+		SliceAt(pogo.leg.position);
+		Assert.Null(pogo.leg.parent);
+		Run(3f);
+		Assert.False(pogo.normal.active);
+		Assert.False(pogo.collider.enabled);
+	}
 }
