@@ -83,7 +83,6 @@ public static class Bosses
 	public static void Hydra()
 	{
 		Arena(400, 300);
-		Laser();
 		GameObject body = Enemies.Enemy("Hydra", null, 0, 130, "SliceOnly", 30);
 		body.GetComponent<Rigidbody>().isKinematic = false;
 		body.GetComponent<Rigidbody>().useGravity = false;
@@ -114,17 +113,6 @@ public static class Bosses
 			g.gravity = 200;
 			g.junkValue.soulless = 5;
 		});
-	}
-
-	// The laser the ShotsHandler fires from a shooter: a beam that hurts what it touches.
-	static void Laser()
-	{
-		GameObject laser = Build.Prefab(Build.Obj("Laser"));
-		Build.Add<Rigidbody>(laser, r => { r.isKinematic = true; r.useGravity = false; });
-		GameObject beam = Build.Obj("Beam", laser.transform);
-		Build.Box(beam, 1, 1, true);
-		Build.Add<Laser>(laser, l => { l.beam = beam.transform; l.maxLength = 300; l.thickness = 4; });
-		((ShotsHandler)Object.FindObjectOfType(typeof(ShotsHandler))).laserPrefab = laser;
 	}
 
 	// The Ice King's bus: ice attacks and penguins; a penguin knocked into the king drops his barrier,

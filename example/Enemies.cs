@@ -192,4 +192,140 @@ public static class Enemies
 			r.bounceLength = 30;
 		});
 	}
+
+	// A ghost asleep in the air: a slice wakes it, and it rises and dives at Finn.
+	public static SleepingBehaviour Ghost(float x, float y)
+	{
+		GameObject go = Enemy("Ghost", null, x, y);
+		SleepingBehaviour ghost = go.AddComponent<SleepingBehaviour>();
+		Looks(ghost, 0, 0);
+		Build.Anim(ghost.normal, false, "Ghost_Idle", 1f, "Ghost_Shake", 0.5f);
+		ghost.data.riseTime = 1; ghost.data.riseHeight = 30; ghost.data.attackSpeed = 150;
+		return ghost;
+	}
+
+	public static Spider Spider(float x, float y, float triggerX)
+	{
+		return One<Spider>("Spider", x, y, triggerX, s =>
+		{
+			s.fallTime = 1; s.riseTime = 2;
+			s.thread = Build.Obj("Thread", s.transform, 0, 50).transform;
+			Build.Anim(s.normal, false, "Spider_Start", 0.5f, "Spider_Grab", 0.5f);
+		});
+	}
+
+	// A laser turret: it fires when the group wakes; a hit on its metal shell stops it for a moment.
+	public static StaticLaser LaserTurret(float x, float y, float triggerX)
+	{
+		return One<StaticLaser>("Turret", x, y, triggerX, t =>
+		{
+			t.onDefault = true;
+			t.xCurve = Build.Curve(0, 0, 2, 20);
+			Build.Anim(t.normal, false, "Turret_Idle", 1f);
+			GameObject shell = Build.Obj("Shell", t.transform, 0, 0, -5);
+			shell.layer = LayerMask.NameToLayer("Shielded");
+			Build.Box(shell, 18, 18, true);
+		});
+	}
+
+	public static PathingBehaviour Pather(float x, float y, float triggerX)
+	{
+		PathingBehaviour p = One<PathingBehaviour>("Pather", x, y, triggerX, e =>
+		{
+			e.closed = Build.Obj("Closed", e.transform);
+			e.specializedDataHolder.moveTime = 1;
+			e.specializedDataHolder.fromPos = Build.Obj("PathStart", null, x, y).transform;
+			e.specializedDataHolder.toPos = Build.Obj("PathEnd", null, x, y + 60).transform;
+		});
+		p.transform.parent.GetComponent<EnemyGroup>().activationState = EnemyState.Active;
+		return p;
+	}
+
+	public static FollowRotateAttackBehaviour Spinner(float x, float y, float triggerX)
+	{
+		FollowRotateAttackBehaviour f = One<FollowRotateAttackBehaviour>("Spinner", x, y, triggerX, e =>
+		{
+			e.closed = Build.Obj("Closed", e.transform);
+			e.specializedDataHolder.moveTime = 0.5f; e.specializedDataHolder.rotationSize = 20; e.specializedDataHolder.rotationTime = 1;
+			e.specializedDataHolder.attackTime = 0.5f; e.specializedDataHolder.numberOfShots = 2;
+		});
+		f.transform.parent.GetComponent<EnemyGroup>().activationState = EnemyState.Active;
+		f.transform.parent.GetComponent<EnemyGroup>().followCamOffset = new Vector3(60, 40, 100);
+		return f;
+	}
+
+	public static FollowAttackBehaviour Diver(float x, float y, float triggerX)
+	{
+		FollowAttackBehaviour f = One<FollowAttackBehaviour>("Diver", x, y, triggerX, e =>
+		{
+			e.specializedDataHolder.moveTime = 0.5f; e.specializedDataHolder.chargeLength = 10; e.specializedDataHolder.chargeTime = 0.3f; e.specializedDataHolder.attackTime = 0.5f;
+		});
+		f.transform.parent.GetComponent<EnemyGroup>().followCamOffset = new Vector3(60, 40, 100);
+		return f;
+	}
+
+	// A log standing on its end: a slice drops it, and while it falls it crushes what is under it.
+	public static LogBehaviour Log(float x, float y)
+	{
+		GameObject go = Enemy("Log", null, x, y, "Destroyable", 12);
+		LogBehaviour log = go.AddComponent<LogBehaviour>();
+		GameObject body = Build.Obj("LogBody", go.transform);
+		GameObject solid = Level.Block("LogSolid", 0, 0, 10, 40);
+		solid.transform.parent = body.transform;
+		solid.transform.localPosition = Vector3.zero;
+		GameObject crush = Build.Obj("LogHurter", body.transform);
+		Build.Box(crush, 14, 44, true);
+		Hurter hurter = crush.AddComponent<Hurter>();
+		hurter.killsBigGame = true;
+		log.collision = solid.collider;
+		log.hurter = crush.collider;
+		log.specializedDataHolder.targetToMove = body.transform;
+		log.specializedDataHolder.targetPosition = Build.Obj("LogDown", null, x + 40, 10).transform;
+		log.specializedDataHolder.movingTime = 0.5f;
+		return log;
+	}
+
+	public static HandBehaviour Hand(float x, float y)
+	{
+		GameObject go = Enemy("Hand", null, x, y);
+		HandBehaviour hand = go.AddComponent<HandBehaviour>();
+		Looks(hand);
+		return hand;
+	}
+
+	// A tower of parts that walks and fires from its cannons; a sliced part is replaced by a new one.
+	public static EnemyTower Tower(float x, float y, float triggerX)
+	{
+		EnemyTowerPart standard = TowerPart("TowerPart", false);
+		EnemyTowerPart cannon = TowerPart("TowerCannon", true);
+		GameObject go = Build.Obj("Tower", null, x, y);
+		go.layer = LayerMask.NameToLayer("GroundOnly");
+		Build.Add<CharacterController>(go, c => c.radius = 10);
+		EnemyTower tower = Build.Add<EnemyTower>(go, t =>
+		{
+			t.cannons = new[] { true, false };
+			t.height = 20;
+			t.standardExample = standard;
+			t.cannonExample = cannon;
+			t.deathAnimation = new AnimationClip("TowerDeath", 0.5f);
+			t.fireTime = 1;
+			t.charControl = go.GetComponent<CharacterController>();
+		});
+		Build.Anim(go, false, "TowerFire", 0.3f, "TowerWobble", 0.3f);
+		GameObject trigger = Build.Obj("TowerTrigger", null, triggerX, y);
+		Build.Box(trigger, 120, 200, true);
+		Build.Add<EnemyGroupTrigger>(trigger, g => g.enemyGroup = tower);
+		return tower;
+	}
+
+	static EnemyTowerPart TowerPart(string name, bool cannon)
+	{
+		GameObject go = Build.Prefab(Enemy(name, null, 0, 0, "Destroyable", 18));
+		EnemyTowerPart part = go.AddComponent<EnemyTowerPart>();
+		Looks(part, 1, 0);
+		Build.Anim(part.normal, false, "TowerPartGrow", 0.2f, "TowerPartRise", 0.2f, "TowerIdleCannon", 1f, "Tower_IdleNormal", 1f);
+		part.cannon = cannon;
+		part.mouth = Build.Obj("Mouth", go.transform, -10, 0).transform;
+		return part;
+	}
 }

@@ -144,7 +144,13 @@ public static class Level
 		GameObject shot = Build.Prefab(Build.Obj("Shot"));
 		Build.Add<SphereCollider>(shot, s => { s.radius = 4; s.isTrigger = true; });
 		shot.AddComponent<Projectile>();
-		Build.Add<ShotsHandler>(Build.Obj("Shots", null, 0, -1000), s => { s.shotPrefab = shot; s.shotSpeed = 120; s.shotTime = 3; s.numberOfShots = 10; });
+		// The laser the ShotsHandler fires from a shooter: a beam that hurts what it touches.
+		GameObject laser = Build.Prefab(Build.Obj("Laser"));
+		Build.Add<Rigidbody>(laser, r => { r.isKinematic = true; r.useGravity = false; });
+		GameObject beam = Build.Obj("Beam", laser.transform);
+		Build.Box(beam, 1, 1, true);
+		Build.Add<Laser>(laser, l => { l.beam = beam.transform; l.maxLength = 300; l.thickness = 4; });
+		Build.Add<ShotsHandler>(Build.Obj("Shots", null, 0, -1000), s => { s.shotPrefab = shot; s.laserPrefab = laser; s.shotSpeed = 120; s.shotTime = 3; s.numberOfShots = 10; });
 		Menus.DialogHandler();
 		return Hud();
 	}

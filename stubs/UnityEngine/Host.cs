@@ -102,6 +102,10 @@ namespace UnityEngine
 			building = true;
 			try { if (SceneBuilder != null) SceneBuilder(name); }
 			finally { building = false; }
+			// What was added to a prefab after it was made one is part of the prefab too.
+			foreach (GameObject prefab in prefabs)
+				foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true)) objects.Remove(t.gameObject);
+			prefabs.Clear();
 			foreach (GameObject go in objects.ToArray())
 				if (!go.woken && go.active && !go.destroyed) go.Activate();
 			foreach (GameObject root in kept)
@@ -145,9 +149,11 @@ namespace UnityEngine
 		/// Takes an object out of the scene to serve as a prefab: it doesn't run, and Instantiate copies it.
 		public static GameObject MakePrefab(GameObject go)
 		{
+			prefabs.Add(go);
 			foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) objects.Remove(t.gameObject);
 			return go;
 		}
+		static List<GameObject> prefabs = new List<GameObject>();
 
 		/// Destroys every object and clears time, input, loaded levels and saved settings' cache; for tests.
 		public static void Reset()

@@ -153,3 +153,149 @@ public class EnemyTests : Scene
 		Assert.False(pogo.collider.enabled);
 	}
 }
+
+public class MoreEnemyTests : Scene
+{
+	static void SliceAt(Vector3 world)
+	{
+		Vector3 v = Camera.main.WorldToViewportPoint(world);
+		Swipe(v.x - 0.06f, v.y + 0.02f, v.x + 0.06f, v.y - 0.02f, 3);
+		Run(0.1f);
+	}
+
+	[Fact]
+	public void ASlicedGhostWakesRisesAndDivesAtFinn()
+	{
+		SleepingBehaviour ghost = null;
+		Room(() => ghost = Enemies.Ghost(80, 60));
+		Vector3 start = ghost.transform.position;
+		SliceAt(start);
+		Run(0.5f);
+		Assert.True(ghost.transform.position.y > start.y);
+		Run(4.5f);
+		Assert.True(Finn.Health < 3);
+		Assert.False(ghost.sliced.active);
+	}
+
+	[Fact]
+	public void ASpiderGrabsFinnAndCarriesHimUpUntilASliceFreesHim()
+	{
+		Spider spider = null;
+		Room(() => spider = Enemies.Spider(200, 100, 200));
+		Finn.charControllerRef.transform.position = new Vector3(200, 10, 0);
+		Run(1.5f);
+		Assert.False(Finn.HasInput);
+		float y = FinnPosition.y;
+		Assert.True(y > 15);
+		SliceAt(spider.transform.position);
+		Run(1.5f);
+		Assert.True(Finn.HasInput);
+		Assert.Equal(10, FinnPosition.y, 0);
+	}
+
+	[Fact]
+	public void ALaserTurretMovesFiresAndStopsForAMomentWhenItsShellIsHit()
+	{
+		StaticLaser turret = null;
+		Room(() => turret = Enemies.LaserTurret(120, 10, 0));
+		Vector3 start = turret.transform.position;
+		Run(1f);
+		Assert.NotEmpty(ShotsHandler.Instance.activeLasers);
+		Assert.True(Finn.Health < 3);
+		Assert.True(turret.transform.position.x > start.x);
+		SliceAt(turret.transform.position);
+		Run(0.3f);
+		Assert.Empty(ShotsHandler.Instance.activeLasers);
+		Run(1f);
+		Assert.NotEmpty(ShotsHandler.Instance.activeLasers);
+	}
+
+	[Fact]
+	public void APatherStartsWithItsGroupAndGoesBackAndForth()
+	{
+		PathingBehaviour pather = null;
+		Room(() => pather = Enemies.Pather(120, 40, 0));
+		Assert.Equal(EnemyState.Pathing, pather.State);
+		float top = 0, bottom = 1000;
+		for (int i = 0; i < 30; i++)
+		{
+			Run(0.1f);
+			top = Mathf.Max(top, pather.transform.position.y);
+			bottom = Mathf.Min(bottom, pather.transform.position.y);
+		}
+		Assert.True(top > 95 && bottom < 45);
+	}
+
+	[Fact]
+	public void ASpinnerStartsWithItsGroupShootsAndDiesFromASlice()
+	{
+		FollowRotateAttackBehaviour spinner = null;
+		Room(() => spinner = Enemies.Spinner(120, 40, 0));
+		bool shot = false;
+		for (int i = 0; i < 40 && !shot; i++)
+		{
+			Run(0.1f);
+			shot = ShotsHandler.Instance.activeProjectiles.Count > 0;
+		}
+		Assert.Equal(EnemyState.FollowShooting, spinner.State);
+		Assert.True(shot);
+		for (int i = 0; i < 40 && !spinner.collider.enabled; i++)
+			Run(0.05f);
+		SliceAt(spinner.transform.position);
+		Assert.Equal(EnemyState.Dead, spinner.State);
+	}
+
+	[Fact]
+	public void ADiverFliesInAndChargesFinnAndDiesFromASlice()
+	{
+		FollowAttackBehaviour diver = null;
+		Room(() => diver = Enemies.Diver(300, 40, 0));
+		Run(0.7f);
+		Assert.Equal(EnemyState.FollowAttackingHard, diver.State);
+		Assert.True(Camera.main.GetComponent<CamFollow>().forceRight);
+		SliceAt(diver.transform.position);
+		Assert.Equal(EnemyState.Dead, diver.State);
+	}
+
+	[Fact]
+	public void ASlicedLogFallsAndCrushesTheKnightUnderIt()
+	{
+		BombKnight knight = null;
+		Room(() => { Enemies.Log(200, 20); knight = Enemies.BombKnight(240, 15, 1000); });
+		SliceAt(new Vector3(200, 20, 0));
+		Run(1f);
+		Assert.Equal(EnemyState.Dead, knight.State);
+	}
+
+	[Fact]
+	public void AHandHurtsOnTouchAndDiesFromASlice()
+	{
+		HandBehaviour hand = null;
+		Room(() => hand = Enemies.Hand(50, 10));
+		OnFinn(0.2f, 0);
+		Run(0.8f);
+		Assert.True(Finn.Health < 3);
+		// Sliced from the side away from Finn, so that the finger doesn't land on him.
+		Vector3 v = Camera.main.WorldToViewportPoint(hand.transform.position);
+		Swipe(v.x + 0.06f, v.y + 0.02f, v.x - 0.06f, v.y - 0.02f, 3);
+		Run(0.1f);
+		Assert.Equal(EnemyState.Dead, hand.State);
+	}
+
+	[Fact]
+	public void ATowerWalksFiresReplacesSlicedPartsAndFallsWhenAllAreCannons()
+	{
+		EnemyTower tower = null;
+		Room(() => tower = Enemies.Tower(150, 20, 0));
+		Run(2f);
+		Assert.True(ShotsHandler.Instance.activeProjectiles.Count > 0 || Host.log.Exists(l => l.StartsWith("AllocateProjectile")));
+		Assert.NotEqual(150, tower.transform.position.x, 0);
+		EnemyTowerPart standard = tower.parts.Find(p => !p.cannon);
+		SliceAt(standard.transform.position);
+		Run(0.2f);
+		Assert.DoesNotContain(standard, tower.parts);
+		Assert.True(tower.parts.TrueForAll(p => p.cannon));
+		Run(1f);
+		Assert.True(tower.parts[0].sliced.active);
+	}
+}
