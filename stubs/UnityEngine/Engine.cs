@@ -125,8 +125,8 @@ namespace UnityEngine
 				return string.IsNullOrEmpty(set) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".program-data") : set;
 			}
 		}
-		public static string lastOpenedURL { get; private set; }
-		public static bool quitRequested { get; private set; }
+		public static string lastOpenedURL { get; internal set; }
+		public static bool quitRequested { get; internal set; }
 		public static void LoadLevel(string name) { pendingLevel = name; }
 		public static void LoadLevel(int index) { pendingLevel = levels[index]; }
 		public static void Quit() { quitRequested = true; Host.Print("Application.Quit"); }

@@ -174,6 +174,8 @@ namespace UnityEngine
 			Application.levels.Clear();
 			Application.pendingLevel = null;
 			Application.loadedLevelName = null;
+			Application.quitRequested = false;
+			Application.lastOpenedURL = null;
 			PlayerPrefs.Forget();
 			Physics.Forget();
 			Social.Forget();

@@ -3,12 +3,6 @@ using Xunit;
 
 public class BossTests : Scene
 {
-	static void SwipeAcross(Vector3 world)
-	{
-		Vector3 v = Camera.main.WorldToViewportPoint(world);
-		Swipe(v.x - 0.08f, v.y + 0.02f, v.x + 0.08f, v.y - 0.02f);
-		Run(0.1f);
-	}
 
 	// Starts a fight with Finn made invulnerable by the game's debug key, so that he stands through the attacks.
 	static void StartFight(string scene, System.Action more = null)
@@ -37,14 +31,14 @@ public class BossTests : Scene
 		StartFight("Boss_01");
 		Ash ash = Find<Ash>();
 		Amplifier amp = Find<Amplifier>();
-		SwipeAcross(amp.transform.position);
+		SliceAt(amp.transform.position);
 		Play(8f);
 		Assert.Equal("Verse", ash.currentStage.name);
 		Assert.True(GameObject.Find("Wind") != null);
-		SwipeAcross(amp.transform.position);
+		SliceAt(amp.transform.position);
 		Play(3f);
 		Assert.Equal("Chorus", ash.currentStage.name);
-		SwipeAcross(amp.transform.position);
+		SliceAt(amp.transform.position);
 		Play(30f);
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(42));
 		Assert.Equal("MapMenu", Application.loadedLevelName);
@@ -56,11 +50,11 @@ public class BossTests : Scene
 		StartFight("Boss_05");
 		HydraGroup hydra = Find<HydraGroup>();
 		Assert.Equal(2, hydra.heads.Count);
-		SwipeAcross(hydra.heads[0].neck.bounds.center);
+		SliceAt(hydra.heads[0].neck.bounds.center);
 		Assert.Equal(3, hydra.heads.Count);
 		Play(2.5f);
 		Assert.NotEmpty(ShotsHandler.Instance.activeLasers);
-		SwipeAcross(hydra.heads[1].neck.bounds.center);
+		SliceAt(hydra.heads[1].neck.bounds.center);
 		Assert.Equal(4, hydra.heads.Count);
 		Play(6f);
 		Assert.Equal(EnemyState.Dead, hydra.State);
@@ -89,15 +83,15 @@ public class BossTests : Scene
 			}
 			Assert.False(king.barrier.active);
 			IceKingDrum drum = stage < 4 ? settings.drums[stage] : settings.cowBell.GetComponent<IceKingDrum>();
-			SwipeAcross(drum.transform.position);
-			SwipeAcross(drum.transform.position);
+			SliceAt(drum.transform.position);
+			SliceAt(drum.transform.position);
 			Play(1.5f);
 		}
 		Play(6f);
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(44));
 		FrozenGuest princess = settings.princessBubblegum;
 		for (int i = 0; i < 3; i++)
-			SwipeAcross(princess.transform.position);
+			SliceAt(princess.transform.position, 0.1f);
 		Play(20f);
 		Assert.Equal("MapMenu", Application.loadedLevelName);
 	}
@@ -122,8 +116,8 @@ public class BossTests : Scene
 			NoseSegment segment = witch.nose[witch.CurrentNoseIndex];
 			if (segment.collider.enabled)
 			{
-				SwipeAcross(segment.collider.bounds.center);
-				SwipeAcross(segment.collider.bounds.center);
+				SliceAt(segment.collider.bounds.center);
+				SliceAt(segment.collider.bounds.center);
 			}
 			Play(0.5f);
 		}
@@ -180,7 +174,7 @@ public class BossTests : Scene
 		{
 			foreach (Lemon lemon in LemonHandler.Instance.ActiveList.ToArray())
 				if (Camera.main.WorldToViewportPoint(lemon.transform.position).y < 1f)
-					SwipeAcross(lemon.transform.position);
+					SliceAt(lemon.transform.position);
 			Play(0.5f);
 		}
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(43));

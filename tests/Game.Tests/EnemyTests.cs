@@ -3,12 +3,6 @@ using Xunit;
 
 public class EnemyTests : Scene
 {
-	static void SliceAt(Vector3 world)
-	{
-		Vector3 v = Camera.main.WorldToViewportPoint(world);
-		Swipe(v.x - 0.06f, v.y + 0.02f, v.x + 0.06f, v.y - 0.02f, 3);
-		Run(0.1f);
-	}
 
 	static void Invulnerable()
 	{
@@ -156,12 +150,6 @@ public class EnemyTests : Scene
 
 public class MoreEnemyTests : Scene
 {
-	static void SliceAt(Vector3 world)
-	{
-		Vector3 v = Camera.main.WorldToViewportPoint(world);
-		Swipe(v.x - 0.06f, v.y + 0.02f, v.x + 0.06f, v.y - 0.02f, 3);
-		Run(0.1f);
-	}
 
 	[Fact]
 	public void ASlicedGhostWakesRisesAndDivesAtFinn()

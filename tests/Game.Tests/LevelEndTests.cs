@@ -3,12 +3,6 @@ using Xunit;
 
 public class LevelEndTests : Scene
 {
-	static void SwipeAcross(Vector3 world)
-	{
-		Vector3 v = Camera.main.WorldToViewportPoint(world);
-		Swipe(v.x - 0.1f, v.y + 0.02f, v.x + 0.1f, v.y - 0.02f);
-		Run(0.2f);
-	}
 
 	[Fact]
 	public void SlicingTheIceFreesTheGuestCountsTheJunkAndGoesToTheMap()
@@ -22,7 +16,7 @@ public class LevelEndTests : Scene
 		Run(1f);
 		FrozenGuest guest = Find<FrozenGuest>();
 		for (int i = 0; i < 3; i++)
-			SwipeAcross(guest.transform.position);
+			SliceAt(guest.transform.position, 0.1f);
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(3));
 		Assert.Equal('1', PlayerPrefs.GetString("RescuedGuest")[3]);
 		for (int i = 0; i < 8; i++)

@@ -105,13 +105,14 @@ public abstract class Scene : IDisposable
 
 	protected static void Press(string name, string method) { Host.Press(GameObject.Find(name), method); Host.Step(1f / 30f); }
 
-	protected static void Swipe(float x1, float y1, float x2, float y2, int steps = 6)
+	protected static void Swipe(float x1, float y1, float x2, float y2, int steps = 6) { Program.Swipe(x1, y1, x2, y2, steps); }
+
+	/// A short slice across a point of the level.
+	protected static void SliceAt(Vector3 world, float reach = 0.06f)
 	{
-		Host.TouchBegin(0, Host.Screen(x1, y1));
-		for (int i = 1; i <= steps; i++)
-			Host.TouchMove(0, Host.Screen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps));
-		Host.TouchEnd(0, Host.Screen(x2, y2));
-		Run((steps + 3) / 30f);
+		Vector3 v = Camera.main.WorldToViewportPoint(world);
+		Swipe(v.x - reach, v.y + 0.02f, v.x + reach, v.y - 0.02f, 3);
+		Run(0.1f);
 	}
 
 	protected static void Tap(float x, float y)
