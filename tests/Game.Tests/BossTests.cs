@@ -45,6 +45,15 @@ public class BossTests : Scene
 	}
 
 	[Fact]
+	public void SlicingAWindButtonTurnsItsWindOff()
+	{
+		StartFight("Boss_01");
+		Assert.NotNull(GameObject.Find("ButtonWind"));
+		SliceAt(GameObject.Find("WindButton").transform.position);
+		Assert.Null(GameObject.Find("ButtonWind"));
+	}
+
+	[Fact]
 	public void TheHydraRegrowsTwoHeadsForOneAndFallsWhenAllHaveGrown()
 	{
 		StartFight("Boss_05");
