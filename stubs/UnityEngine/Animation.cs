@@ -6,8 +6,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 5 }
 
 	public class AnimationEvent
 	{
@@ -35,11 +33,9 @@ namespace UnityEngine
 		public string name { get; internal set; }
 		public float time;
 		public float speed = 1f;
-		public float weight = 1f;
 		public bool enabled { get { return playing; } set { playing = value; } }
 		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 	}
 
 	public class Animation : Behaviour, IEnumerable
@@ -58,7 +54,6 @@ namespace UnityEngine
 			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
 			if (this.clip == null) this.clip = clip;
 		}
-		public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
 		AnimationState Default { get { return clip == null ? null : states.FirstOrDefault(s => s.clip == clip) ?? Added(clip); } }
 		AnimationState Added(AnimationClip c) { AddClip(c, c.name); return this[c.name]; }
 
@@ -66,11 +61,6 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.playing; }
 		public bool Play() { return Start(Default); }
 		public bool Play(string name) { return Start(this[name]); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string name, PlayMode mode) { return Play(name); }
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
 		bool Start(AnimationState s)
 		{
 			if (s == null) return false;

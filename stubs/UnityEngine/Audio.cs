@@ -29,11 +29,7 @@ namespace UnityEngine
 		public bool isPlaying { get { return playing; } }
 		public float time { get { return playedFor; } set { playedFor = value; } }
 		public void Play() { if (clip == null) return; playing = true; playedFor = 0; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { playing = false; playedFor = 0; }
-		public void Pause() { playing = false; }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		void Awake() { if (playOnAwake && enabled) Play(); }
 		internal override void Wake() { base.Wake(); Awake(); }
 

@@ -60,7 +60,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : BoxCollider { }
 
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
@@ -84,8 +83,6 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2f;
 		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
-		public bool detectCollisions = true;
 		public CollisionFlags collisionFlags { get; private set; }
 		public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
 		public Vector3 velocity { get; private set; }
@@ -112,35 +109,19 @@ namespace UnityEngine
 			}
 			return collisionFlags;
 		}
-		public bool SimpleMove(Vector3 speed) { Move((speed + Physics.gravity * Time.deltaTime) * Time.deltaTime); return isGrounded; }
 	}
 
 	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity = Vector3.zero;
-		public Vector3 angularVelocity = Vector3.zero;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public RigidbodyConstraints constraints;
-		public bool freezeRotation;
 		internal HashSet<Collider> touching = new HashSet<Collider>();
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			bool instant = mode == ForceMode.Impulse || mode == ForceMode.VelocityChange;
-			bool massless = mode == ForceMode.Acceleration || mode == ForceMode.VelocityChange;
-			velocity += force * (instant ? 1f : Time.deltaTime) / (massless ? 1f : mass);
-		}
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void Sleep() { velocity = Vector3.zero; }
-		public void WakeUp() { }
 
 		internal void Simulate(float dt)
 		{
@@ -207,7 +188,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 	}
 
 	public static class Physics
@@ -377,6 +357,5 @@ namespace UnityEngine
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, radius, distance, layerMask).ToArray(); }
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float distance, int layerMask) { return SphereCast(ray.origin, radius, ray.direction, out hit, distance, layerMask); }
 		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return Cast(ray.origin, ray.direction, radius, distance, layerMask).ToArray(); }
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return All().Any(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.Intersects(new Bounds(position, Vector3.one * radius * 2f))); }
 	}
 }
