@@ -3,13 +3,6 @@ using Xunit;
 
 public class DamageTests : Scene
 {
-	static void Spikes(float x)
-	{
-		GameObject spikes = Build.Obj("Spikes", null, x, 5);
-		Build.Box(spikes, 20, 10, true);
-		spikes.AddComponent<Hurter>();
-	}
-
 	static void RunRight()
 	{
 		OnFinn(0.2f, 0);
@@ -19,7 +12,7 @@ public class DamageTests : Scene
 	[Fact]
 	public void SpikesHurtKnockFinnBackAndLeaveHimInvincibleForAWhile()
 	{
-		Room(() => Spikes(40));
+		Room(() => Hazard<Hurter>(40));
 		RunRight();
 		Run(0.5f);
 		Assert.Equal(2, Finn.Health);
@@ -49,7 +42,7 @@ public class DamageTests : Scene
 	{
 		Room(() =>
 		{
-			Spikes(-40);
+			Hazard<Hurter>(-40);
 			GameObject heart = Build.Obj("Heart", null, 80, 10);
 			Build.Add<SphereCollider>(heart, s => { s.radius = 8; s.isTrigger = true; });
 			Build.Obj("HeartSprite", heart.transform);
@@ -88,7 +81,7 @@ public class DamageTests : Scene
 	[Fact]
 	public void TheLastLifeEndsTheGameAndTheLevelStartsAgain()
 	{
-		Room(() => Spikes(40));
+		Room(() => Hazard<Hurter>(40));
 		Finn.Health = 1;
 		RunRight();
 		Run(0.3f);

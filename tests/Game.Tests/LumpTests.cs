@@ -3,17 +3,10 @@ using Xunit;
 
 public class LumpTests : Scene
 {
-	static void LumpSource(float x)
-	{
-		GameObject source = Build.Obj("LumpSource", null, x, 5);
-		Build.Box(source, 20, 10, true);
-		source.AddComponent<LumpSource>();
-	}
-
 	[Fact]
 	public void ALumpSourceMakesFinnLumpyAndACureFallingOnHimEndsIt()
 	{
-		Room(() => LumpSource(40));
+		Room(() => Hazard<LumpSource>(40));
 		OnFinn(0.2f, 0);
 		Run(0.5f);
 		Assert.True(Finn.IsLumpy);
@@ -29,7 +22,7 @@ public class LumpTests : Scene
 	[Fact]
 	public void StayingLumpyTooLongStartsTheLevelOver()
 	{
-		Room(() => LumpSource(40));
+		Room(() => Hazard<LumpSource>(40));
 		OnFinn(0.2f, 0);
 		Run(0.5f);
 		Finn.charControllerRef.transform.position = new Vector3(-200, 10, 0);

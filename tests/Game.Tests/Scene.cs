@@ -69,6 +69,14 @@ public abstract class Scene : IDisposable
 		Run(0.5f);
 	}
 
+	/// A patch on the floor that hurts Finn the way its Hurter says.
+	protected static void Hazard<T>(float x) where T : Hurter
+	{
+		GameObject patch = Build.Obj(typeof(T).Name, null, x, 5);
+		Build.Box(patch, 20, 10, true);
+		patch.AddComponent<T>();
+	}
+
 	protected static FinnMovement Finn { get { return FinnMovement.Instance; } }
 	protected static Vector3 FinnPosition { get { return FinnMovement.Instance.charControllerRef.transform.position; } }
 
