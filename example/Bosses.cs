@@ -195,7 +195,7 @@ public static class Bosses
 		GameObject ice = Build.Obj(name + "Ice", go.transform);
 		Build.Box(ice, 20, 20, true);
 		ice.AddComponent<Hurter>().enabled = false;
-		Build.Add<PackedSprite>(ice, p => p.animations = new[] { "Fall", "Broken" });
+		ice.AddComponent<PackedSprite>();
 		return go.transform;
 	}
 

@@ -113,7 +113,7 @@ public static class Level
 	{
 		GameObject node = Build.Obj(name, body.transform);
 		node.AddComponent<SpriteAnimationStarter>();
-		Build.Add<PackedSprite>(Build.Obj(name + "Sprite", node.transform), p => p.animations = new[] { name });
+		Build.Obj(name + "Sprite", node.transform).AddComponent<PackedSprite>();
 		return node;
 	}
 

@@ -40,14 +40,14 @@ public class RealTimeAnimation : MonoBehaviour {
 		if (!playing)
 			return;
 		float t = (Time.realtimeSinceStartup - startTime) * speed;
-		if (!state.enabled || (t >= state.length && state.wrapMode != WrapMode.Loop))
+		if (!state.enabled || t >= state.length)
 		{
 			playing = false;
 			state.speed = speed;
 			animation.Stop(state.name);
 			return;
 		}
-		state.time = state.length > 0 ? t % state.length : 0;
+		state.time = t;
 		animation.Sample();
 	}
 }

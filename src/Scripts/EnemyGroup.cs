@@ -14,7 +14,6 @@ public class EnemyGroup : MonoBehaviour {
 	public Vector3 groupGravity = new Vector3(0, -100, 0);
 	public Vector3 followCamOffset = new Vector3(0, 0, 0);
 	public float startDelay = 0.0f;
-	// The state the enemies start from when the group wakes; NotActive leaves them as they are.
 	public EnemyState activationState = EnemyState.NotActive;
 	private bool caresAboutExit;
 	private int enemiesAlive;

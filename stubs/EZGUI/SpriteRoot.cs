@@ -11,6 +11,5 @@ public class SpriteRoot : MonoBehaviour
 	public Color color = Color.white;
 
 	public ANCHOR_METHOD Anchor { get { return anchor; } set { anchor = value; } }
-	public Color Color { get { return color; } set { color = value; } }
 	public void SetColor(Color c) { color = c; }
 }

@@ -15,7 +15,6 @@ public class UIButton3D : MonoBehaviour
 	List<EZInputDelegate> inputDelegates = new List<EZInputDelegate>();
 
 	public void AddInputDelegate(EZInputDelegate del) { inputDelegates.Add(del); }
-	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegates.Remove(del); }
 
 	/// A tap on the button: press, then tap.
 	internal void Tap()

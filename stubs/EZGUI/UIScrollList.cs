@@ -37,7 +37,6 @@ public class UIScrollList : MonoBehaviour
 	public int Count { get { return Items.Count; } }
 	public IUIListObject GetItem(int index) { List<IUIListObject> items = Items; return index >= 0 && index < items.Count ? items[index] : null; }
 	public void AddItemSnappedDelegate(ItemSnappedDelegate del) { snapped.Add(del); }
-	public void RemoveItemSnappedDelegate(ItemSnappedDelegate del) { snapped.Remove(del); }
 	public void ScrollToItem(int index, float scrollTime) { ScrollToItem(GetItem(index), scrollTime); }
 	public void ScrollToItem(IUIListObject item, float scrollTime)
 	{

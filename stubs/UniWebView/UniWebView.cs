@@ -9,8 +9,8 @@ public struct UniWebViewEdgeInsets
 
 public struct UniWebViewMessage
 {
-	public string rawMessage, scheme, path;
-	public UniWebViewMessage(string raw) { rawMessage = raw; scheme = "uniwebview"; path = raw; }
+	public string path;
+	public UniWebViewMessage(string raw) { path = raw; }
 }
 
 public class UniWebView : MonoBehaviour

@@ -1,25 +1,19 @@
-// Stand-in for Unity's legacy Animation: named clips with lengths that play, wrap or stop as time passes; nothing moves.
+// Stand-in for Unity's legacy Animation: named clips with lengths that play and stop as time passes; nothing moves.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
 	public class AnimationEvent
 	{
 		public float time;
 		public string functionName;
-		public float floatParameter;
-		public int intParameter;
-		public string stringParameter;
 	}
 
 	public class AnimationClip : Object
 	{
 		public float length = 1f;
-		public WrapMode wrapMode;
 		internal List<AnimationEvent> events = new List<AnimationEvent>();
 		public AnimationClip() { name = "clip"; }
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
@@ -34,7 +28,6 @@ namespace UnityEngine
 		public float time;
 		public float speed = 1f;
 		public bool enabled { get { return playing; } set { playing = value; } }
-		public WrapMode wrapMode;
 		public float length { get { return clip.length; } }
 	}
 
@@ -43,7 +36,6 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
 		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
@@ -51,7 +43,7 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			states.RemoveAll(s => s.name == newName);
-			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
+			states.Add(new AnimationState { clip = clip, name = newName });
 			if (this.clip == null) this.clip = clip;
 		}
 		AnimationState Default { get { return clip == null ? null : states.FirstOrDefault(s => s.clip == clip) ?? Added(clip); } }
@@ -72,12 +64,11 @@ namespace UnityEngine
 		public void Stop() { foreach (AnimationState s in states) { s.playing = false; s.time = 0; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.playing = false; s.time = 0; } }
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
-		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
 		public void Sample() { }
 
 		internal override void Wake() { base.Wake(); if (playAutomatically && clip != null) Play(); }
 		internal override void Tick() { Advance(Time.deltaTime); }
-		// Moves the playing states on by dt, firing the clips' events on the way (to the object and its parents); a clip that isn't looping stops at its end.
+		// Moves the playing states on by dt, firing the clips' events on the way (to the object and its parents); a clip stops at its end.
 		internal void Advance(float dt)
 		{
 			if (!enabled) return;
@@ -87,12 +78,8 @@ namespace UnityEngine
 				float from = s.time;
 				s.time += dt * s.speed;
 				foreach (AnimationEvent e in s.clip.events)
-					if (e.time >= from && e.time < s.time) gameObject.SendMessageUpwards(e.functionName, e.stringParameter ?? (object)e.floatParameter);
-				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-				if (s.time < s.length || !s.playing) continue;
-				if (mode == WrapMode.Loop || mode == WrapMode.PingPong) s.time = s.length > 0 ? s.time % s.length : 0;
-				else if (mode == WrapMode.ClampForever) s.time = s.length;
-				else { s.playing = false; s.time = 0; }
+					if (e.time >= from && e.time < s.time) gameObject.SendMessageUpwards(e.functionName, null);
+				if (s.time >= s.length && s.playing) { s.playing = false; s.time = 0; }
 			}
 		}
 	}

@@ -11,7 +11,6 @@ namespace UnityEngine
 	public static class AudioListener
 	{
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class AudioSource : Behaviour
@@ -23,11 +22,8 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool playOnAwake = true;
-		public bool mute;
 		public bool ignoreListenerVolume;
-		public float minDistance = 1f, maxDistance = 500f;
 		public bool isPlaying { get { return playing; } }
-		public float time { get { return playedFor; } set { playedFor = value; } }
 		public void Play() { if (clip == null) return; playing = true; playedFor = 0; }
 		public void Stop() { playing = false; playedFor = 0; }
 		void Awake() { if (playOnAwake && enabled) Play(); }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = 0.02f;
 	}
 
 	public static class Debug
@@ -30,8 +29,6 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position, deltaPosition;
-		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -41,14 +38,11 @@ namespace UnityEngine
 	{
 		internal static Touch[] current = new Touch[0];
 		internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		internal static bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
-		public static Vector3 mousePosition { get; internal set; }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetMouseButton(int button) { return mouseHeld[button]; }
-		public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
-		public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
+		// A touch device has no mouse.
+		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 
 	public static class Screen

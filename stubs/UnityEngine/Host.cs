@@ -7,16 +7,14 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		internal class Invocation { public MonoBehaviour owner; public string method; public float due, repeat; }
+		internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
 		internal static List<GameObject> objects = new List<GameObject>();
-		internal static List<Object> assets = new List<Object>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Invocation> invokes = new List<Invocation>();
 		internal static List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static Dictionary<int, Queue<Touch>> fingerEvents = new Dictionary<int, Queue<Touch>>();
 		static Dictionary<int, Touch> fingers = new Dictionary<int, Touch>();
 		static List<KeyValuePair<KeyCode, bool>> keyEvents = new List<KeyValuePair<KeyCode, bool>>();
-		static List<KeyValuePair<int, bool>> mouseEvents = new List<KeyValuePair<int, bool>>();
 
 		/// Builds the named scene's objects; set by the program that loads the game.
 		public static Action<string> SceneBuilder;
@@ -64,7 +62,7 @@ namespace UnityEngine
 			foreach (Invocation i in invokes.ToArray())
 			{
 				if (i.due > Time.time || !invokes.Contains(i)) continue;
-				if (i.repeat > 0) i.due += i.repeat; else invokes.Remove(i);
+				invokes.Remove(i);
 				if (Object.Alive(i.owner) && i.owner.gameObject.active) i.owner.Send(i.method);
 			}
 			foreach (MonoBehaviour m in Behaviours())
@@ -143,7 +141,6 @@ namespace UnityEngine
 				return;
 			}
 			obj.destroyed = true;
-			assets.Remove(obj);
 		}
 
 		/// Takes an object out of the scene to serve as a prefab: it doesn't run, and Instantiate copies it.
@@ -160,14 +157,12 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear();
-			assets.Clear();
 			coroutines.Clear();
 			invokes.Clear();
 			destroyQueue.Clear();
 			fingerEvents.Clear();
 			fingers.Clear();
 			keyEvents.Clear();
-			mouseEvents.Clear();
 			Input.current = new Touch[0];
 			Input.held.Clear(); Input.down.Clear(); Input.up.Clear();
 			Time.frameCount = 0; Time.time = 0; Time.deltaTime = 0; Time.realtimeSinceStartup = 0; Time.timeScale = 1f;
@@ -181,7 +176,6 @@ namespace UnityEngine
 			Social.Forget();
 			AudioListener.volume = 1f;
 			Random.seed = 0;
-			PlayHaven.PlayHavenContentRequester.requests.Clear();
 			log.Clear();
 			errors.Clear();
 		}
@@ -191,7 +185,7 @@ namespace UnityEngine
 		{
 			Queue<Touch> q;
 			if (!fingerEvents.TryGetValue(fingerId, out q)) fingerEvents[fingerId] = q = new Queue<Touch>();
-			q.Enqueue(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1 });
+			q.Enqueue(new Touch { fingerId = fingerId, phase = phase, position = position });
 		}
 		public static void TouchBegin(int fingerId, Vector2 position) { Touch(fingerId, TouchPhase.Began, position); }
 		public static void TouchMove(int fingerId, Vector2 position) { Touch(fingerId, TouchPhase.Moved, position); }
@@ -201,7 +195,6 @@ namespace UnityEngine
 
 		public static void KeyDown(KeyCode key) { keyEvents.Add(new KeyValuePair<KeyCode, bool>(key, true)); }
 		public static void KeyUp(KeyCode key) { keyEvents.Add(new KeyValuePair<KeyCode, bool>(key, false)); }
-		public static void Mouse(int button, bool down) { mouseEvents.Add(new KeyValuePair<int, bool>(button, down)); }
 
 		/// What Game Center holds for an achievement, or -1.
 		public static double AchievementProgress(string id) { double p; return Social.progress.TryGetValue(id, out p) ? p : -1; }
@@ -235,7 +228,6 @@ namespace UnityEngine
 				}
 				else if (had) { t = last; t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; }
 				else continue;
-				t.deltaTime = Time.deltaTime;
 				fingers[id] = t;
 				now.Add(t);
 			}
@@ -248,14 +240,6 @@ namespace UnityEngine
 				keyEvents.Remove(k);
 				if (k.Value) { Input.held.Add(k.Key); Input.down.Add(k.Key); }
 				else { Input.held.Remove(k.Key); Input.up.Add(k.Key); }
-			}
-			for (int b = 0; b < 3; b++) Input.mouseDown[b] = Input.mouseUp[b] = false;
-			if (mouseEvents.Count > 0)
-			{
-				KeyValuePair<int, bool> m = mouseEvents[0];
-				mouseEvents.RemoveAt(0);
-				Input.mouseHeld[m.Key] = m.Value;
-				if (m.Value) Input.mouseDown[m.Key] = true; else Input.mouseUp[m.Key] = true;
 			}
 		}
 	}

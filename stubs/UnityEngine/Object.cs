@@ -38,7 +38,6 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
 			}
-			foreach (Object o in Host.assets) if (type.IsInstanceOfType(o) && !o.destroyed) found.Add(o);
 			return (Object[])Typed(type, found);
 		}
 
@@ -180,7 +179,6 @@ namespace UnityEngine
 		public int layer;
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool register)
 		{
@@ -226,7 +224,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
 		public Component AddComponent(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -243,12 +240,10 @@ namespace UnityEngine
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
 		public Component[] GetComponents(Type type) { return (Component[])Typed(type, components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToList()); }
 		public T[] GetComponents<T>() where T : class { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
-		public T GetComponentInChildren<T>() where T : class { return GetComponentInChildren(typeof(T)) as T; }
+		public T GetComponentInChildren<T>() where T : class { return GetComponentsInChildren(typeof(T)).FirstOrDefault() as T; }
 		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
@@ -267,7 +262,6 @@ namespace UnityEngine
 
 		public void SendMessage(string method) { SendMessage(method, null); }
 		public void SendMessage(string method, object value) { foreach (Component c in components.ToArray()) { MonoBehaviour m = c as MonoBehaviour; if (m != null) m.Send(method, value); } }
-		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null); }
 		public void SendMessageUpwards(string method, object value) { for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(method, value); }
 		public void BroadcastMessage(string method) { foreach (Transform t in transform.children.ToArray()) t.gameObject.BroadcastMessage(method); SendMessage(method); }
 		public void BroadcastMessage(string method, SendMessageOptions options) { BroadcastMessage(method); }
@@ -309,21 +303,13 @@ namespace UnityEngine
 		public AudioSource audio { get { return owner.audio; } }
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Camera camera { get { return owner.camera; } }
-		public bool CompareTag(string t) { return owner.tag == t; }
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
-		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
 		public T[] GetComponents<T>() where T : class { return owner.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() where T : class { return owner.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return owner.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : class { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string method) { owner.SendMessage(method); }
-		public void SendMessage(string method, object value) { owner.SendMessage(method, value); }
-		public void BroadcastMessage(string method) { owner.BroadcastMessage(method); }
 
 		internal virtual void Tick() { }
 		internal virtual void Wake()
@@ -367,8 +353,6 @@ namespace UnityEngine
 			return known[name] = m;
 		}
 
-		internal bool Has(string method) { return FindMethod(GetType(), method) != null; }
-
 		internal override object Send(string method, object arg = null)
 		{
 			MethodInfo m = FindMethod(GetType(), method);
@@ -410,7 +394,6 @@ namespace UnityEngine
 		public void CancelInvoke() { Host.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
 		public static void print(object message) { Debug.Log(message); }
-		public bool useGUILayout;
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

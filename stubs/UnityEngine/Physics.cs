@@ -66,15 +66,12 @@ namespace UnityEngine
 
 	public class ControllerColliderHit
 	{
-		public CharacterController controller { get; internal set; }
 		public Collider collider { get; internal set; }
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public Vector3 moveDirection { get; internal set; }
-		public float moveLength { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public class CharacterController : Collider
@@ -84,7 +81,6 @@ namespace UnityEngine
 		public float height = 2f;
 		public float slopeLimit = 45f;
 		public CollisionFlags collisionFlags { get; private set; }
-		public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
 		public Vector3 velocity { get; private set; }
 		public override Bounds bounds
 		{
@@ -104,7 +100,7 @@ namespace UnityEngine
 			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (KeyValuePair<Collider, Physics.Contact> h in hits)
 			{
-				ControllerColliderHit hit = new ControllerColliderHit { controller = this, collider = h.Key, point = h.Value.point, normal = h.Value.normal, moveDirection = motion.normalized, moveLength = motion.magnitude };
+				ControllerColliderHit hit = new ControllerColliderHit { collider = h.Key, point = h.Value.point, normal = h.Value.normal, moveDirection = motion.normalized };
 				foreach (MonoBehaviour m in GetComponents<MonoBehaviour>()) m.Send("OnControllerColliderHit", hit);
 			}
 			return collisionFlags;
@@ -132,7 +128,6 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
 			Collider own = GetComponentsInChildren<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger && c.attachedRigidbody == this);
-			Vector3 before = velocity;
 			List<KeyValuePair<Collider, Physics.Contact>> hits = new List<KeyValuePair<Collider, Physics.Contact>>();
 			if (own == null) transform.position += velocity * dt;
 			else Physics.Sweep(own, velocity * dt, hits);
@@ -147,9 +142,9 @@ namespace UnityEngine
 				for (int i = 0; i < 3; i++) if (h.Value.normal[i] != 0) velocity[i] = 0;
 				now.Add(h.Key);
 				if (touching.Contains(h.Key)) continue;
-				Collision c = new Collision { collider = h.Key, relativeVelocity = before, contacts = new[] { new ContactPoint { point = h.Value.point, normal = h.Value.normal, thisCollider = own, otherCollider = h.Key } } };
+				Collision c = new Collision { collider = h.Key, contacts = new[] { new ContactPoint { point = h.Value.point, normal = h.Value.normal } } };
 				gameObject.SendMessage("OnCollisionEnter", c);
-				h.Key.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = own, relativeVelocity = -before, contacts = c.contacts });
+				h.Key.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = own, contacts = c.contacts });
 			}
 			touching = now;
 		}
@@ -158,13 +153,11 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
@@ -193,21 +186,11 @@ namespace UnityEngine
 	public static class Physics
 	{
 		internal struct Contact { public Vector3 point, normal; }
-		public const int kDefaultRaycastLayers = ~(1 << 2);
-		public const int DefaultRaycastLayers = kDefaultRaycastLayers;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-		static HashSet<int> ignored = new HashSet<int>();
 		static HashSet<KeyValuePair<Collider, Collider>> overlapping = new HashSet<KeyValuePair<Collider, Collider>>();
 		const float Skin = 0.001f, Slop = 0.01f;
 
-		public static void IgnoreLayerCollision(int a, int b) { IgnoreLayerCollision(a, b, true); }
-		public static void IgnoreLayerCollision(int a, int b, bool ignore)
-		{
-			if (ignore) { ignored.Add(a * 32 + b); ignored.Add(b * 32 + a); }
-			else { ignored.Remove(a * 32 + b); ignored.Remove(b * 32 + a); }
-		}
-		public static bool GetIgnoreLayerCollision(int a, int b) { return ignored.Contains(a * 32 + b); }
-		internal static void Forget() { ignored.Clear(); overlapping.Clear(); }
+		internal static void Forget() { overlapping.Clear(); }
 
 		static IEnumerable<Collider> All()
 		{
@@ -220,7 +203,7 @@ namespace UnityEngine
 		internal static Collider[] Solids(Collider mover)
 		{
 			Transform root = mover is CharacterController || mover.attachedRigidbody == null ? mover.transform : mover.attachedRigidbody.transform;
-			return All().Where(c => !c.isTrigger && !c.transform.IsChildOf(root) && !GetIgnoreLayerCollision(mover.gameObject.layer, c.gameObject.layer)).ToArray();
+			return All().Where(c => !c.isTrigger && !c.transform.IsChildOf(root)).ToArray();
 		}
 
 		// Moves the collider's object by motion, one axis at a time, stopping at the first solid collider met on each.
@@ -278,7 +261,7 @@ namespace UnityEngine
 				{
 					Collider a = all[i], b = all[j];
 					if (!(a.isTrigger || b.isTrigger) || !boxes[i].Intersects(boxes[j]) || a.gameObject == b.gameObject) continue;
-					if (!(HasBody(a) || HasBody(b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+					if (!(HasBody(a) || HasBody(b))) continue;
 					if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
 					KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(a, b);
 					now.Add(pair);
@@ -328,26 +311,10 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, Mathf.Infinity); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Raycast(origin, direction, distance, kDefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, 0, distance, layerMask).Count > 0; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, Mathf.Infinity); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Raycast(origin, direction, out hit, distance, kDefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
-		{
-			List<RaycastHit> all = Cast(origin, direction, 0, distance, layerMask);
-			hit = all.FirstOrDefault();
-			return all.Count > 0;
-		}
-		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hit, distance, layerMask); }
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, kDefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { return SphereCast(origin, 0, direction, out hit, distance, layerMask); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return SphereCast(ray.origin, 0, ray.direction, out hit, distance, layerMask); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return Cast(ray.origin, ray.direction, 0, distance, layerMask).ToArray(); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, 0, distance, layerMask).ToArray(); }
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit) { return SphereCast(origin, radius, direction, out hit, Mathf.Infinity); }
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance) { return SphereCast(origin, radius, direction, out hit, distance, kDefaultRaycastLayers); }
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
 		{
 			List<RaycastHit> all = Cast(origin, direction, radius, distance, layerMask);
@@ -356,6 +323,5 @@ namespace UnityEngine
 		}
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, radius, distance, layerMask).ToArray(); }
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float distance, int layerMask) { return SphereCast(ray.origin, radius, ray.direction, out hit, distance, layerMask); }
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance, int layerMask) { return Cast(ray.origin, ray.direction, radius, distance, layerMask).ToArray(); }
 	}
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
 	{
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Material() { name = "Default-Material"; }
-		public Material(Material source) { name = source.name; colors = new Dictionary<string, Color>(source.colors); }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string property, Color value) { colors[property] = value; }
 		public Color GetColor(string property) { Color c; return colors.TryGetValue(property, out c) ? c : Color.white; }
@@ -28,10 +27,9 @@ namespace UnityEngine
 	{
 		Material own;
 		public bool enabled = true;
-		public Material sharedMaterial;
 		public Material material
 		{
-			get { if (own == null) own = sharedMaterial != null ? new Material(sharedMaterial) : new Material(); return own; }
+			get { if (own == null) own = new Material(); return own; }
 			set { own = value; }
 		}
 	}

@@ -28,9 +28,8 @@ namespace UnityEngine
 		}
 		static User user = new User();
 		internal static Dictionary<string, double> progress = new Dictionary<string, double>();
-		internal static int achievementsShown;
 		public static ILocalUser localUser { get { return user; } }
-		internal static void Forget() { user = new User(); progress.Clear(); achievementsShown = 0; }
+		internal static void Forget() { user = new User(); progress.Clear(); }
 
 		public static void ReportProgress(string achievementID, double percent, Action<bool> callback)
 		{
@@ -44,7 +43,7 @@ namespace UnityEngine
 		{
 			callback(progress.Select(p => (IAchievement)new Achievement { id = p.Key, percentCompleted = p.Value }).ToArray());
 		}
-		public static void ShowAchievementsUI() { achievementsShown++; Host.Print("Game Center: achievements shown"); }
+		public static void ShowAchievementsUI() { Host.Print("Game Center: achievements shown"); }
 		public static void ShowLeaderboardUI() { Host.Print("Game Center: leaderboard shown"); }
 	}
 }

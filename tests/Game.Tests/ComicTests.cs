@@ -12,7 +12,7 @@ public class ComicTests : Scene
 		Assert.True(pages.IsPlaying("Comic01_Page1"));
 		Swipe(0.3f, 0.5f, 0.8f, 0.5f);
 		Run(0.5f);
-		Assert.True(pages["Comic01_Page1"].speed > 1f || pages.IsPlaying("Comic01_Page2"));
+		Assert.True(pages.IsPlaying("Comic01_Page2"));
 		Run(1.5f);
 		Assert.True(pages.IsPlaying("Comic01_Page2"));
 		Swipe(0.3f, 0.5f, 0.8f, 0.5f);

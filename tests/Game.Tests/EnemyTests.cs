@@ -112,7 +112,7 @@ public class EnemyTests : Scene
 		Room(() => knight = Enemies.BombKnight(150, 15, 0));
 		Invulnerable();
 		Run(1f);
-		Assert.True(knight.myBomb.lit || knight.myBomb.exploding || knight.myBomb.fires[0].gameObject.active);
+		Assert.True(knight.myBomb.lit);
 		Run(2f);
 		Assert.Contains(knight.myBomb.fires, f => f.hasHitGround);
 		for (int i = 0; i < 40 && knight.State != EnemyState.Dead; i++)
@@ -276,7 +276,7 @@ public class MoreEnemyTests : Scene
 		EnemyTower tower = null;
 		Room(() => tower = Enemies.Tower(150, 20, 0));
 		Run(2f);
-		Assert.True(ShotsHandler.Instance.activeProjectiles.Count > 0 || Host.log.Exists(l => l.StartsWith("AllocateProjectile")));
+		Assert.NotEmpty(ShotsHandler.Instance.activeProjectiles);
 		Assert.NotEqual(150, tower.transform.position.x, 0);
 		EnemyTowerPart standard = tower.parts.Find(p => !p.cannon);
 		SliceAt(standard.transform.position);

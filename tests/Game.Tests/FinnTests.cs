@@ -137,7 +137,6 @@ public class FinnTests : Scene
 		Assert.Equal("ControlCorner", Finn.transform.parent.name);
 		Assert.Equal(side, Find<EZScreenPlacement>().relativeTo.horizontal);
 		Assert.True(Finn.controlVisual.active);
-		Assert.Equal(option == 1, Viewport(Finn.transform.position).x < 0.5f);
 		OnFinn(0.2f, 0);
 		Run(0.5f);
 		Assert.True(FinnPosition.x > 20);

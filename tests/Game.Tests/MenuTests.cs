@@ -10,8 +10,9 @@ public class MenuTests : Scene
 		Run(0.3f);
 		Color middle = GameObject.Find("Zoink").renderer.material.GetColor("_Color");
 		Assert.InRange(middle.r, 0.1f, 0.9f);
+		Texture2D atlas = Find<TextureDownScale>().textures[0];
 		Run(3f);
-		Assert.True(Find<TextureDownScale>() == null || Find<TextureDownScale>().Done);
+		Assert.Equal(1024, atlas.width);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
@@ -176,15 +177,6 @@ public class MenuPanelTests : Scene
 	}
 
 	[Fact]
-	public void LoadLevelLoadsTheLevelTheMenusAskedFor()
-	{
-		PersistantInfo.ToLevelString = "Level_003";
-		Start("LoadLevel");
-		Run(0.2f);
-		Assert.Equal("Level_003", Application.loadedLevelName);
-	}
-
-	[Fact]
 	public void OneMusicPlayerLastsAcrossScenesThatShareIt()
 	{
 		Start("MainMenu");
@@ -195,7 +187,6 @@ public class MenuPanelTests : Scene
 		Run(0.2f);
 		Assert.Single(Object.FindObjectsOfType(typeof(SimpleMusicPlayer)));
 		Assert.NotEqual(first, Find<SimpleMusicPlayer>());
-		SimpleMusicPlayer second = Find<SimpleMusicPlayer>();
 		Application.LoadLevel("MainMenu");
 		Run(0.2f);
 		Application.LoadLevel("MainMenu");

@@ -123,13 +123,6 @@ public abstract class Scene : IDisposable
 		Run(0.1f);
 	}
 
-	protected static void Tap(float x, float y)
-	{
-		Host.TouchBegin(0, Host.Screen(x, y));
-		Host.TouchEnd(0, Host.Screen(x, y));
-		Run(0.1f);
-	}
-
 	protected static int Saved(PersistantData.Save key) { int v; PersistantData.Instance.GetData(key, out v); return v; }
 
 	protected static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }

@@ -12,7 +12,7 @@ public static class NewTime {
 
 	public static void Reset()
 	{
-		start = Time.realtimeSinceStartup;
+		Init();
 	}
 
 	public static float TotalTime

@@ -7,7 +7,6 @@ public class LevelButtonControl : MonoBehaviour
 	public string levelName;
 	public MapMenuControl menu;
 
-	// A level opens once the guest of the level before it is rescued.
 	void Start()
 	{
 		IsOpened = index <= 1 || SettingsContainer.GetGuestRescuedState(index - 1) > 0;

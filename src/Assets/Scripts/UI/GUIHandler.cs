@@ -69,11 +69,7 @@ public class GUIHandler : MonoBehaviour {
 	#region Fades and loading
 	public float TriggerGameOverAnim()
 	{
-		if (!gameOverAnim)
-			return 0;
 		gameOverAnim.SetActiveRecursively(true);
-		if (!gameOverAnim.animation || !gameOverAnim.animation.clip)
-			return 0;
 		gameOverAnim.animation.Play();
 		return gameOverAnim.animation.clip.length;
 	}
@@ -100,8 +96,6 @@ public class GUIHandler : MonoBehaviour {
 
 	IEnumerator Fade(Color from, Color to, float time, bool stayOn)
 	{
-		if (!fadePlane)
-			yield break;
 		fadePlane.active = true;
 		float start = Time.realtimeSinceStartup;
 		while (Time.realtimeSinceStartup - start < time)
@@ -133,13 +127,6 @@ public class GUIHandler : MonoBehaviour {
 	// Moves a copy of the icon (or the object itself) between two viewport points in real time.
 	IEnumerator Fly(GameObject icon, bool copy, Vector3 from, Vector3 to, float time)
 	{
-		if (!icon)
-		{
-			float wait = Time.realtimeSinceStartup;
-			while (Time.realtimeSinceStartup - wait < time)
-				yield return null;
-			yield break;
-		}
 		GameObject moving = copy ? (GameObject)Instantiate(icon) : icon;
 		moving.SetActiveRecursively(true);
 		float z = moving.transform.position.z;
@@ -159,12 +146,12 @@ public class GUIHandler : MonoBehaviour {
 
 	Vector3 BackpackViewport
 	{
-		get { return backpack ? Camera.main.WorldToViewportPoint(backpack.position) : new Vector3(0.9f, 0.9f, 0); }
+		get { return Camera.main.WorldToViewportPoint(backpack.position); }
 	}
 
 	public IEnumerator HeartToLife(Vector3 viewportPos)
 	{
-		Vector3 to = lifeIcons.Length > 0 ? Camera.main.WorldToViewportPoint(lifeIcons[0].transform.position) : new Vector3(0.1f, 0.9f, 0);
+		Vector3 to = Camera.main.WorldToViewportPoint(lifeIcons[0].transform.position);
 		yield return StartCoroutine(Fly(heartIcon, true, viewportPos, to, iconFlightTime));
 		FinnMovement finn = FinnMovement.Instance;
 		finn.Health = Mathf.Min(finn.Health + 1, NumberOfLives);
@@ -173,8 +160,7 @@ public class GUIHandler : MonoBehaviour {
 
 	public IEnumerator BonusToBackpack(Vector3 viewportPos, ComboType type)
 	{
-		GameObject icon = bonusIcons != null && (int)type < bonusIcons.Length ? bonusIcons[(int)type] : null;
-		yield return StartCoroutine(Fly(icon, true, viewportPos, BackpackViewport, iconFlightTime));
+		yield return StartCoroutine(Fly(bonusIcons[(int)type], true, viewportPos, BackpackViewport, iconFlightTime));
 	}
 
 	public IEnumerator JunkGroupToBackpack(Vector3 viewportPos, int diamonds, int fruits, int metal, int candy, int soulless)
@@ -183,7 +169,7 @@ public class GUIHandler : MonoBehaviour {
 		for (int i = 0; i < counts.Length; i++)
 		{
 			if (counts[i] > 0)
-				StartCoroutine(Fly(JunkIcon((PickupType)i), true, viewportPos, BackpackViewport, iconFlightTime));
+				StartCoroutine(Fly(junkIcons[i], true, viewportPos, BackpackViewport, iconFlightTime));
 		}
 		yield return null;
 	}
@@ -195,14 +181,8 @@ public class GUIHandler : MonoBehaviour {
 
 	public IEnumerator JunkToPosition(PickupType type)
 	{
-		SpriteText text = Text(totalTexts, type);
-		Vector3 to = text ? Camera.main.WorldToViewportPoint(text.transform.position) : BackpackViewport;
-		yield return StartCoroutine(Fly(JunkIcon(type), true, new Vector3(0.5f, 0.5f, 0), to, iconFlightTime));
-	}
-
-	GameObject JunkIcon(PickupType type)
-	{
-		return junkIcons != null && (int)type < junkIcons.Length ? junkIcons[(int)type] : null;
+		Vector3 to = Camera.main.WorldToViewportPoint(totalTexts[(int)type].transform.position);
+		yield return StartCoroutine(Fly(junkIcons[(int)type], true, new Vector3(0.5f, 0.5f, 0), to, iconFlightTime));
 	}
 	#endregion
 
@@ -221,29 +201,19 @@ public class GUIHandler : MonoBehaviour {
 	{
 		shown[(int)type] = total;
 		target[(int)type] = total + thisLevel;
-		SpriteText level = Text(levelTexts, type);
-		if (level)
-			level.Text = thisLevel.ToString();
+		levelTexts[(int)type].Text = thisLevel.ToString();
 		UpdateCountup(type, total);
 	}
 
 	public void UpdateCountup(PickupType type, int total)
 	{
 		shown[(int)type] = total;
-		SpriteText text = Text(totalTexts, type);
-		if (text)
-			text.Text = total.ToString();
-	}
-
-	static SpriteText Text(SpriteText[] texts, PickupType type)
-	{
-		return texts != null && (int)type < texts.Length ? texts[(int)type] : null;
+		totalTexts[(int)type].Text = total.ToString();
 	}
 
 	public void PlayPickupSound(PickupType type)
 	{
-		if (pickupSounds != null && (int)type < pickupSounds.Length)
-			SoundPlayer.PlayAtPoint(pickupSounds[(int)type], transform.position);
+		SoundPlayer.PlayAtPoint(pickupSounds[(int)type], transform.position);
 	}
 	#endregion
 }
