@@ -58,18 +58,19 @@ public static class Bosses
 			a.sounds.damage = Build.Clip("AshDamage", 0.5f);
 			a.sounds.pause = Build.Clip("AshPause", 0.5f);
 			a.sounds.pauseLoop = Build.Clip("AshPauseLoop", 1f);
-			a.stages = new[] { Stage("Intro", 0, 0, 0), Stage("Verse", 3, 30, 20), Stage("Chorus", 4, 40, 25) };
+			a.stages = new[] { Stage("Intro", 0, 0, 0), Stage("Verse", 3, 300, 20), Stage("Chorus", 4, 320, 25) };
 			a.junkValue.candy = 5;
 			a.junkValue.metal = 3;
 		});
 		amplifier.ash = ash;
-		GameObject button = Enemies.Enemy("WindButton", null, 150, 15, "Destroyable", 16);
+		// The wind button hangs up the tower: Finn glides up to it on Ash's wind, and dropping below its zone turns it back on.
+		GameObject button = Enemies.Enemy("WindButton", null, 150, 80, "Destroyable", 16);
 		Build.Add<Button>(button, b =>
 		{
 			b.ash = ash;
-			b.zone = Build.Box(Build.Obj("WindButtonZone", null, 150, -100), 40, 20, true);
+			b.zone = Build.Box(Build.Obj("WindButtonZone", null, 150, 55), 100, 10, true);
 			b.wind = Build.Obj("ButtonWind", button.transform);
-			b.ceiling = Build.Obj("Ceiling", null, 150, 200);
+			b.ceiling = Level.Block("Ceiling", 0, 290, 400, 20);
 			b.nextButtonCeiling = Build.Obj("NextCeiling", null, 150, 400);
 		});
 	}

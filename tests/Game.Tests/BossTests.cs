@@ -39,18 +39,39 @@ public class BossTests : Scene
 		Play(3f);
 		Assert.Equal("Chorus", ash.currentStage.name);
 		SliceAt(amp.transform.position);
-		Play(30f);
+		// Ash stops attacking when he falls.
+		Play(4f);
+		Assert.Empty(ShotsHandler.Instance.activeProjectiles);
+		Play(26f);
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(42));
 		Assert.Equal("MapMenu", Application.loadedLevelName);
 	}
 
 	[Fact]
-	public void SlicingAWindButtonTurnsItsWindOff()
+	public void AWindButtonSlicedFromAboveItsZoneStopsAshUntilFinnDropsBelowIt()
 	{
 		StartFight("Boss_01");
-		Assert.NotNull(GameObject.Find("ButtonWind"));
+		Ash ash = Find<Ash>();
+		SliceAt(Find<Amplifier>().transform.position);
+		Play(4f);
+		// Finn glides up on Ash's wind, above the button's zone.
+		TapFinn();
+		OnFinn(0, 0.2f);
+		Run(0.2f);
+		OnFinn(0, 0.2f);
+		Run(0.3f);
+		TapFinn();
 		SliceAt(GameObject.Find("WindButton").transform.position);
 		Assert.Null(GameObject.Find("ButtonWind"));
+		Vector3 frozen = ash.transform.localPosition;
+		Run(0.5f);
+		Assert.Equal(frozen, ash.transform.localPosition);
+		for (int i = 0; i < 100 && GameObject.Find("ButtonWind") == null; i++)
+			Run(0.1f);
+		Assert.NotNull(GameObject.Find("ButtonWind"));
+		Run(3.5f);
+		Assert.NotEqual(frozen, ash.transform.localPosition);
+		Assert.NotEmpty(ShotsHandler.Instance.activeProjectiles);
 	}
 
 	[Fact]

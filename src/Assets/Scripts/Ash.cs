@@ -162,6 +162,7 @@ public class Ash : EnemyScript {
 		
 		if (System.Array.IndexOf(stages, currentStage) >= stages.Length-1)
 		{
+			StopAllCoroutines();
 			StartCoroutine(Die());
 			musicPlayer.clip = winMusic;
 			musicPlayer.Play();
@@ -495,5 +496,11 @@ public class Ash : EnemyScript {
 	
 	public void GetInvulnerable()
 	{
+		if (!vulnerable)
+			return;
+		activeButton = null;
+		vulnerable = false;
+		moving = true;
+		StartCoroutine(AttackLoop());
 	}
 }
