@@ -3,13 +3,14 @@ using UnityEngine;
 // The boss fights, each on a floor of its own with Finn, the HUD and the loot count at the end.
 public static class Bosses
 {
-	static GUIHandler Arena(float width, float height)
+	// The arena's ground has its top at floor; Finn starts at finnY.
+	static GUIHandler Arena(float width, float height, float finnY = 20, float floor = 0)
 	{
-		FinnMovement finn = Level.Finn(0, 20);
-		GUIHandler hud = Level.Common(finn, 0, 20, new Bounds(new Vector3(0, height / 2 - 20, 0), new Vector3(width, height, 1000)));
-		Level.Block("Ground", 0, -10, width, 20);
-		Level.Block("WallLeft", -width / 2, height / 2, 20, height);
-		Level.Block("WallRight", width / 2, height / 2, 20, height);
+		FinnMovement finn = Level.Finn(0, finnY);
+		GUIHandler hud = Level.Common(finn, 0, finnY, new Bounds(new Vector3(0, floor + height / 2 - 20, 0), new Vector3(width, height, 1000)));
+		Level.Block("Ground", 0, floor - 10, width, 20);
+		Level.Block("WallLeft", -width / 2, floor + height / 2, 20, height);
+		Level.Block("WallRight", width / 2, floor + height / 2, 20, height);
 		EndLevelTrigger end = Build.Obj("LevelEnd").AddComponent<EndLevelTrigger>();
 		end.sounds.scoring = Build.Clip("Scoring", 1f);
 		return hud;
@@ -120,8 +121,9 @@ public static class Bosses
 	// and slicing his drums takes his health stage by stage; then the princess's frozen guest ends the level.
 	public static void IceKing()
 	{
-		Arena(600, 300);
-		GameObject boss = Build.Obj("IceBoss", null, 120, 0);
+		// The floor is where the princess comes to rest (IceKingSettings.SpawnPrincess).
+		Arena(600, 300, -115, -135);
+		GameObject boss = Build.Obj("IceBoss", null, 120, -135);
 		GameObject bus = Build.Obj("IceBussBoss", boss.transform);
 		Animation carAnim = Build.Anim(bus, false, "IdleBuss", 1f, "DoorOpen", 1.5f);
 		GameObject cube = Build.Obj("IceCube", boss.transform, 0, 50);
@@ -280,7 +282,7 @@ public static class Bosses
 	// with sound waves and lemons, and one's attack hitting the other deals damage.
 	public static void Lemongrab()
 	{
-		Arena(600, 300);
+		Arena(600, 300, 120);
 		Level.Block("Floor", 40, 100, 160, 20);
 		Level.Block("FloorWall", 125, 116, 10, 12);
 		GameObject intro = Build.Obj("Ambush", null, 60, 130);
@@ -307,15 +309,16 @@ public static class Bosses
 		{
 			s.stages = new LemongrabSettings.Stage[4];
 			for (int i = 0; i < 4; i++)
-				s.stages[i] = new LemongrabSettings.Stage { name = "Stage" + i, moveSpeed = 40, lemonCooldown = 1, swordCooldown = 1, lemonAttacksBeforeSword = 1, lemonsPerAttack = 2, lemonSpeed = 60, damagePause = 1, chargeTime = 0.5f, lemonPause = 0.5f, pauseAfterAttack = 0.5f, music = Build.Clip("LemonMusic" + i, 20) };
+				s.stages[i] = new LemongrabSettings.Stage { name = "Stage" + i, moveSpeed = 40, lemonCooldown = 2, swordCooldown = 1, lemonAttacksBeforeSword = 1, lemonsPerAttack = 2, lemonSpeed = 60, damagePause = 1, chargeTime = 0.5f, lemonPause = 0.5f, pauseAfterAttack = 0.5f, music = Build.Clip("LemonMusic" + i, 20) };
 			s.endDialog = Menus.Dialog("LemongrabEnd", null, "Unacceptable...");
 			s.musicPlayer = Build.Obj("LemonMusic").AddComponent<AudioSource>();
 			s.musicPlayer.playOnAwake = false;
 			s.winMusic = Build.Clip("WinMusic", 10);
 		});
 		Build.Add<SkydiveTrigger>(sky, t => { t.lemonGrabs = settings; t.framing = new[] { frame }; });
-		Earl("Lemongrab", lemons.transform, -15, -40, 1, EarlOfLemongrab.AttackStyle.LemonThrow);
-		Earl("Lemongrab2", lemons.transform, 15, 40, -1, EarlOfLemongrab.AttackStyle.None);
+		// Side by side, so that most throws fly past the other one before one of them hits it.
+		Earl("Lemongrab", lemons.transform, 15, 80, 1, EarlOfLemongrab.AttackStyle.LemonThrow);
+		Earl("Lemongrab2", lemons.transform, 55, 80, -1, EarlOfLemongrab.AttackStyle.None);
 	}
 
 	static EarlOfLemongrab Earl(string name, Transform parent, float x, float y, float facing, EarlOfLemongrab.AttackStyle style)
@@ -332,6 +335,7 @@ public static class Bosses
 			e.sword = Build.Obj("Sword", e.swordPivot.transform, 10, 0);
 			e.soundWave = Build.Obj(name + "SoundWave", go.transform);
 			Build.Box(e.soundWave, 10, 20, true);
+			e.soundWave.AddComponent<Hurter>();
 			e.rockShot = Build.Obj(name + "RockShot", go.transform);
 			Build.Add<SphereCollider>(e.rockShot, c => { c.radius = 6; c.isTrigger = true; });
 			e.soundWaveSpeed = 150;

@@ -119,7 +119,10 @@ public class BossTests : Scene
 		}
 		Play(6f);
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(44));
+		// She comes to rest on the floor, in view.
 		FrozenGuest princess = settings.princessBubblegum;
+		Play(3f);
+		Assert.InRange(Camera.main.WorldToViewportPoint(princess.transform.position).y, 0f, 1f);
 		for (int i = 0; i < 3; i++)
 			SliceAt(princess.transform.position, 0.1f);
 		Play(20f);
@@ -157,11 +160,10 @@ public class BossTests : Scene
 	}
 
 	// Finn walks into the Lemongrabs' ambush, then jumps over the wall into the skydive that starts the fight.
-	static FinnMovement Ambushed(System.Action more = null)
+	static FinnMovement Ambushed()
 	{
-		StartFight("Boss_03", more);
+		StartFight("Boss_03");
 		FinnMovement finn = FinnMovement.Instance;
-		finn.charControllerRef.transform.position = new Vector3(20, 120, 0);
 		Vector3 at = Camera.main.WorldToViewportPoint(finn.charControllerRef.transform.position);
 		Swipe(at.x, at.y, at.x + 0.25f, at.y);
 		for (int i = 0; i < 40 && !finn.IsSkydiving; i++)
@@ -175,6 +177,8 @@ public class BossTests : Scene
 				Swipe(at.x, at.y, at.x + 0.25f, at.y);
 			}
 		}
+		// The ambush's dialogs were played through.
+		Assert.True(DialogContainer.skipDialog);
 		Assert.True(finn.IsSkydiving);
 		Assert.True(Find<LoopingParallax>().enabled);
 		return finn;
@@ -183,30 +187,37 @@ public class BossTests : Scene
 	[Fact]
 	public void MissedLemonsGoBackToThePool()
 	{
-		// The second Lemongrab is too far for the first one's throws to reach, so lemons keep coming.
-		FinnMovement finn = Ambushed(() => GameObject.Find("Lemongrab2").transform.localPosition += new Vector3(120, 0, 0));
-		for (int i = 0; i < 80; i++)
+		FinnMovement finn = Ambushed();
+		int thrown = 0;
+		System.Collections.Generic.List<Lemon> seen = new System.Collections.Generic.List<Lemon>();
+		for (int i = 0; i < 120 && SettingsContainer.GetGuestRescuedState(43) == 0; i++)
 		{
 			Play(0.5f);
+			thrown += LemonHandler.Instance.ActiveList.FindAll(l => !seen.Contains(l)).Count;
+			seen = new System.Collections.Generic.List<Lemon>(LemonHandler.Instance.ActiveList);
 			// Finn is elsewhere by the time the lemons fall.
-			if (LemonHandler.Instance.ActiveList.Count > 0)
+			if (seen.Count > 0)
 				finn.charControllerRef.transform.position += new Vector3(i % 2 == 0 ? 60 : -60, 0, 0);
 		}
-		Assert.True(Host.log.FindAll(l => l.StartsWith("nonActiveLemons:")).Count > 6);
-		Assert.True(LemonHandler.Instance.ActiveList.Count <= 2);
+		Assert.True(thrown > LemonHandler.Instance.numberOfLemons);
 	}
 
 	[Fact]
-	public void TheLemongrabsHurtEachOtherUntilGuest43IsSaved()
+	public void TheLemongrabsThrowLemonsSwingSoundWavesAndHurtEachOtherUntilGuest43IsSaved()
 	{
-		FinnMovement finn = Ambushed();
+		Ambushed();
+		bool lemons = false, waves = false;
 		for (int i = 0; i < 240 && SettingsContainer.GetGuestRescuedState(43) == 0; i++)
 		{
 			foreach (Lemon lemon in LemonHandler.Instance.ActiveList.ToArray())
 				if (Camera.main.WorldToViewportPoint(lemon.transform.position).y < 1f)
 					SliceAt(lemon.transform.position);
+			lemons |= LemonHandler.Instance.ActiveList.Count > 0;
+			waves |= GameObject.Find("LemongrabSoundWave") != null || GameObject.Find("Lemongrab2SoundWave") != null;
 			Play(0.5f);
 		}
+		Assert.True(lemons);
+		Assert.True(waves);
 		Assert.Equal(1, SettingsContainer.GetGuestRescuedState(43));
 		Play(20f);
 		Assert.Equal("MapMenu", Application.loadedLevelName);
