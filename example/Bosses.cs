@@ -65,7 +65,7 @@ public static class Bosses
 		});
 		amplifier.ash = ash;
 		// The wind button hangs up the tower: Finn glides up to it on Ash's wind, and dropping below its zone turns it back on.
-		GameObject button = Enemies.Enemy("WindButton", null, 150, 80, "Destroyable", 16);
+		GameObject button = Enemies.Enemy("WindButton", null, 150, 150, "Destroyable", 16);
 		Build.Add<Button>(button, b =>
 		{
 			b.ash = ash;

@@ -47,7 +47,9 @@ public static class Program
 				Wait(F(w[1]));
 				break;
 			case "tap":
+				// A finger rests a moment before it lifts.
 				Host.TouchBegin(0, Host.Screen(F(w[1]), F(w[2])));
+				Wait(0.1f);
 				Host.TouchEnd(0, Host.Screen(F(w[1]), F(w[2])));
 				Wait(0.1f);
 				break;
@@ -86,15 +88,22 @@ public static class Program
 		Wait((steps + 3) / 30f);
 	}
 
+	// Where a point of the level shows, in the viewport coordinates that tap and swipe take.
+	static string OnScreen(Vector3 world)
+	{
+		Vector3 v = Camera.main.WorldToViewportPoint(world);
+		return ", on screen at " + v.x.ToString("F2", CultureInfo.InvariantCulture) + " " + v.y.ToString("F2", CultureInfo.InvariantCulture);
+	}
+
 	static void Show()
 	{
 		Console.WriteLine("Scene: " + Application.loadedLevelName);
 		FinnMovement finn = FinnMovement.Instance;
 		if (finn)
-			Console.WriteLine("Finn: at " + finn.charControllerRef.transform.position + ", health " + finn.Health
+			Console.WriteLine("Finn: at " + finn.charControllerRef.transform.position + OnScreen(finn.transform.position) + ", health " + finn.Health
 				+ ", junk d" + finn.CollectedDiamond + " f" + finn.CollectedFruit + " m" + finn.CollectedMetal + " c" + finn.CollectedCandy + " s" + finn.CollectedSoulless);
 		foreach (EnemyScript e in UnityEngine.Object.FindObjectsOfType(typeof(EnemyScript)))
-			Console.WriteLine("Enemy " + e.name + ": " + e.State);
+			Console.WriteLine("Enemy " + e.name + ": " + e.State + OnScreen(e.transform.position));
 		foreach (PersistantData.Save s in Enum.GetValues(typeof(PersistantData.Save)).Cast<PersistantData.Save>().Skip(1))
 		{
 			string text;
