@@ -81,42 +81,6 @@ public static class Bosses
 		return new Ash.AshSettings { name = name, numberOfShots = shots, timeBetweenShots = 0.3f, timeBetweenSalves = 1f, blowPower = blowPower, maxBlowSpeed = 40, soloLength = 4, breakLength = 2, ascendSpeed = ascendSpeed, music = Build.Clip("Ash" + name, 20), moveSpeed = 0.3f };
 	}
 
-	// The Hydra: its heads fire lasers; a cut head grows back with another; once all have grown it falls and dies.
-	public static void Hydra()
-	{
-		Arena(400, 300);
-		GameObject body = Enemies.Enemy("Hydra", null, 0, 130, "SliceOnly", 30);
-		body.GetComponent<Rigidbody>().isKinematic = false;
-		body.GetComponent<Rigidbody>().useGravity = false;
-		GameObject head = Build.Obj("HydraHead", body.transform, 40, 0);
-		GameObject neck = Build.Obj("Neck", head.transform, 10, 0);
-		neck.layer = Level.Layer("Destroyable");
-		BoxCollider neckCollider = Build.Box(neck, 16, 16, true);
-		HydraHead headScript = Build.Add<HydraHead>(head, h =>
-		{
-			h.normal = Build.Obj("HeadNormal", head.transform);
-			Build.Anim(h.normal, false, "HydraHeadGrow", 0.5f);
-			h.sliced = Build.Obj("HeadSliced", head.transform);
-			Build.Anim(h.sliced, false, "HeadSliced 1", 0.5f);
-			h.neck = neckCollider;
-			h.slicedNeck = Build.Obj("SlicedNeck", head.transform).transform;
-			h.head = Build.Obj("Mouth", head.transform, 20, 0).transform;
-			h.timeFromFullRegrowToLaser = 0.5f;
-			h.gravity = 0.5f;
-		});
-		Build.Add<HydraGroup>(body, g =>
-		{
-			g.normal = Build.Obj("BodyNormal", body.transform);
-			g.maxHeads = 4;
-			g.startHeads = 2;
-			g.headExample = headScript;
-			g.timeUntouchedBeforeRegrow = 1f;
-			g.spinSpeed = 20;
-			g.gravity = 200;
-			g.junkValue.soulless = 5;
-		});
-	}
-
 	// The Ice King's bus: ice attacks and penguins; a penguin knocked into the king drops his barrier,
 	// and slicing his drums takes his health stage by stage; then the princess's frozen guest ends the level.
 	public static void IceKing()

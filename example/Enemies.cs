@@ -124,10 +124,11 @@ public static class Enemies
 
 	public static Tumbleweed Tumbleweed(float x, float y, float triggerX)
 	{
+		// Its touch box reaches past its controller, so that it meets Finn before it bounces off him.
 		Tumbleweed t = One<Tumbleweed>("Tumbleweed", x, y, triggerX, w =>
 		{
 			w.data.startSpeed = 60; w.data.gravity = -5; w.data.knockPower = 1; w.data.maxKnockSpeed = 200;
-		});
+		}, "Destroyable", 24);
 		Build.Add<CharacterController>(t.gameObject, c => { c.radius = 8; c.height = 16; });
 		return t;
 	}
@@ -260,11 +261,11 @@ public static class Enemies
 		{
 			e.specializedDataHolder.moveTime = 0.5f; e.specializedDataHolder.chargeLength = 10; e.specializedDataHolder.chargeTime = 0.3f; e.specializedDataHolder.attackTime = 0.5f;
 		});
-		f.transform.parent.GetComponent<EnemyGroup>().followCamOffset = new Vector3(60, 40, 100);
+		f.transform.parent.GetComponent<EnemyGroup>().followCamOffset = new Vector3(60, 40, 0);
 		return f;
 	}
 
-	// A log standing on its end: a slice drops it, and while it falls it crushes what is under it.
+	// A log standing on its end: a slice drops it, and while it falls it crushes what is under it; it comes to lie low enough to jump over.
 	public static LogBehaviour Log(float x, float y)
 	{
 		GameObject go = Enemy("Log", null, x, y, "Destroyable", 12);
@@ -280,7 +281,7 @@ public static class Enemies
 		log.collision = solid.collider;
 		log.hurter = crush.collider;
 		log.specializedDataHolder.targetToMove = body.transform;
-		log.specializedDataHolder.targetPosition = Build.Obj("LogDown", null, x + 40, 10).transform;
+		log.specializedDataHolder.targetPosition = Build.Obj("LogDown", null, x + 40, -10).transform;
 		log.specializedDataHolder.movingTime = 0.5f;
 		return log;
 	}
@@ -291,6 +292,41 @@ public static class Enemies
 		HandBehaviour hand = go.AddComponent<HandBehaviour>();
 		Looks(hand);
 		return hand;
+	}
+
+	// The Hydra, a big enemy of a level: its heads fire lasers; a cut head grows back with another; once all have grown it falls and dies.
+	public static HydraGroup Hydra(float x, float y)
+	{
+		GameObject body = Enemy("Hydra", null, x, y, "SliceOnly", 30);
+		body.rigidbody.isKinematic = false;
+		body.rigidbody.useGravity = false;
+		GameObject head = Build.Obj("HydraHead", body.transform, 40, 0);
+		HydraHead headScript = Build.Add<HydraHead>(head, h =>
+		{
+			h.normal = Build.Obj("HeadNormal", head.transform);
+			Build.Anim(h.normal, false, "HydraHeadGrow", 0.5f);
+			// The neck is part of the head's look, so that a hidden head has none.
+			GameObject neck = Build.Obj("Neck", h.normal.transform, 10, 0);
+			neck.layer = LayerMask.NameToLayer("Destroyable");
+			h.neck = Build.Box(neck, 16, 16, true);
+			h.sliced = Build.Obj("HeadSliced", head.transform);
+			Build.Anim(h.sliced, false, "HeadSliced 1", 0.5f);
+			h.slicedNeck = Build.Obj("SlicedNeck", head.transform).transform;
+			h.head = Build.Obj("Mouth", head.transform, 20, 0).transform;
+			h.timeFromFullRegrowToLaser = 0.5f;
+			h.gravity = 0.5f;
+		});
+		return Build.Add<HydraGroup>(body, g =>
+		{
+			g.normal = Build.Obj("BodyNormal", body.transform);
+			g.maxHeads = 4;
+			g.startHeads = 2;
+			g.headExample = headScript;
+			g.timeUntouchedBeforeRegrow = 1f;
+			g.spinSpeed = 20;
+			g.gravity = 200;
+			g.junkValue.soulless = 5;
+		});
 	}
 
 	// A tower of parts that walks and fires from its cannons; a sliced part is replaced by a new one.

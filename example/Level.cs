@@ -198,8 +198,8 @@ public static class Level
 		return hud;
 	}
 
-	// The one level layout: ground and walls, a ledge, spikes, a heart, a group of enemies, a drop to fall out of,
-	// and the frozen guest at the end.
+	// The level layout: ground and walls, a ledge, spikes, a heart, a group of enemies, a drop to fall out of,
+	// and the frozen guest at the end. Each level number from 2 puts one more enemy type or level objects at Group1's place.
 	public static void Layout(string name)
 	{
 		int number = int.Parse(name.Substring("Level_".Length));
@@ -222,13 +222,98 @@ public static class Level
 		Build.Add<SphereCollider>(heart, s => { s.radius = 8; s.isTrigger = true; });
 		Build.Obj("HeartSprite", heart.transform);
 		Build.Add<HeartPickup>(heart, h => h.pickupSound = Build.Clip("HeartPickup", 0.3f));
-		Enemies.StaticGroup("Group1", 200, 40).enemies[0].forceCameraRight = true;
+		if (number < AtGroup1.Length && AtGroup1[number] != null)
+			AtGroup1[number]();
+		else
+			Bats();
 		GameObject zone = Build.Obj("HighCamera", null, 300, 100);
 		Build.Box(zone, 100, 200, true);
 		Build.Add<CameraTrigger>(zone, c => { c.enterOffset = new Vector3(0, -60, 0); c.smoothTimeEnter = c.smoothTimeExit = 0.5f; c.smoothCurveEnter = c.smoothCurveExit = Build.Curve(0, 0, 1, 1); c.onExit = CameraTrigger.CameraTriggerVariants.RevertToOriginal; });
 		Build.Add<Parallaxer>(Build.Obj("Hills", null, 0, 50, 50), p => { p.camReference = Camera.main; p.layerScale = 0.5f; p.discardY = true; });
 		Build.Obj("Sky").AddComponent<AttachBackgroundToMainCam>();
 		FrozenGuest("Guest", 1000, 20, number, number == 0 ? "Comic02" : "");
+	}
+
+	static void Bats()
+	{
+		Enemies.StaticGroup("Group1", 200, 40).enemies[0].forceCameraRight = true;
+	}
+
+	// What each level number holds at Group1's place; Level_001 and the numbers past these have the bats.
+	static readonly System.Action[] AtGroup1 =
+	{
+		Tutorial,
+		null,
+		() => Enemies.BombKnight(220, 15, 140),
+		() => Enemies.Avoider(200, 80, 140),
+		() => Enemies.Bouncers("Group1", 200, 60, 3, 140).groupGravity = new Vector3(0, -100, 0),
+		() => Enemies.RobotPogo(200, 40, 140),
+		() => Enemies.Ghost(200, 60),
+		() => Enemies.Spider(200, 100, 200),
+		() => Enemies.LaserTurret(200, 10, 140),
+		() => Enemies.Tumbleweed(250, 20, 140),
+		() => Enemies.Pather(200, 40, 140),
+		() => Enemies.Spinner(200, 40, 140),
+		() => Enemies.Diver(300, 40, 140),
+		() => Enemies.Log(200, 20),
+		() => Enemies.Hand(200, 10),
+		() => Enemies.Tower(250, 20, 140),
+		Lumps,
+		() => Enemies.Hydra(200, 130),
+		Corridor,
+	};
+
+	// Level_000, the first level: a balloon rising, a sign's hint that fades, a dialog that teaches the controls and then
+	// shows its tutorial screen, and a pause menu that has no way to the map yet.
+	static void Tutorial()
+	{
+		Bats();
+		Build.Add<MoveUpwards>(Build.Plane("Balloon", null, 100, 20), m => m.speed = 15);
+		Build.Add<DeactivateAfterSeconds>(Build.Obj("SwipeHint", null, 0, 60), d => d.duration = 5);
+		Build.Add<HideInScene>(Build.Obj("MapButton", GameObject.Find("GUI").transform.Find("PauseMenu")), h => h.scenes = new[] { "Level_000" });
+		DialogContainer dialog = Menus.Dialog("Sign", null, "Swipe on Finn to run and jump!", "Slice the baddies!");
+		dialog.transform.position = new Vector3(50, 20, 0);
+		Build.Box(dialog.gameObject, 10, 40, true);
+		dialog.onlyTriggerOnce = true;
+		dialog.startWalkingAfter = true;
+		dialog.skipDialogAfter = true;
+		GameObject screen = Build.Obj("TutorialPicture");
+		dialog.tutorialAfter = Build.Add<TutorialScreen>(Build.Obj("Tutorial"), t => t.screen = screen);
+		screen.active = false;
+	}
+
+	// Lumps: lump clouds that bridge to the ledge, then a patch that makes Finn lumpy and a cure lying past it.
+	static void Lumps()
+	{
+		Enemies.LumpClouds("Group1", 180, 60, 3, 140);
+		GameObject lumps = Build.Obj("Lumps", null, 360, 5);
+		Build.Box(lumps, 20, 10, true);
+		lumps.AddComponent<LumpSource>();
+		GameObject cure = Build.Obj("Cure", null, 410, 10);
+		Build.Box(cure, 8, 8);
+		cure.AddComponent<Rigidbody>();
+		cure.AddComponent<LumpCure>();
+	}
+
+	// A corridor that goes on: the camera looks ahead, the heart comes back,
+	// and the bats and a tree are moved on ahead of Finn as he passes.
+	static void Corridor()
+	{
+		Bats();
+		GameObject force = Build.Obj("LookAhead", null, 100, 20);
+		Build.Box(force, 10, 40, true);
+		force.AddComponent<ForceCameraLeftTrigger>();
+		GameObject restorer = Build.Obj("HeartRestorer", null, 380, 20);
+		Build.Box(restorer, 10, 40, true);
+		Build.Add<HeartRestorerTrigger>(restorer, r => r.heart = GameObject.Find("Heart").GetComponent<HeartPickup>());
+		GameObject loop = Build.Obj("Loop", null, 420, 20);
+		Build.Box(loop, 10, 40, true);
+		Build.Add<EndlessLevelTrigger>(loop, t =>
+		{
+			t.teleportDiff = new Vector2(400, 0);
+			t.thingsToTeleport.Add(Build.Plane("Tree", null, 250, 40, 10).transform);
+			t.groupsToTeleport = new[] { GameObject.Find("Group1").GetComponent<EnemyGroup>() };
+		});
 	}
 
 	public static FrozenGuest FrozenGuest(string name, float x, float y, int guestNumber, string comicName)

@@ -136,7 +136,7 @@ public static class Menus
 	}
 
 	// The map's level buttons: Level_001..Level_005 and the bosses, which open as the guests before them are rescued.
-	public static readonly string[] Bosses = { "Boss_01", "Boss_02", "Boss_03", "Boss_04", "Boss_05" };
+	public static readonly string[] Bosses = { "Boss_01", "Boss_02", "Boss_03", "Boss_04" };
 
 	public static void MapMenu()
 	{

@@ -32,7 +32,6 @@ public static class Scenes
 			case "Boss_02": return Bosses.IceKing;
 			case "Boss_03": return Bosses.Lemongrab;
 			case "Boss_04": return Bosses.Witch;
-			case "Boss_05": return Bosses.Hydra;
 		}
 		if (name.StartsWith("Comic"))
 			return () => Menus.Comic(name);

@@ -8,9 +8,8 @@ public class BossTests : Scene
 	static void StartFight(string scene, System.Action more = null)
 	{
 		Start(scene, more ?? (() => { }));
-		Host.KeyDown(KeyCode.I);
-		Host.KeyUp(KeyCode.I);
-		Run(0.5f);
+		Invulnerable();
+		Run(0.4f);
 		Assert.True(FinnMovement.Instance.invulnerable);
 	}
 
@@ -72,23 +71,6 @@ public class BossTests : Scene
 		Run(3.5f);
 		Assert.NotEqual(frozen, ash.transform.localPosition);
 		Assert.NotEmpty(ShotsHandler.Instance.activeProjectiles);
-	}
-
-	[Fact]
-	public void TheHydraRegrowsTwoHeadsForOneAndFallsWhenAllHaveGrown()
-	{
-		StartFight("Boss_05");
-		HydraGroup hydra = Find<HydraGroup>();
-		Assert.Equal(2, hydra.heads.Count);
-		SliceAt(hydra.heads[0].neck.bounds.center);
-		Assert.Equal(3, hydra.heads.Count);
-		Play(2.5f);
-		Assert.NotEmpty(ShotsHandler.Instance.activeLasers);
-		SliceAt(hydra.heads[1].neck.bounds.center);
-		Assert.Equal(4, hydra.heads.Count);
-		Play(6f);
-		Assert.Equal(EnemyState.Dead, hydra.State);
-		Assert.True(hydra.transform.position.y < 40);
 	}
 
 	[Fact]

@@ -12,19 +12,8 @@ public class DialogTests : Scene
 	[Fact]
 	public void ADialogPausesTheGameTypesItsLinesAndTheGameGoesOnAfterTheTutorial()
 	{
-		Room(() =>
-		{
-			DialogContainer dialog = Menus.Dialog("Sign", null, "Swipe on Finn to run and jump!", "Slice the baddies!");
-			dialog.transform.position = new Vector3(50, 20, 0);
-			Build.Box(dialog.gameObject, 10, 40, true);
-			dialog.onlyTriggerOnce = true;
-			dialog.startWalkingAfter = true;
-			dialog.skipDialogAfter = true;
-			GameObject screen = Build.Obj("TutorialPicture");
-			Build.Add<TutorialScreen>(Build.Obj("Tutorial"), t => t.screen = screen);
-			screen.active = false;
-			dialog.tutorialAfter = Object.FindObjectOfType(typeof(TutorialScreen)) as TutorialScreen;
-		});
+		Start("Level_000");
+		Run(0.5f);
 		OnFinn(0.2f, 0);
 		Run(0.5f);
 		Assert.Equal(0f, Time.timeScale);

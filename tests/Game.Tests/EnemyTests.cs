@@ -1,15 +1,9 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class EnemyTests : Scene
 {
-
-	static void Invulnerable()
-	{
-		Host.KeyDown(KeyCode.I);
-		Host.KeyUp(KeyCode.I);
-		Run(0.1f);
-	}
 
 	[Fact]
 	public void AGroupWakesAfterItsDelayCountsItsDeadAndRegroupsWhenLeft()
@@ -92,15 +86,14 @@ public class EnemyTests : Scene
 	}
 
 	[Fact]
-	public void ATumbleweedRollsBouncesAndIsKnockedBySlices()
+	public void ATumbleweedRollsIntoFinnAndIsKnockedBySlices()
 	{
 		Tumbleweed weed = null;
 		Room(() => weed = Enemies.Tumbleweed(200, 20, 0));
-		Invulnerable();
-		Run(1f);
-		Assert.True(weed.transform.position.x < 180);
+		Run(3.5f);
+		Assert.True(Finn.Health < 3);
 		float x = weed.transform.position.x;
-		SliceAt(weed.transform.position + new Vector3(-10, 0, 0));
+		SliceAt(weed.transform.position, 0.1f);
 		Run(0.2f);
 		Assert.True(weed.transform.position.x > x);
 	}
@@ -271,6 +264,31 @@ public class MoreEnemyTests : Scene
 	}
 
 	[Fact]
+	public void TheHydraRegrowsTwoHeadsForOneAndFallsWhenAllHaveGrown()
+	{
+		Start("Level_017");
+		Run(0.5f);
+		Invulnerable();
+		Finn.charControllerRef.transform.position = new Vector3(150, 10, 0);
+		Run(1f);
+		HydraGroup hydra = Find<HydraGroup>();
+		Assert.Equal(2, hydra.heads.Count);
+		// A hidden head has no neck to cut.
+		HydraHead hidden = ((HydraHead[])Object.FindObjectsOfType(typeof(HydraHead))).First(h => !hydra.heads.Contains(h));
+		SliceAt(hidden.neck.bounds.center);
+		Assert.Equal(2, hydra.heads.Count);
+		SliceAt(hydra.heads[0].neck.bounds.center);
+		Assert.Equal(3, hydra.heads.Count);
+		Run(2.5f);
+		Assert.NotEmpty(ShotsHandler.Instance.activeLasers);
+		SliceAt(hydra.heads[1].neck.bounds.center);
+		Assert.Equal(4, hydra.heads.Count);
+		Run(6f);
+		Assert.Equal(EnemyState.Dead, hydra.State);
+		Assert.True(hydra.transform.position.y < 40);
+	}
+
+	[Fact]
 	public void ATowerWalksFiresReplacesSlicedPartsAndFallsWhenAllAreCannons()
 	{
 		EnemyTower tower = null;
@@ -278,10 +296,19 @@ public class MoreEnemyTests : Scene
 		Run(2f);
 		Assert.NotEmpty(ShotsHandler.Instance.activeProjectiles);
 		Assert.NotEqual(150, tower.transform.position.x, 0);
-		EnemyTowerPart standard = tower.parts.Find(p => !p.cannon);
-		SliceAt(standard.transform.position);
-		Run(0.2f);
-		Assert.DoesNotContain(standard, tower.parts);
+		// A sliced part goes back to the pool of its kind, so the pools never run dry.
+		for (int i = 0; i < 5; i++)
+		{
+			EnemyTowerPart part = tower.parts.Find(p => p.cannon) ?? tower.parts[0];
+			SliceAt(part.transform.position);
+			Run(0.2f);
+			Assert.DoesNotContain(part, tower.parts);
+		}
+		for (int i = 0; i < 3 && !tower.parts.TrueForAll(p => p.cannon); i++)
+		{
+			SliceAt(tower.parts.Find(p => !p.cannon).transform.position);
+			Run(0.2f);
+		}
 		Assert.True(tower.parts.TrueForAll(p => p.cannon));
 		Run(1f);
 		Assert.True(tower.parts[0].sliced.active);

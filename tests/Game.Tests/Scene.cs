@@ -77,6 +77,14 @@ public abstract class Scene : IDisposable
 		patch.AddComponent<T>();
 	}
 
+	/// Finn made invulnerable by the game's debug key.
+	protected static void Invulnerable()
+	{
+		Host.KeyDown(KeyCode.I);
+		Host.KeyUp(KeyCode.I);
+		Run(0.1f);
+	}
+
 	protected static FinnMovement Finn { get { return FinnMovement.Instance; } }
 	protected static Vector3 FinnPosition { get { return FinnMovement.Instance.charControllerRef.transform.position; } }
 

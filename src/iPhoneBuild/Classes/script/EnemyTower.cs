@@ -217,7 +217,7 @@ public class EnemyTower : EnemyGroup {
 		newPart.transform.localRotation = Quaternion.identity;
         newPart.ControlledStart();
 		newPart.StartBehaviour(finn.transform, newPart.data, 0);
-        standardPool.Enqueue(part);
+        (part.cannon ? cannonPool : standardPool).Enqueue(part);
 	}
 	
 	private bool AllPartsAreCannons() {
