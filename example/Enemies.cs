@@ -138,7 +138,8 @@ public static class Enemies
 		BombKnight knight = One<BombKnight>("BombKnight", x, y, triggerX, k =>
 		{
 			k.data.timeBeforeFirstBomb = 0.5f; k.data.timeToReload = 1f; k.data.throwPower = new Vector2(-60, 120);
-			k.arm = Build.Obj("Arm", k.transform, -10, 10).transform;
+			// His arm is part of his look, so that the bomb in it goes when he does.
+			k.arm = Build.Obj("Arm", k.normal.transform, -10, 10).transform;
 			AnimationClip throwClip = new AnimationClip("BombKnight_Throw", 0.5f);
 			throwClip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "ThrowBomb" });
 			Animation anim = Build.Anim(k.normal, false, "BombKnight_Idle", 1f);

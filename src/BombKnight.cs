@@ -60,7 +60,7 @@ public class BombKnight : EnemyScript {
 	
 	public IEnumerator ThrowBombs() {
 		yield return new WaitForSeconds(data.timeBeforeFirstBomb);
-		while (true) {
+		while (State != EnemyState.Dead) {
 			ProduceBomb();
 			while (myBomb.normal.active) {
 				yield return 0;
