@@ -119,6 +119,19 @@ public class EnemyTests : Scene
 	}
 
 	[Fact]
+	public void ASlicedBombKnightThrowsNoMoreBombs()
+	{
+		BombKnight knight = null;
+		Room(() => knight = Enemies.BombKnight(150, 15, 0));
+		Invulnerable();
+		Run(1f);
+		SliceAt(knight.transform.position);
+		Assert.Equal(EnemyState.Dead, knight.State);
+		Run(4f);
+		Assert.False(knight.myBomb.normal.active);
+	}
+
+	[Fact]
 	public void ARobotPogoHopsAndShootsAndFallsAndExplodesWhenItsLegIsCut()
 	{
 		RobotPogo pogo = null;
