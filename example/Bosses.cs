@@ -44,7 +44,7 @@ public static class Bosses
 			a.leftSpeaker = Build.Obj("LeftSpeaker", null, -150, 120);
 			a.rightSpeaker = Build.Obj("RightSpeaker", null, 150, 120);
 			a.middleSpeaker = Build.Obj("MiddleSpeaker", null, 0, 140);
-			a.endGamePlatform = Level.Block("EndPlatform", 0, -10, 60, 4);
+			a.endGamePlatform = Level.Block("EndPlatform", 0, -10, 400, 4);
 			a.introDialog = Menus.Dialog("AshIntro", null, "Finn! You broke my amp!");
 			a.introDialog2 = Menus.Dialog("AshIntro2", null, "Now feel the music!");
 			a.outroDialog = Menus.Dialog("AshOutro", null, "Noooo!");

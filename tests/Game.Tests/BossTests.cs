@@ -74,6 +74,20 @@ public class BossTests : Scene
 	}
 
 	[Fact]
+	public void AWindButtonSlicedWhileAshTakesAHitLeavesTheFightGoingOn()
+	{
+		StartFight("Boss_01");
+		Ash ash = Find<Ash>();
+		Amplifier amp = Find<Amplifier>();
+		SliceAt(amp.transform.position);
+		Play(8f);
+		SliceAt(amp.transform.position);
+		SliceAt(GameObject.Find("WindButton").transform.position);
+		Play(3f);
+		Assert.Equal("Chorus", ash.currentStage.name);
+	}
+
+	[Fact]
 	public void TheIceKingLosesHisDrumsToPenguinsAndSlicesThenFliesOffAndFreesThePrincess()
 	{
 		StartFight("Boss_02");

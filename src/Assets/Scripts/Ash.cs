@@ -489,6 +489,8 @@ public class Ash : EnemyScript {
 	
 	public void GetVulnerable(Button button)
 	{
+		if (amp.invulnerable)
+			return;
 		activeButton = button;
 		vulnerable = true;
 		StopAllCoroutines();
@@ -498,8 +500,9 @@ public class Ash : EnemyScript {
 	{
 		if (!vulnerable)
 			return;
-		activeButton = null;
 		vulnerable = false;
+		if (amp.invulnerable)
+			return;
 		moving = true;
 		StartCoroutine(AttackLoop());
 	}
