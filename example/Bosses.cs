@@ -267,8 +267,9 @@ public static class Bosses
 			Build.Add<LoopingParallax>(Build.Obj("Parallax" + i, null, 200, 100 * i), p => { p.loopHeight = 200; p.speed = 60; }).enabled = false;
 		Collider frame = Build.Box(Build.Obj("Frame", null, 290, 0), 10, 600);
 		frame.enabled = false;
-		GameObject sky = Build.Obj("Skydive", null, 200, 40);
-		Build.Box(sky, 140, 20, true);
+		// Finn falls into the skydive just past the wall, left of the Lemongrabs' reach.
+		GameObject sky = Build.Obj("Skydive", null, 170, 130);
+		Build.Box(sky, 40, 240, true);
 		LemongrabSettings settings = Build.Add<LemongrabSettings>(lemons, s =>
 		{
 			s.stages = new LemongrabSettings.Stage[4];

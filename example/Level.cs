@@ -66,6 +66,8 @@ public static class Level
 			f.dashTime = 0.5f;
 			f.dashDownSpeed = -200;
 			f.maxDashDownSpeed = -300;
+			f.skydiveGlideSpeed = 60;
+			f.skydiveDashSpeed = -60;
 			f.damageJump = new Vector2(60, 80);
 			f.invincibilityTime = 1.5f;
 			f.wallHugThreshold = 200;

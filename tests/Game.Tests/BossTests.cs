@@ -158,7 +158,8 @@ public class BossTests : Scene
 	// Finn walks into the Lemongrabs' ambush, then jumps over the wall into the skydive that starts the fight.
 	static FinnMovement Ambushed()
 	{
-		StartFight("Boss_03");
+		Start("Boss_03");
+		Run(0.4f);
 		FinnMovement finn = FinnMovement.Instance;
 		Vector3 at = Camera.main.WorldToViewportPoint(finn.charControllerRef.transform.position);
 		Swipe(at.x, at.y, at.x + 0.25f, at.y);
@@ -183,19 +184,24 @@ public class BossTests : Scene
 	[Fact]
 	public void MissedLemonsGoBackToThePool()
 	{
-		FinnMovement finn = Ambushed();
-		int thrown = 0;
+		Ambushed();
+		Invulnerable();
+		bool missed = false, up = false;
 		System.Collections.Generic.List<Lemon> seen = new System.Collections.Generic.List<Lemon>();
 		for (int i = 0; i < 120 && SettingsContainer.GetGuestRescuedState(43) == 0; i++)
 		{
 			Play(0.5f);
-			thrown += LemonHandler.Instance.ActiveList.FindAll(l => !seen.Contains(l)).Count;
+			// Finn moves off as each throw comes, the other way from the last time.
+			if (LemonHandler.Instance.ActiveList.Exists(l => !seen.Contains(l)))
+			{
+				up = !up;
+				OnFinn(0, up ? 0.2f : -0.2f);
+			}
 			seen = new System.Collections.Generic.List<Lemon>(LemonHandler.Instance.ActiveList);
-			// Finn is elsewhere by the time the lemons fall.
-			if (seen.Count > 0)
-				finn.charControllerRef.transform.position += new Vector3(i % 2 == 0 ? 60 : -60, 0, 0);
+			missed |= LemonHandler.Instance.ActiveList.Exists(l => Camera.main.WorldToViewportPoint(l.transform.position).y < 0);
+			Assert.DoesNotContain(LemonHandler.Instance.ActiveList, l => Camera.main.WorldToViewportPoint(l.transform.position).y < -0.5f);
 		}
-		Assert.True(thrown > LemonHandler.Instance.numberOfLemons);
+		Assert.True(missed);
 	}
 
 	[Fact]
@@ -205,11 +211,17 @@ public class BossTests : Scene
 		bool lemons = false, waves = false;
 		for (int i = 0; i < 240 && SettingsContainer.GetGuestRescuedState(43) == 0; i++)
 		{
+			float finnY = Viewport(Finn.transform.position).y;
 			foreach (Lemon lemon in LemonHandler.Instance.ActiveList.ToArray())
-				if (Camera.main.WorldToViewportPoint(lemon.transform.position).y < 1f)
-					SliceAt(lemon.transform.position);
+			{
+				Vector3 v = Camera.main.WorldToViewportPoint(lemon.transform.position);
+				if (v.y < 0.97f && Mathf.Abs(v.y - finnY) > 0.15f)
+					SliceAt(lemon.transform.position + Vector3.down * 8, 0.1f);
+			}
 			lemons |= LemonHandler.Instance.ActiveList.Count > 0;
 			waves |= GameObject.Find("LemongrabSoundWave") != null || GameObject.Find("Lemongrab2SoundWave") != null;
+			// Finn keeps moving up and down within the view, so that the sound waves aimed at him miss.
+			OnFinn(0, finnY > 0.7f || ((i / 3) % 2 == 0 && finnY > 0.2f) ? -0.2f : 0.2f);
 			Play(0.5f);
 		}
 		Assert.True(lemons);

@@ -182,7 +182,7 @@ public class EarlOfLemongrab : EnemyScript {
 
         if (Helper.FindComponentInParents(typeof(EarlOfLemongrab), other.transform) as EarlOfLemongrab != null)
         {
-            if (other.transform.parent != transform)
+            if (other.transform.parent != transform && !dying)
             {
                 StopAllCoroutines();
                 clone.StopAllCoroutines();
