@@ -284,17 +284,20 @@ public static class Level
 		screen.active = false;
 	}
 
-	// Lumps: lump clouds that bridge to the ledge, then a patch that makes Finn lumpy and a cure lying past it.
+	// Lumps: lump clouds that bridge to the ledge, then a patch that makes Finn lumpy and a cure past it,
+	// asleep in a group above the pillar's foot until Finn comes near, then falling on him.
 	static void Lumps()
 	{
 		Enemies.LumpClouds("Group1", 180, 60, 3, 140);
 		GameObject lumps = Build.Obj("Lumps", null, 360, 5);
 		Build.Box(lumps, 20, 10, true);
 		lumps.AddComponent<LumpSource>();
-		GameObject cure = Build.Obj("Cure", null, 410, 10);
+		EnemyGroup drop = Enemies.Group("CureDrop", 460, 40, 60);
+		GameObject cure = Build.Obj("Cure", drop.transform, -26, 60);
 		Build.Box(cure, 8, 8);
 		cure.AddComponent<Rigidbody>();
 		cure.AddComponent<LumpCure>();
+		drop.gameObject.SetActiveRecursively(false);
 	}
 
 	// A corridor that goes on: the camera looks ahead, the heart comes back,
@@ -302,7 +305,7 @@ public static class Level
 	static void Corridor()
 	{
 		Bats();
-		GameObject force = Build.Obj("LookAhead", null, 100, 20);
+		GameObject force = Build.Obj("LookAhead", null, 395, 20);
 		Build.Box(force, 10, 40, true);
 		force.AddComponent<ForceCameraLeftTrigger>();
 		GameObject restorer = Build.Obj("HeartRestorer", null, 380, 20);

@@ -99,6 +99,10 @@ public static class Menus
 		UIPanelManager panels = Common("MenuMusic", "GUI_MainMenu", "GUI_Options", "GUI_CNMenu", "GUI_CNMenu_Settings", "GUI_CNMenu_Credits", "GUI_CNMenu_Instructions", "GUI_Shop", "GUI_AR", "GUI_Blacksmith");
 		GameCenter();
 		Build.Obj("PoorManPush").AddComponent<PoorManPush>();
+		// An effect that old devices go without.
+		GameObject sparkles = Build.Obj("Sparkles");
+		sparkles.AddComponent<ParticleSystem>();
+		sparkles.AddComponent<DeviceCheck>();
 		Transform settings = Build.Panel(panels, "GUI_CNMenu_Settings");
 		GameObject menu = Build.Obj("MainMenu");
 		menu.AddComponent<PlayHaven.PlayHavenContentRequester>();
@@ -174,7 +178,10 @@ public static class Menus
 
 	static void LevelButton(string name, Transform parent, MapMenuControl menu, int index, string levelName, float x)
 	{
-		Build.Add<LevelButtonControl>(Build.Obj(name, parent, x, 0), b => { b.menu = menu; b.index = index; b.levelName = levelName; });
+		GameObject button = Build.Obj(name, parent, x, 0);
+		button.AddComponent<UIButton3D>();
+		button.AddComponent<ButtonEffect>();
+		Build.Add<LevelButtonControl>(button, b => { b.menu = menu; b.index = index; b.levelName = levelName; });
 	}
 
 	public static void BlacksmithMenu()

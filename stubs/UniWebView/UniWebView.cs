@@ -1,4 +1,4 @@
-// Stand-in for the UniWebView browser view: records the url, raises its load-complete event, shows or hides, and takes the page's messages from Host.
+// Stand-in for the UniWebView browser view: records the url, raises its load-complete event, shows or hides, takes the page's messages from Host, and closes by its Done button when asked.
 using UnityEngine;
 
 public struct UniWebViewEdgeInsets
@@ -41,5 +41,15 @@ public class UniWebView : MonoBehaviour
 	internal void Receive(string message)
 	{
 		if (OnReceivedMessage != null) OnReceivedMessage(this, new UniWebViewMessage(message));
+	}
+
+	/// The view's own close, its Done button or the back key (`press UniWebView Done`): it closes when OnWebViewShouldClose agrees.
+	void Done()
+	{
+		if (OnWebViewShouldClose == null || OnWebViewShouldClose(this))
+		{
+			Hide();
+			Destroy(gameObject);
+		}
 	}
 }

@@ -92,25 +92,17 @@ namespace UnityEngine
 			}
 		}
 
-		HashSet<Rigidbody> pushing = new HashSet<Rigidbody>();
-
 		public CollisionFlags Move(Vector3 motion)
 		{
 			Vector3 start = transform.position;
 			List<KeyValuePair<Collider, Physics.Contact>> hits = new List<KeyValuePair<Collider, Physics.Contact>>();
 			collisionFlags = Physics.Sweep(this, motion, hits);
 			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
-			HashSet<Rigidbody> now = new HashSet<Rigidbody>();
 			foreach (KeyValuePair<Collider, Physics.Contact> h in hits)
 			{
 				ControllerColliderHit hit = new ControllerColliderHit { collider = h.Key, point = h.Value.point, normal = h.Value.normal, moveDirection = motion.normalized };
 				foreach (MonoBehaviour m in GetComponents<MonoBehaviour>()) m.Send("OnControllerColliderHit", hit);
-				// A body the controller walks into meets it, once a contact.
-				Rigidbody body = h.Key.attachedRigidbody;
-				if (body != null && !body.isKinematic && now.Add(body) && !pushing.Contains(body))
-					body.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = this, contacts = new[] { new ContactPoint { point = h.Value.point, normal = -h.Value.normal } } });
 			}
-			pushing = now;
 			return collisionFlags;
 		}
 	}

@@ -10,10 +10,16 @@ public class LevelObjectTests : Scene
 		Run(0.5f);
 		Invulnerable();
 		float tree = GameObject.Find("Tree").transform.position.x;
+		CamFollow cam = Camera.main.GetComponent<CamFollow>();
 		OnFinn(0.2f, 0);
-		Run(1.5f);
-		Assert.True(Camera.main.GetComponent<CamFollow>().forceRight);
+		Run(1f);
 		float bat = GameObject.Find("Bat0").transform.position.x;
+		// With the bats sliced, the camera is free until Finn walks through the look-ahead past them.
+		foreach (StaticAttackBehaviour b in Object.FindObjectsOfType(typeof(StaticAttackBehaviour)))
+			SliceAt(b.transform.position);
+		Assert.False(cam.forceRight);
+		Run(3.5f);
+		Assert.True(cam.forceRight);
 		Run(4f);
 		Assert.Equal(tree + 400, GameObject.Find("Tree").transform.position.x, 0);
 		Assert.True(GameObject.Find("Bat0").transform.position.x > bat + 300);

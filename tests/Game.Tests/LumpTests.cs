@@ -15,13 +15,13 @@ public class LumpTests : Scene
 	}
 
 	[Fact]
-	public void ALumpSourceMakesFinnLumpyAndTheCurePastItEndsIt()
+	public void ALumpSourceMakesFinnLumpyAndTheCureFallingOnHimPastItEndsIt()
 	{
 		IntoTheLumps();
-		Run(1f);
-		Finn.charControllerRef.transform.position = new Vector3(390, 10, 0);
+		// Knocked back by the patch, he jumps over it and floats on to the pillar, where the cure falls on him.
+		OnFinn(0.02f, 0.2f);
 		OnFinn(0.2f, 0);
-		Run(1f);
+		Run(5f);
 		Assert.False(Finn.IsLumpy);
 	}
 

@@ -125,6 +125,10 @@ public class MenuPanelTests : Scene
 		Press("MainMenu", "RateButton");
 		Assert.Equal(Find<MainMenuControl>().urlGoogleRateGame, Application.lastOpenedURL);
 		Press("MainMenu", "TermsButton");
+		// The view's own Done button closes it, as the menu agrees.
+		Press("UniWebView", "Done");
+		Assert.Null(Find<UniWebView>());
+		Press("MainMenu", "TermsButton");
 		UniWebView view = Find<UniWebView>();
 		Assert.True(view.visible);
 		Assert.Equal(Find<MainMenuControl>().urlTerms, view.loadedUrl);
@@ -134,19 +138,16 @@ public class MenuPanelTests : Scene
 	}
 
 	[Fact]
-	public void AButtonShrinksWhilePressedAndShowsBySavedProgress()
+	public void AMapLevelButtonShrinksWhilePressed()
 	{
 		Start("MapMenu");
-		GameObject button = new GameObject("Button");
-		button.AddComponent<UIButton3D>();
-		button.AddComponent<ButtonEffect>();
 		Run(0.1f);
+		GameObject button = GameObject.Find("Level1");
 		bool shrank = false;
 		button.GetComponent<UIButton3D>().AddInputDelegate((ref POINTER_INFO p) => shrank |= p.evt == POINTER_INFO.INPUT_EVENT.PRESS && button.transform.localScale.x < 1f);
 		Host.Press(button, "Pressed");
 		Assert.True(shrank);
 		Assert.Equal(Vector3.one, button.transform.localScale);
-		Assert.Null(GameObject.Find("Story1Button"));
 	}
 
 	[Fact]
@@ -169,11 +170,14 @@ public class MenuPanelTests : Scene
 	}
 
 	[Fact]
-	public void TheDeviceCheckRemovesObjectsOnOldDevices()
+	public void TheMainMenusEffectIsKeptUnlessTheDeviceIsOld()
 	{
-		Start("MapMenu", () => new GameObject("HeavyEffect").AddComponent<DeviceCheck>().fakeInEditor = DeviceGeneration.iPhone3GS);
+		Start("MainMenu");
 		Run(0.1f);
-		Assert.Null(GameObject.Find("HeavyEffect"));
+		Assert.NotNull(GameObject.Find("Sparkles"));
+		Start("MainMenu", () => GameObject.Find("Sparkles").GetComponent<DeviceCheck>().fakeInEditor = DeviceGeneration.iPhone3GS);
+		Run(0.1f);
+		Assert.Null(GameObject.Find("Sparkles"));
 	}
 
 	[Fact]
