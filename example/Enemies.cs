@@ -326,7 +326,6 @@ public static class Enemies
 			g.timeUntouchedBeforeRegrow = 1f;
 			g.spinSpeed = 20;
 			g.gravity = 200;
-			g.junkValue.soulless = 5;
 		});
 	}
 

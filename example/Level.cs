@@ -201,7 +201,7 @@ public static class Level
 	}
 
 	// The level layout: ground and walls, a ledge, spikes, a heart, a group of enemies, a drop to fall out of,
-	// and the frozen guest at the end. Each level number from 2 puts one more enemy type or level objects at Group1's place.
+	// and the frozen guest at the end. What stands at Group1's place depends on the level number (AtGroup1); past that table, the bats.
 	public static void Layout(string name)
 	{
 		int number = int.Parse(name.Substring("Level_".Length));

@@ -1,9 +1,7 @@
-// Stand-in for SpriteManager 2's PackedSprite: keeps which of its animations plays.
+// Stand-in for SpriteManager 2's PackedSprite: its animations are asked for and nothing is drawn.
 using UnityEngine;
 
 public class PackedSprite : SpriteRoot
 {
-	public int CurrentAnimIndex { get; private set; }
-
-	public void PlayAnim(int index) { CurrentAnimIndex = index; }
+	public void PlayAnim(int index) { }
 }

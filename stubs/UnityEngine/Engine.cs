@@ -32,7 +32,7 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	public enum KeyCode { None, Escape, Space, Return, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { Escape, I, J, S, Z }
 
 	public static class Input
 	{
@@ -41,7 +41,7 @@ namespace UnityEngine
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		// A touch device has no mouse.
+		// Touches are not also reported as mouse button 0 here: no release is ever seen.
 		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 

@@ -18,8 +18,7 @@ namespace UnityEngine
 
 		/// Builds the named scene's objects; set by the program that loads the game.
 		public static Action<string> SceneBuilder;
-		/// Every line the game printed, and the errors and exceptions among them.
-		public static List<string> log = new List<string>();
+		/// The errors and exceptions the game printed.
 		public static List<string> errors = new List<string>();
 		public static bool echo = true;
 		/// Whether Game Center sign-in succeeds.
@@ -27,7 +26,6 @@ namespace UnityEngine
 
 		internal static void Print(string line)
 		{
-			log.Add(line);
 			if (echo) Console.WriteLine(line);
 		}
 		internal static void Report(Exception e)
@@ -176,7 +174,6 @@ namespace UnityEngine
 			Social.Forget();
 			AudioListener.volume = 1f;
 			Random.seed = 0;
-			log.Clear();
 			errors.Clear();
 		}
 

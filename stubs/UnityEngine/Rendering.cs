@@ -26,7 +26,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material own;
-		public bool enabled = true;
 		public Material material
 		{
 			get { if (own == null) own = new Material(); return own; }
@@ -47,11 +46,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool playing;
-		public bool isPlaying { get { return playing; } }
-		public void Play() { playing = true; }
-		public void Stop() { playing = false; }
-		public void Clear() { }
+		public void Play() { }
 	}
 
 	public static class Gizmos

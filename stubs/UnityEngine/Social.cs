@@ -65,12 +65,9 @@ namespace UnityEngine.SocialPlatforms
 	}
 	public interface IAchievementDescription
 	{
-		string id { get; }
-		string title { get; }
 	}
 	public interface ILeaderboard
 	{
-		string id { get; set; }
 	}
 }
 

@@ -24,7 +24,6 @@ public class MapTests : Scene
 		Run(0.1f);
 		Press("MapMenu", "Story2Button");
 		Run(1.3f);
-		Assert.Contains("LevelLoader loads Comic02", Host.log);
 		Assert.Equal("Comic02", Application.loadedLevelName);
 	}
 

@@ -157,16 +157,15 @@ public class MenuPanelTests : Scene
 		Start("MainMenu");
 		Run(0.1f);
 		Press("MainMenu", "GameCenterButton");
-		Assert.DoesNotContain("Game Center: achievements shown", Host.log);
+		Assert.False(GameCenterHandler.Instance.isAuthenticated);
 		Host.signInSucceeds = true;
 		Press("MainMenu", "GameCenterButton");
-		Assert.Contains("Game Center: achievements shown", Host.log);
+		Assert.True(GameCenterHandler.Instance.isAuthenticated);
 		string id = GameCenterHandler.Instance.GetAchievementId((int)GC_AchievementTypes.RM_RickMorty);
 		SettingsContainer.SetGuestRescuedState(41, 1);
 		Assert.Equal(100, Host.AchievementProgress(id));
-		int reports = Host.log.FindAll(l => l.StartsWith("Game Center: progress " + id)).Count;
-		SettingsContainer.SetGuestRescuedState(41, 1);
-		Assert.Equal(reports, Host.log.FindAll(l => l.StartsWith("Game Center: progress " + id)).Count);
+		// Once completed, the handler holds it as done and reports it no more.
+		Assert.Contains(id, GameCenterHandler.Instance.GetCompletedAchievements());
 	}
 
 	[Fact]

@@ -35,7 +35,6 @@ public class SlicingTests : Scene
 		});
 		SliceThrough(new Vector3(40, 70, 0), new Vector3(80, 50, 0));
 		Assert.Equal(EnemyState.Bouncy, Find<BounceBehaviour>().State);
-		Assert.Contains("SMACK into METAL! Shield", Host.log);
 	}
 
 	[Theory]

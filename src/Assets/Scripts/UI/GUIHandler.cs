@@ -74,11 +74,6 @@ public class GUIHandler : MonoBehaviour {
 		return gameOverAnim.animation.clip.length;
 	}
 
-	public void TriggerFadeIn()
-	{
-		TriggerFadeIn(fadeTime);
-	}
-
 	public void TriggerFadeIn(float time)
 	{
 		StartCoroutine(Fade(new Color(0, 0, 0, 1), new Color(0, 0, 0, 0), time, false));
