@@ -20,8 +20,12 @@ public class MapTests : Scene
 	[Fact]
 	public void StoryButtonsReplayComicsThroughTheLoader()
 	{
+		PersistantData.Instance.SetData(PersistantData.Save.SeenComic2, 1);
 		Start("MapMenu");
 		Run(0.1f);
+		// A story button shows once its comic has been seen.
+		Assert.Null(GameObject.Find("Story1Button"));
+		Assert.NotNull(GameObject.Find("Story2Button"));
 		Press("MapMenu", "Story2Button");
 		Run(1.3f);
 		Assert.Equal("Comic02", Application.loadedLevelName);
