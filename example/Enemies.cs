@@ -104,7 +104,9 @@ public static class Enemies
 	public static T One<T>(string name, float x, float y, float triggerX, System.Action<T> setup = null, string layer = "Destroyable", float size = 16) where T : EnemyScript
 	{
 		EnemyGroup group = Group(name + "Group", x, y);
-		GameObject.Find(name + "GroupTrigger").transform.position = new Vector3(triggerX, y, 0);
+		foreach (EnemyGroupTrigger t in Object.FindObjectsOfType(typeof(EnemyGroupTrigger)))
+			if (t.enemyGroup == group)
+				t.transform.position = new Vector3(triggerX, y, 0);
 		T e = Enemy(name, group.transform, 0, 0, layer, size).AddComponent<T>();
 		Looks(e);
 		e.DataHolder.useAsGroupData = true;
@@ -127,7 +129,7 @@ public static class Enemies
 		// Its touch box reaches past its controller, so that it meets Finn before it bounces off him.
 		Tumbleweed t = One<Tumbleweed>("Tumbleweed", x, y, triggerX, w =>
 		{
-			w.data.startSpeed = 60; w.data.gravity = -5; w.data.knockPower = 1; w.data.maxKnockSpeed = 200;
+			w.data.startSpeed = 60; w.data.gravity = -150; w.data.canBeKnocked = true; w.data.knockPower = 1; w.data.maxKnockSpeed = 200;
 		}, "Destroyable", 24);
 		Build.Add<CharacterController>(t.gameObject, c => { c.radius = 8; c.height = 16; });
 		return t;
@@ -211,6 +213,8 @@ public static class Enemies
 		return One<Spider>("Spider", x, y, triggerX, s =>
 		{
 			s.fallTime = 1; s.riseTime = 2;
+			s.sounds.grabFinn = Build.Clip("SpiderGrab", 1f);
+			s.sounds.nearKillLoop = Build.Clip("NearKill", 1f);
 			s.thread = Build.Obj("Thread", s.transform, 0, 50).transform;
 			Build.Anim(s.normal, false, "Spider_Start", 0.5f, "Spider_Grab", 0.5f);
 		});
@@ -282,7 +286,7 @@ public static class Enemies
 		log.collision = solid.collider;
 		log.hurter = crush.collider;
 		log.specializedDataHolder.targetToMove = body.transform;
-		log.specializedDataHolder.targetPosition = Build.Obj("LogDown", null, x + 40, -10).transform;
+		log.specializedDataHolder.targetPosition = Build.Obj("LogDown", null, x + 40, y - 30).transform;
 		log.specializedDataHolder.movingTime = 0.5f;
 		return log;
 	}

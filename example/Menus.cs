@@ -163,7 +163,7 @@ public static class Menus
 		for (int i = 1; i <= 5; i++)
 			LevelButton("Level" + i, map, control, i, "", 100 * i - 300);
 		for (int i = 0; i < Bosses.Length; i++)
-			LevelButton(Bosses[i], map, control, 21 + i, Bosses[i], 100 * i - 200);
+			LevelButton(Bosses[i], map, control, 21 + i, Bosses[i], 100 * i + 300);
 		Build.Add<ButtonActivation>(Build.Obj("Story1Button", map), b => b.dependOn = PersistantData.Save.SeenComic1);
 		Build.Add<ButtonActivation>(Build.Obj("Story2Button", map), b => b.dependOn = PersistantData.Save.SeenComic2);
 		Transform party = Build.Panel(panels, "GUI_Party");

@@ -22,7 +22,7 @@ public static class Program
 			{
 				Run(words);
 			}
-			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
 			{
 				Console.WriteLine("Commands: wait <seconds> | tap <x> <y> | swipe <x1> <y1> <x2> <y2> | press <object> <method> | key <KeyCode> | show | quit");
 			}

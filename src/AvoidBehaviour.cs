@@ -68,6 +68,7 @@ public class AvoidBehaviour : EnemyScript {
 	
 	//very controlled random movement
 	IEnumerator BuzzAround() {
+		yield return new WaitForSeconds(LocalWaitToStart);
 		Camera cam = Camera.main;
 		Bounds cameraBounds = new Bounds(
 			Vector3.Scale(cam.transform.position, new Vector3(1.0f, 1.0f, 0.0f)),
@@ -130,6 +131,7 @@ public class AvoidBehaviour : EnemyScript {
 		base.Restart();
 		StopAllCoroutines();
 		buzzing = false;
+		velocity = Vector3.zero;
 	}
 	
 	public override void GotHitByHurter(Hurter hurterObject) {

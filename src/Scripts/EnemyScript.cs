@@ -446,7 +446,7 @@ public abstract class EnemyScript : MonoBehaviour {
 			// Dif in x determines how fast it gets to the preferred y-pos
 			// max dist = 10
 			actualPos.x = preferredPos.x;
-			actualPos.y = (preferredPos.y - currentPos.y)*10/Mathf.Abs(preferredPos.x - player.position.x) + currentPos.y;
+			actualPos.y = (preferredPos.y - currentPos.y)*10/Mathf.Max(10, Mathf.Abs(preferredPos.x - player.position.x)) + currentPos.y;
 			actualPos.z = preferredPos.z;
 			
 			transform.position = actualPos;
@@ -501,7 +501,7 @@ public abstract class EnemyScript : MonoBehaviour {
 				}
 			}
 			
-			if (explodeWhenTouchingPlayer) {
+			if (explodeWhenTouchingPlayer && State != EnemyState.Dead) {
 				DieFromDashing(finnReference.transform.position);
 				State = EnemyState.Dead;
 			}

@@ -418,7 +418,7 @@ public class FinnMovementHold : Touchable
 		}
 		else dashScale = dashSpeedScale * dashSpeedCurve.Evaluate((dashTime - dashCounter)/dashTime) + 1;
 		
-		if(isDashingDown && vertical  > maxDashDownSpeed)
+		if(isDashingDown && vertical  > -maxDashDownSpeed)
 		{
 			vertical += dashDownGravity * deltaTime;
 			hasDashedDownEver = true;
@@ -1115,7 +1115,7 @@ public class FinnMovementHold : Touchable
 								SoundPlayer.CreateSourceAtPoint(sounds.helicopter, transform, true, 1f, 1f);
 								
 								glideHorizontal = horizontal;
-								vertical = skydiveGlideSpeed;
+								vertical = glideVelocity;
 							}
 							else if(glideHorizontal > runSpeed * 0.5f)
 							{
@@ -1435,7 +1435,7 @@ public class FinnMovementHold : Touchable
 						}
 						else if(onGround || timeSinceGround < jumpAfterLedgeTimer)
 						{
-							if(!onIce || currentlyFacing==1)
+							if(!onIce || currentlyFacing==-1)
 							{
 								horizontal = -runSpeed;
 								wasHorizontal = horizontal;
@@ -1730,7 +1730,7 @@ public class FinnMovementHold : Touchable
 			
 			if(inc * 1 >= angle && angle > -inc * 1) result = InputDirection.Right;
 			else if(inc * 3 >= angle && angle > inc * 1) result = InputDirection.RightUp;
-			else if(inc * 5 >= angle && angle > inc * 3) result = InputDirection.Up;
+			else if(inc * 5 >= angle && angle > inc * 3) { result = InputDirection.Up; upInputDirection = (int)currentlyFacing; }
 			else if(inc * 7 >= angle && angle > inc * 5) result = InputDirection.LeftUp;
 			else if(-inc * 1 >= angle && angle > -inc * 3) result = InputDirection.RightDown;
 			else if(-inc * 3 >= angle && angle > -inc * 5) result = InputDirection.Down;
@@ -1966,7 +1966,7 @@ public class FinnMovementHold : Touchable
 
 			int dir = (int)Mathf.Sign(horizontal);
 
-			if (dir == 0) {
+			if (horizontal == 0) {
 				wasHorizontal = 0;
 			} else {
 				currentlyFacing = dir;

@@ -31,6 +31,14 @@ public class CameraTests : Scene
 	}
 
 	[Fact]
+	public void ACameraWhoseTargetIsNotFinnStaysWhereItIs()
+	{
+		Layout("Level_900", () => Build.Add<CamFollow>(Build.Camera("Main Camera", 100).gameObject, c => c.target = Build.Obj("Buoy", null, 50, 0).transform));
+		Run(0.5f);
+		Assert.Equal(0, Cam.x, 1);
+	}
+
+	[Fact]
 	public void ACameraZoneChangesTheOffsetUntilFinnLeavesIt()
 	{
 		Start("Level_001");

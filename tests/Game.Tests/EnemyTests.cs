@@ -60,11 +60,12 @@ public class EnemyTests : Scene
 	}
 
 	[Fact]
-	public void AnAvoiderLeftAloneEscapes()
+	public void AnAvoiderLeftAloneWaitsItsTimeThenEscapes()
 	{
 		AvoidBehaviour avoider = null;
-		Room(() => { avoider = Enemies.Avoider(60, 80, 0); });
-		Run(6f);
+		Room(() => { avoider = Enemies.Avoider(60, 80, 0); avoider.data.waitToStart = 1; });
+		Assert.Equal(60f, avoider.transform.position.x);
+		Run(7f);
 		Assert.False(avoider.normal.active);
 	}
 
@@ -85,17 +86,46 @@ public class EnemyTests : Scene
 		Assert.Equal(EnemyState.Dead, bouncer.State);
 	}
 
-	[Fact]
-	public void ATumbleweedRollsIntoFinnAndIsKnockedBySlices()
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ATumbleweedRollsIntoFinnAndIsKnockedBySlicesIfItCanBe(bool knockable)
 	{
 		Tumbleweed weed = null;
-		Room(() => weed = Enemies.Tumbleweed(200, 20, 0));
-		Run(3.5f);
-		Assert.True(Finn.Health < 3);
+		Room(() => { weed = Enemies.Tumbleweed(200, 20, 0); weed.data.canBeKnocked = knockable; });
+		Run(1.5f);
 		float x = weed.transform.position.x;
 		SliceAt(weed.transform.position, 0.1f);
 		Run(0.2f);
-		Assert.True(weed.transform.position.x > x);
+		Assert.Equal(knockable, weed.transform.position.x > x);
+		Run(2f);
+		Assert.Equal(!knockable, Finn.Health < 3);
+	}
+
+	[Fact]
+	public void ATumbleweedRollingOnTheFloorTurnsBackAtAWall()
+	{
+		Tumbleweed weed = null;
+		Room(() => { weed = Enemies.Tumbleweed(200, 20, 0); weed.data.minBounce = 0; Level.Block("Wall", 120, 40, 20, 80); });
+		Run(3f);
+		Assert.True(weed.transform.position.x > 150);
+	}
+
+	[Fact]
+	public void ATumbleweedFallsAlikeAtAnyFrameRate()
+	{
+		float[] fallen = new float[2];
+		for (int rate = 0; rate < 2; rate++)
+		{
+			Tumbleweed weed = null;
+			Room(() => weed = Enemies.Tumbleweed(200, 200, 1000));
+			float y = weed.transform.position.y;
+			for (int i = 0; i < 15 * (rate + 1); i++)
+				Host.Step(1f / (30 * (rate + 1)));
+			fallen[rate] = y - weed.transform.position.y;
+		}
+		Assert.True(fallen[0] > 10);
+		Assert.InRange(fallen[1], fallen[0] - 3, fallen[0] + 3);
 	}
 
 	[Fact]
@@ -152,6 +182,36 @@ public class EnemyTests : Scene
 		Assert.False(pogo.normal.active);
 		Assert.False(pogo.collider.enabled);
 	}
+
+	[Fact]
+	public void ARobotPogoHitByAFallingLogComesBackWholeWhenTheLevelRestarts()
+	{
+		RobotPogo pogo = null;
+		Room(() =>
+		{
+			Pit(-150);
+			Level.Block("Ledge", 140, 75, 80, 10);
+			Enemies.Log(100, 110);
+			pogo = Enemies.RobotPogo(140, 105, 300);
+		}, 280, 640);
+		SliceAt(new Vector3(100, 110, 0));
+		Run(1f);
+		// Finn runs off the edge on the left, and the level restarts.
+		OnFinn(-0.2f, 0);
+		Run(0.2f);
+		OnFinn(-0.2f, 0);
+		Run(2f);
+		// Back at the start, he walks right until the robot wakes and hops.
+		OnFinn(0.2f, 0);
+		bool hopped = false;
+		for (int i = 0; i < 50; i++)
+		{
+			Run(0.1f);
+			hopped |= pogo.rigidbody.velocity.y > 0;
+		}
+		Assert.True(hopped);
+		Assert.NotNull(pogo.leg.parent);
+	}
 }
 
 public class MoreEnemyTests : Scene
@@ -171,20 +231,35 @@ public class MoreEnemyTests : Scene
 		Assert.False(ghost.sliced.active);
 	}
 
-	[Fact]
-	public void ASpiderGrabsFinnAndCarriesHimUpUntilASliceFreesHim()
+	// The spider's grab and near-kill loops that are playing.
+	static int SpiderLoops(Spider spider)
+	{
+		return Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Count(s => s.isPlaying && (s.clip == spider.sounds.grabFinn || s.clip == spider.sounds.nearKillLoop));
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ASpiderGrabsFinnAndCarriesHimUpUntilASliceFreesHim(bool cameraHeld)
 	{
 		Spider spider = null;
-		Room(() => spider = Enemies.Spider(200, 100, 200));
+		Room(() =>
+		{
+			spider = Enemies.Spider(200, 100, 200);
+			if (cameraHeld)
+				Build.Add<CameraTrigger>(Build.Box(Build.Obj("HeldCamera", null, 200, 100), 100, 300, true).gameObject, c => { c.fixYEnter = true; c.smoothTimeEnter = 0.1f; c.smoothCurveEnter = Build.Curve(0, 0, 1, 1); });
+		});
 		Finn.charControllerRef.transform.position = new Vector3(200, 10, 0);
 		Run(1.5f);
 		Assert.False(Finn.HasInput);
 		float y = FinnPosition.y;
 		Assert.True(y > 15);
+		Assert.Equal(2, SpiderLoops(spider));
 		SliceAt(spider.transform.position);
 		Run(1.5f);
 		Assert.True(Finn.HasInput);
 		Assert.Equal(10, FinnPosition.y, 0);
+		Assert.Equal(0, SpiderLoops(spider));
 	}
 
 	[Fact]
@@ -249,6 +324,18 @@ public class MoreEnemyTests : Scene
 		Assert.True(Camera.main.GetComponent<CamFollow>().forceRight);
 		SliceAt(diver.transform.position);
 		Assert.Equal(EnemyState.Dead, diver.State);
+	}
+
+	[Fact]
+	public void ADiverFinnDashesIntoDiesOnceAndGivesItsJunkOnce()
+	{
+		FollowAttackBehaviour diver = null;
+		Room(() => diver = Enemies.Diver(300, 40, 0));
+		OnFinn(0.2f, 0);
+		OnFinn(0.2f, 0);
+		Run(1.5f);
+		Assert.Equal(EnemyState.Dead, diver.State);
+		Assert.Equal(1, Finn.CollectedCandy);
 	}
 
 	[Fact]
@@ -325,5 +412,26 @@ public class MoreEnemyTests : Scene
 		Assert.True(tower.parts.TrueForAll(p => p.cannon));
 		Run(1f);
 		Assert.True(tower.parts[0].sliced.active);
+	}
+
+	[Fact]
+	public void ATowerThatFellOutOfTheWorldWalksAgainWhenTheLevelRestarts()
+	{
+		EnemyTower tower = null;
+		Room(() =>
+		{
+			Pit(300);
+			tower = Enemies.Tower(180, 20, 0);
+			tower.cannons = new[] { false, false, false };
+		}, 50, 300);
+		Invulnerable();
+		Run(5f);
+		Assert.True(tower.FellOutOfWorld);
+		// Finn runs off the edge too, and the level restarts.
+		OnFinn(0.2f, 0);
+		Run(5.5f);
+		Assert.Equal(0, FinnPosition.x, 0);
+		Assert.False(tower.parts[0].sliced.active);
+		Assert.True(tower.transform.position.x > 181);
 	}
 }

@@ -42,6 +42,20 @@ public class FinnTests : Scene
 	}
 
 	[Fact]
+	public void WithEightWayControlAnUpDoubleJumpKeepsFinnFacingHisWay()
+	{
+		Room();
+		Finn.eightWayControl = true;
+		OnFinn(-0.2f, 0);
+		Run(0.3f);
+		OnFinn(0, 0.2f);
+		Run(0.2f);
+		OnFinn(0, 0.2f);
+		Run(0.1f);
+		Assert.Equal(-1f, Finn.currentlyFacing);
+	}
+
+	[Fact]
 	public void ASecondSwipeDashesAndASwipeDownStomps()
 	{
 		Room();

@@ -17,6 +17,14 @@ public class MenuTests : Scene
 	}
 
 	[Fact]
+	public void TheStartAnswersAKeyItDoesNotKnowWithItsCommands()
+	{
+		System.Console.SetIn(new System.IO.StringReader("key escape\nwait 0.5\nquit\n"));
+		Assert.Equal(0, Program.Main(new[] { "Splash" }));
+		Assert.Equal("Splash", Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void MainMenuClampsNegativeJunkAndRestoresTheSoundSettings()
 	{
 		PlayerPrefs.SetInt("Candy", -5);

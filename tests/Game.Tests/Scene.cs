@@ -56,17 +56,23 @@ public abstract class Scene : IDisposable
 		Host.LoadLevel(name);
 	}
 
-	/// A practice room: Finn, the camera, the HUD and a long floor, with whatever else the test puts in it.
-	protected static void Room(Action more = null)
+	/// A practice room: Finn, the camera, the HUD and a floor (long unless the test says where), with whatever else the test puts in it.
+	protected static void Room(Action more = null, float floorX = 0, float floorWidth = 3000)
 	{
 		Layout("Level_900", () =>
 		{
 			FinnMovement finn = Level.Finn(0, 20);
 			Level.Common(finn, 0, 20, new Bounds(new Vector3(0, 150, 0), new Vector3(3000, 800, 1000)));
-			Level.Block("Floor", 0, -10, 3000, 20);
+			Level.Block("Floor", floorX, -10, floorWidth, 20);
 			if (more != null) more();
 		});
 		Run(0.5f);
+	}
+
+	/// A pit below the floor's edge: whatever falls into it is out of the level.
+	protected static void Pit(float x)
+	{
+		Build.Box(Build.Obj("Outside", null, x, -150), 200, 100, true).gameObject.AddComponent<Outside>();
 	}
 
 	/// A patch on the floor that hurts Finn the way its Hurter says.

@@ -64,5 +64,12 @@ public class SlicingTests : Scene
 		Host.TouchEnd(0, Host.Screen(0.3f, 0.8f));
 		Run(0.1f);
 		Assert.False(trail.GetComponent<NewTrail>().emit);
+		// A trail moved along with the level is the one the next slice draws.
+		SliceHandling.Instance.MoveStoredPoints(new Vector2(10, 0));
+		Host.TouchBegin(0, Host.Screen(0.3f, 0.8f));
+		Run(0.1f);
+		Assert.True(GameObject.Find("Trail").GetComponent<NewTrail>().emit);
+		Host.TouchEnd(0, Host.Screen(0.3f, 0.8f));
+		Run(0.1f);
 	}
 }

@@ -130,8 +130,11 @@ public class SliceHandling : Touchable {
 		
 		cachedEnemies = (EnemyScript[])FindObjectsOfType(typeof(EnemyScript));
 			
-		trailRenderer.colors[0] = bladeColor;
-		trailRenderer.colors[1] = bladeColor2;
+		if(trailRenderer)
+		{
+			trailRenderer.colors[0] = bladeColor;
+			trailRenderer.colors[1] = bladeColor2;
+		}
 		
 	}
 	#endregion
@@ -328,7 +331,7 @@ public class SliceHandling : Touchable {
 		
 		bigHits = Physics.RaycastAll(collBox, vecCurToLast.magnitude, mask); 
 		
-		System.Array.Sort(hits, 
+		System.Array.Sort(bigHits, 
 	                  delegate(RaycastHit a, RaycastHit b) {
 	                    return a.distance.CompareTo(b.distance); });
 		
@@ -379,6 +382,7 @@ public class SliceHandling : Touchable {
 		trail = (GameObject)Instantiate(trail, trail.transform.position + (Vector3)diff, Quaternion.identity);
 		trail.name = "Trail";
 		trail.active = true;
+		trailRenderer = trail.GetComponent<NewTrail>();
 		Destroy(old);
 	}
 	#endregion

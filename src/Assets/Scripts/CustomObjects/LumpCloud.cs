@@ -108,7 +108,7 @@ public class LumpCloud : EnemyScript
 		foreach(LumpCloud l in adjacentClouds)
 		{
 			if(l == null)
-				break;
+				continue;
 			
 			if(contagious && l.normal.active)
 				l.Invoke("HandleSlice", 0.5f);

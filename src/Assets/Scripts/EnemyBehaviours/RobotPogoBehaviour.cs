@@ -215,6 +215,7 @@ public class RobotPogo : EnemyScript
 		started = false;
 		falling = false;
 		onGround = false;
+		breakOnNextJump = false;
 		bounceLength = startBounceLength;
 		
 		collider.isTrigger = true;

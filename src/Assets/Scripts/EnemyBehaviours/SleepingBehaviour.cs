@@ -122,7 +122,7 @@ public class SleepingBehaviour : EnemyScript
 		{
 			transform.position += new Vector3(0, data.riseHeight/data.riseTime * Time.deltaTime, 0);
 			yield return 0;
-			t += Time.deltaTime/data.riseTime;
+			t += Time.deltaTime;
 		}
 		Vector3 targetDirection = (finnReference.charControllerRef.transform.position - transform.position).normalized;
 		attacking = true;
@@ -171,6 +171,7 @@ public class SleepingBehaviour : EnemyScript
 		sliced.SetActiveRecursively(false);
 		awake = false;
 		attacking = false;
+		hasHurtFinn = false;
 		transform.position = startPos;
 		StopAllCoroutines();
 	}

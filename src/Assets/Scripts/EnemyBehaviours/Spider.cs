@@ -142,8 +142,8 @@ public class Spider : EnemyScript
 			{
 				cam.fixedY = true;
 				cam.FixedPos = (Vector2)cam.transform.position - new Vector2(cam.targetOffset.x, -cam.targetOffset.y);
-				locked = true;
 			}
+			locked = true;
 		}
 	}
 	
@@ -201,6 +201,7 @@ public class Spider : EnemyScript
 		StopAllCoroutines();
 		thread.gameObject.SetActiveRecursively(true);
 		carriesFinn = false;
+		SoundPlayer.StopLoop(transform, sounds.grabFinn);
 		normal.animation.Play("Spider_Start");
 		Group.Restart();
 		UnlockCamera();
@@ -209,6 +210,8 @@ public class Spider : EnemyScript
 	public void LetGoOfFinn()
 	{
 		carriesFinn = false;
+		SoundPlayer.StopLoop(transform, sounds.grabFinn);
+		SoundPlayer.StopLoop(cam.transform, sounds.nearKillLoop);
 		normal.animation.Play("Spider_Start");
 		CamFollow cf = (CamFollow)FindObjectOfType(typeof(CamFollow));
 		cf.removeFixYOnFall = true;

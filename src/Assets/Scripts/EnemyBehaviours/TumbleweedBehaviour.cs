@@ -28,7 +28,7 @@ public class Tumbleweed : EnemyScript
 	
 	void Update()
 	{
-		vel.y += data.gravity;
+		vel.y += data.gravity * Time.deltaTime;
 		control.Move(vel * Time.deltaTime);
 	}
 	
@@ -37,7 +37,7 @@ public class Tumbleweed : EnemyScript
 		if(control.collisionFlags != CollisionFlags.Above)
 			Jump();
 		
-		if(control.collisionFlags == CollisionFlags.Sides)
+		if((control.collisionFlags & CollisionFlags.Sides) != 0 && h.normal.x != 0)
 		{
 			vel.x = -vel.x;
 		}
@@ -50,6 +50,8 @@ public class Tumbleweed : EnemyScript
 	
 	public override void HandleSlice (bool skipFinnSlice = false)
 	{
+		if(!data.canBeKnocked)
+			return;
 		Vector3 sliceVector = SliceHandling.Instance.GetSliceVector;
 		float knockSpeed = Mathf.Clamp(sliceVector.magnitude * data.knockPower, data.minKnockSpeed, data.maxKnockSpeed);
 		vel = sliceVector.normalized * knockSpeed;

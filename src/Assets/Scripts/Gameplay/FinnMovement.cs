@@ -504,7 +504,7 @@ public class FinnMovement : Touchable
 			dashScale = dashSpeedScale*dashSpeedCurve.Evaluate((dashTime-dashCounter)/dashTime)+1;
 		}
 		
-		if(isDashingDown && vertical > maxDashDownSpeed)
+		if(isDashingDown && vertical > -maxDashDownSpeed)
 		{
 			vertical += dashDownGravity*dt;
 			hasDashedDownEver = true;
@@ -1483,7 +1483,7 @@ public class FinnMovement : Touchable
 					}
 					else if(onGround || timeSinceGround < jumpAfterLedgeTimer)
 					{
-						if(!onIce || currentlyFacing == 1)
+						if(!onIce || currentlyFacing == -1)
 						{
 							// Jump up!
 							horizontal = -runSpeed;
@@ -1795,6 +1795,7 @@ public class FinnMovement : Touchable
 			else if((5*angf) >= ang && ang > (3*angf))
 			{
 				dir = InputDirection.Up;
+				upInputDirection = (int)currentlyFacing;
 			}
 			else if((7*angf) >= ang && ang > (5*angf))
 			{
@@ -2129,7 +2130,7 @@ public class FinnMovement : Touchable
 		{
 			glideHorizontal = horizontal;
 			int newDirection = (int)Mathf.Sign(horizontal);
-			if(newDirection == 0)
+			if(horizontal == 0)
 			{
 				wasHorizontal = 0;
 			}

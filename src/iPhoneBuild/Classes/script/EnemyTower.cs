@@ -150,7 +150,7 @@ public class EnemyTower : EnemyGroup {
             }
 
             // Update parts
-            for (int i = 0; i < parts.Count; i++)
+            for (int i = parts.Count - 1; i >= 0; i--)
             {
                 parts[i].ControlledUpdate();
                 if (!parts[i].normal.active)
@@ -273,6 +273,7 @@ public class EnemyTower : EnemyGroup {
         base.Restart();
 		
 		LaserFired = false;
+		FellOutOfWorld = false;
 		groupIsAttacking = false;
 		dying = false;
 		anima.Stop();

@@ -346,6 +346,7 @@ public class FollowRotateAttackBehaviour : EnemyScript
 		{
 			if (ghostScript && ghostScript.sliced.active)
 			{
+				yield return 0;
 				continue;
 			}
 			

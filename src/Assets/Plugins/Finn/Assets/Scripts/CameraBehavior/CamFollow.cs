@@ -167,6 +167,8 @@ public class CamFollow : MonoBehaviour
     }
     void LateUpdate()
     {
+        if (movementRef == null)
+            return;
         // Important: Make sure to always use the local variable (targetOffset) and not the saved ones!
         if (removeFixYOnFall)
 		{
@@ -383,7 +385,7 @@ public class CamFollow : MonoBehaviour
         forceRight = false;
         forceLeft = false;
         targetOffset = originalOffset;
-        dashOffset = Vector3.zero;
+        dc = Vector3.zero;
         fixedX = fixedY = false;
         BringCameraToFinn();
     }
