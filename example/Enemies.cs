@@ -319,7 +319,7 @@ public static class Enemies
 			h.slicedNeck = Build.Obj("SlicedNeck", head.transform).transform;
 			h.head = Build.Obj("Mouth", head.transform, 20, 0).transform;
 			h.timeFromFullRegrowToLaser = 0.5f;
-			h.gravity = 0.5f;
+			h.gravity = 450;
 		});
 		return Build.Add<HydraGroup>(body, g =>
 		{

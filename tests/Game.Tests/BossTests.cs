@@ -125,10 +125,12 @@ public class BossTests : Scene
 		Assert.Equal("MapMenu", Application.loadedLevelName);
 	}
 
-	[Fact]
-	public void TheWitchLosesHerNoseSegmentBySegmentToSlices()
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheWitchLosesHerNoseSegmentBySegmentToSlices(bool music)
 	{
-		StartFight("Boss_04");
+		StartFight("Boss_04", () => { if (!music) Find<Witch>().musicPlayer = null; });
 		Witch witch = Find<Witch>();
 		Vector3 finn = Camera.main.WorldToViewportPoint(FinnMovement.Instance.charControllerRef.transform.position);
 		Swipe(finn.x, finn.y, finn.x + 0.25f, finn.y);

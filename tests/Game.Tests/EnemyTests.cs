@@ -386,6 +386,10 @@ public class MoreEnemyTests : Scene
 		Run(6f);
 		Assert.Equal(EnemyState.Dead, hydra.State);
 		Assert.True(hydra.transform.position.y < 40);
+		// Its heads stay cut once it lies dead.
+		Run(3f);
+		Assert.DoesNotContain(hydra.heads, h => h.normal.active);
+		Assert.Empty(ShotsHandler.Instance.activeLasers);
 	}
 
 	[Fact]

@@ -132,7 +132,10 @@ public class Ash : EnemyScript {
 		}
 		
 		if (hairCanBeCut)
+		{
+			hairCanBeCut = false;
 			StartCoroutine(ZoomOut());
+		}
 	}
 
 	// Update is called once per frame
@@ -494,6 +497,7 @@ public class Ash : EnemyScript {
 		activeButton = button;
 		vulnerable = true;
 		StopAllCoroutines();
+		isWarping = false;
 	}
 	
 	public void GetInvulnerable()

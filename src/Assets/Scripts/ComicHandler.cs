@@ -80,10 +80,10 @@ public class ComicHandler : Touchable {
             skipAnimation = skipIndicator.GetComponentInChildren<Animation>();
             if (skipAnimation) {
                 skipAnimation[skipAnimation.clip.name].speed = 1f / holdTimerThreshold;
+                skipAnimation.Stop();
             } else {
                 Debug.LogWarning("No skip animation found.");
             }
-            skipAnimation.Stop();
             skipText = skipIndicator.GetComponentInChildren<SpriteText>();
             skipCircle = GameObject.Find("SkipCircle").renderer;
         } else {
@@ -107,6 +107,7 @@ public class ComicHandler : Touchable {
         if (holdTimer > holdTimerThreshold + holdTimerWait) {
             done = true;
             WeAreDone();
+            return;
         }
 
         if (skipIndicator) {
@@ -120,7 +121,7 @@ public class ComicHandler : Touchable {
                     if (color.a <= 0f) {
                         skipIndicator.SetActiveRecursively(false);
                     }
-                    if (skipAnimation.isPlaying) {
+                    if (skipAnimation && skipAnimation.isPlaying) {
                         skipAnimation.Stop();
                     }
                 }

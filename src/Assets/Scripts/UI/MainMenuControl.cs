@@ -319,7 +319,10 @@ public class MainMenuControl : PanelControl
 		PersistantData.Instance.ResetSeenComics();
 		PersistantData.Instance.ResetSeenIslands();
 		// Blacksmith persistant data.
-		BlacksmithDB.Instance.Reset();
+		if( BlacksmithDB.Instance )
+		{
+			BlacksmithDB.Instance.Reset();
+		}
 		// Player controls
 		controlsButton.SetActiveRecursively(false); // if we reset this, we can't have seen the comic!
 		PersistantData.Instance.ResetControls();
@@ -429,7 +432,9 @@ public class MainMenuControl : PanelControl
 		if (success) {
 			webView.Show();
 		} else {
-			// Error
+			// Error: let the next press load the page again.
+			Destroy(webView);
+			webview = null;
 		}
 	}
 	

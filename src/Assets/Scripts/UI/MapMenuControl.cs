@@ -231,7 +231,8 @@ public class MapMenuControl : PanelControl
 	public void EnteringMap() // this is an event from the GUIPanel now!
 	{
 		scrollableRef.EnteringMap();
-		watchShowNotification.Play("WatchMessage_BringIn");
+		if (watchShowNotification)
+			watchShowNotification.Play("WatchMessage_BringIn");
 	}
 	
 	public void ExitingMap() // this is an event from the GUIPanel now!
@@ -241,7 +242,7 @@ public class MapMenuControl : PanelControl
 			StopCoroutine("EncourageWatchingAdventureTime");
 			waitingToShowWatchMessage = false;
 		}
-		else
+		else if (watchShowNotification)
 		{
 			watchShowNotification.Play("WatchMessage_BringOut");
 		}

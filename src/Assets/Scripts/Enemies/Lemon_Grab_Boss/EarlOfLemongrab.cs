@@ -186,6 +186,8 @@ public class EarlOfLemongrab : EnemyScript {
             {
                 StopAllCoroutines();
                 clone.StopAllCoroutines();
+                aiming = clone.aiming = false;
+                transform.rotation = clone.transform.rotation = Quaternion.identity;
                 StartCoroutine(DealDamage());
                 soundWave.SetActiveRecursively(false);
                 soundWaveMoving = false;

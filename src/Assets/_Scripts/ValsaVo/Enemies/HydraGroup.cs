@@ -33,12 +33,12 @@ public class HydraGroup : EnemyScript
 		
 		for (int i = 1; i < maxHeads; i++)
 		{
-			HydraHead spawned = (HydraHead)Instantiate(headExample, transform.position, Quaternion.Euler(new Vector3(0,0,360/maxHeads * i)));
+			HydraHead spawned = (HydraHead)Instantiate(headExample, transform.position, Quaternion.Euler(new Vector3(0,0,360f/maxHeads * i)));
 			spawned.transform.parent = transform;
 			spawned.transform.localPosition = spawned.transform.right * headExample.transform.localPosition.x;
 			spawned.transform.localScale = headExample.transform.localScale;
 			spawned.Init(this);
-			if (i % maxHeads / startHeads  != 0)
+			if (i % (maxHeads / startHeads)  != 0)
 			{
 				hiddenHeads.Enqueue(spawned);
 				spawned.normal.SetActiveRecursively(false);
@@ -120,6 +120,7 @@ public class HydraGroup : EnemyScript
 			{
 				h.HandleSlice(true);
 			}
+			headsToRegrow.Clear();
 			
 			print("hydraHitGround");
 			collider.enabled = false;

@@ -79,8 +79,8 @@ public class HydraHead : EnemyScript
 		base.Update();
 		if (sliced.active)
 		{
-			fallSpeed -= gravity;
-			sliced.transform.position += new Vector3(0,fallSpeed,0);
+			fallSpeed -= gravity * Time.deltaTime;
+			sliced.transform.position += new Vector3(0,fallSpeed,0) * Time.deltaTime;
 		}
 	}
 }

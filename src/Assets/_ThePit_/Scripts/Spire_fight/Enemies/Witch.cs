@@ -200,8 +200,11 @@ public class Witch : EnemyScript
 
             Debug.Log("Witch.KilledNose() Witch should die");
             CurrentState = new StateLeaveOrDie();
-            musicPlayer.clip = winMusic;
-            musicPlayer.Play();
+            if (musicPlayer)
+            {
+                musicPlayer.clip = winMusic;
+                musicPlayer.Play();
+            }
             forceField.animation.Play("WitchForceField_BringOut");
             transform.parent = Camera.main.transform;
         }
@@ -347,6 +350,7 @@ public class Witch : EnemyScript
             if (leaf == null)
             {
                 Debug.LogWarning("No leaf under leaf position.");
+                index++;
                 continue;
             }
 
