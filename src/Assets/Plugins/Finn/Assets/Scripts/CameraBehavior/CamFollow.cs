@@ -61,6 +61,7 @@ public class CamFollow : MonoBehaviour
         camTransform = transform;
         currentHorizontalOffset = horizontalOffset;
         originalHorizontalOffset = horizontalOffset;
+        originalDashOffset = dashOffset;
         offsetBlend = 0;
         originalOffset = lastSpecifiedOffset = targetOffset;
         movementRef = target.GetComponentInChildren<FinnMovement>();
@@ -385,10 +386,11 @@ public class CamFollow : MonoBehaviour
         forceRight = false;
         forceLeft = false;
         targetOffset = originalOffset;
-        dc = Vector3.zero;
+        dashOffset = originalDashOffset;
         fixedX = fixedY = false;
         BringCameraToFinn();
     }
 
     private Vector3 originalHorizontalOffset;
+    private Vector2 originalDashOffset;
 }
