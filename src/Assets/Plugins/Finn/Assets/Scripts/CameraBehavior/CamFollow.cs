@@ -70,7 +70,7 @@ public class CamFollow : MonoBehaviour
             Debug.Log("CamFollow.Awake() FinnMovement not found.");
         }
         // Make Camera trigger
-        BoxCollider CamTrigger = gameObject.AddComponent<BoxCollider>();
+        BoxCollider camTrigger = gameObject.AddComponent<BoxCollider>();
 
         // Create Camera Trigger
         Vector3 campos = transform.position;
@@ -79,9 +79,9 @@ public class CamFollow : MonoBehaviour
         float horsize = orthosize * GetComponent<Camera>().aspect;
         orthosize = orthosize * 3;
         Vector3 exts = new Vector3(horsize, orthosize, 10);
-        CamTrigger.center = campos;
-        CamTrigger.extents = exts;
-        CamTrigger.isTrigger = true;
+        camTrigger.center = campos;
+        camTrigger.extents = exts;
+        camTrigger.isTrigger = true;
         instance = this;
     }
 
@@ -105,7 +105,7 @@ public class CamFollow : MonoBehaviour
         pos -= horizontalOffset;
         pos.z = transform.position.z;
         transform.position = pos;
-        dc = Vector3.zero;
+        currentDashOffset = Vector3.zero;
     }
 
     public void BringCameraTo(Vector3 pos)
@@ -122,7 +122,6 @@ public class CamFollow : MonoBehaviour
             {
                 charDirection = movementRef.currentlyFacing;
             }
-            float d = Time.deltaTime;
             if (forceRight)
             {
                 direction = 1;
@@ -138,7 +137,7 @@ public class CamFollow : MonoBehaviour
                 }
 
             direction -= offsetBlend;
-            offsetBlend += d * cameraShiftScale * direction;
+            offsetBlend += Time.deltaTime * cameraShiftScale * direction;
             offsetBlend = Mathf.Clamp(offsetBlend, -1.0f, 1.0f);
             currentHorizontalOffset = Vector3.Lerp(-horizontalOffset, horizontalOffset, (offsetBlend + 1.0f) / 2.0f);
         }
@@ -208,81 +207,78 @@ public class CamFollow : MonoBehaviour
             }
         }
 
-        Vector3 target = targetOffset;
-        targoff = targoff + (charDirection * Time.deltaTime * 1.0f);
-        targoff = Mathf.Clamp(targoff, -1.0f, 1.0f);
-        target.x = Mathf.Lerp(-targetOffset.x, targetOffset.x, ((targoff + 1.0f) / 2.0f) * Time.deltaTime);
+        Vector3 offset = targetOffset;
+        targetBlend = targetBlend + (charDirection * Time.deltaTime);
+        targetBlend = Mathf.Clamp(targetBlend, -1.0f, 1.0f);
+        offset.x = Mathf.Lerp(-targetOffset.x, targetOffset.x, ((targetBlend + 1.0f) / 2.0f) * Time.deltaTime);
         if (!forceLeft && !forceRight && !fixedX && !looping)
         {
-            target.x = (target.x * offsetBlend);
+            offset.x = (offset.x * offsetBlend);
         }
 
         Vector3 camPosition = camTransform.position;
         Vector3 dragTarget = movementRef.charControllerRef.transform.position;
         dragTarget.y = lastGroundedPosition.y;
-        Vector3 jumpVelocity = ((dragTarget - (camPosition + target + currentHorizontalOffset)) * Time.deltaTime);
+        Vector3 followStep = ((dragTarget - (camPosition + offset + currentHorizontalOffset)) * Time.deltaTime);
 
-        float mag = jumpVelocity.magnitude;
-        
         // Camera will smoothly follow target but you can set the followX varible to adjust this.
-        float jumpVelocityX = jumpVelocity.x * followX;
+        float followStepX = followStep.x * followX;
 
-        float velXY = jumpVelocity.y;
-        float xval;
+        float followYScale;
         if ((movementRef.IsFalling && movementRef.charControllerRef.transform.position.y - transform.position.y < targetOffset.y) || movementRef.IsDashingDown)
         {
-            xval = (followYFalling);
+            followYScale = followYFalling;
         }
         else
         {
             // Camera will smoothly follow target but you can set the followY varible to adjust this.
-            xval = followY;
+            followYScale = followY;
         }
-        Vector3 target1 = new Vector3(jumpVelocityX, velXY * xval, 0);
+        Vector3 move = new Vector3(followStepX, followStep.y * followYScale, 0);
 
         // If Finn is soaring:
         if (movementRef.CameraShouldFollowUpwards)
-            target1.y = jumpVelocity.y * followYSoaring;
+            move.y = followStep.y * followYSoaring;
 
         // If dashing or floating: Move the camera around target point using offset variables.
-        target1 = target1 + (DashOffset() * Time.deltaTime);
+        move = move + (DashOffset() * Time.deltaTime);
 
         // If there is a level boundary camera:
         if (camBox != null)
-            target1 = HandleCamConstraints(target1);
-        moved = target1;
-        camTransform.position += target1;
+            move = HandleCamConstraints(move);
+        moved = move;
+        camTransform.position += move;
     }
     public Vector3 DashOffset()
     {
-        Vector3 wantedOffset = Vector3.zero;
+        Vector3 dashTarget = Vector3.zero;
 
         float curScale = dashScaleSpeed;
 
         if (movementRef.IsDashing && !fixedX)
         {
-            wantedOffset.x = dashOffset.x * charDirection;
+            dashTarget.x = dashOffset.x * charDirection;
         }
 
         // If Finn is floating, add float offset to camera:
         if (movementRef.IsFloating && !fixedY)
         {
-            if (allowFloatOffsetInTriggers || this.wantedOffset.y == originalOffset.y)
+            if (allowFloatOffsetInTriggers || wantedOffset.y == originalOffset.y)
             {
-                wantedOffset.y = floatOffset;
+                dashTarget.y = floatOffset;
                 curScale = glideScaleSpeed;
             }
 
         }
-        dc = Vector3.Lerp(dc, wantedOffset, curScale * Time.deltaTime);
+        currentDashOffset = Vector3.Lerp(currentDashOffset, dashTarget, curScale * Time.deltaTime);
         
         // if game is paused, then stop dash/glide offset:
         if (Time.timeScale == 0)
         {
-            dc = Vector3.zero;
+            currentDashOffset = Vector3.zero;
         }
 
-        return dc;
+        return currentDashOffset;
     }
 
 
@@ -321,14 +317,14 @@ public class CamFollow : MonoBehaviour
         return diff;
     }
 
-    float direction, charDirection, targoff;
-    Vector3 dc;
+    float direction, charDirection, targetBlend;
+    Vector3 currentDashOffset;
     private bool looping = false;
 
     //Triggered by CameraTriggers. Can move camera offsets with animation curves or fixate them.
     //Has to be called before camera triggers' durations expire, to have an effect.
     public IEnumerator SmoothTargetOffset
-    (Vector3 WantedOffset, float duration, AnimationCurve curve, bool fixX, bool fixY, Vector2 fixPos, bool fixToFinn)
+    (Vector3 offset, float duration, AnimationCurve curve, bool fixX, bool fixY, Vector2 fixPos, bool fixToFinn)
     {
         fixedX = fixX;
         fixedY = fixY;
@@ -336,8 +332,8 @@ public class CamFollow : MonoBehaviour
         fixedToFinn = fixToFinn;
         Vector3 startOffset = targetOffset;
         Vector3 startHorizontalOffset = horizontalOffset;
-        wantedOffset = WantedOffset;
-        lastSpecifiedOffset = WantedOffset;
+        wantedOffset = offset;
+        lastSpecifiedOffset = offset;
         float blend = 0;
         float time = 0;
         looping = true;

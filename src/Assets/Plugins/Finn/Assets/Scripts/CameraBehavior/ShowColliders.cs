@@ -24,7 +24,7 @@ public class ShowColliders : MonoBehaviour {
                 CameraTrigger tag = (CameraTrigger)Helper.FindComponentInParents(typeof(CameraTrigger), col.transform);
                 if(tag && tag.finnRelativeFixing)
                 {
-                Gizmos.color = (Color.red);
+                Gizmos.color = Color.red;
                 }
             }
             else if (col.tag == "GroupTrigger")
