@@ -189,12 +189,12 @@ public class AnimationHolder {
 	
 	public void RestoreAnim(GameObject anim){
 		if (FinnMovement.Instance.invulnerable) {
-			foreach (PackedSprite PackedSpriteComponent in anim.GetComponents<PackedSprite>()) {
-				PackedSpriteComponent.SetColor (new Color (1.0f, 1.0f, 1.0f, 1.0f));
+			foreach (PackedSprite sprite in anim.GetComponents<PackedSprite>()) {
+				sprite.SetColor (Color.white);
 			}
 
-			foreach (PackedSprite PackedSpriteComponent in anim.GetComponentsInChildren<PackedSprite>()) {
-				PackedSpriteComponent.SetColor (new Color (1.0f, 1.0f, 1.0f, 1.0f));
+			foreach (PackedSprite sprite in anim.GetComponentsInChildren<PackedSprite>()) {
+				sprite.SetColor (Color.white);
 			}
 		}
 	}

@@ -119,7 +119,7 @@ public class FinnMovementHold : Touchable
 	
 	private float timeScale = 1f;
 	
-	protected float gS = 1f; //dashDownGravScale
+	protected float gravityScale = 1f;
 	private float lumpyTimer;
 	private float timeSinceGround;
 	
@@ -291,15 +291,13 @@ public class FinnMovementHold : Touchable
 	{
 		if (staticControlEnabled)
 		{
-			GameObject temp = GameObject.Find("ControlNode");
-			if (temp != null)
+			GameObject controlNode = GameObject.Find("ControlNode");
+			if (controlNode != null)
 			{
-				transform.parent = temp.transform.parent;
-				transform.localPosition = temp.transform.localPosition;
+				transform.parent = controlNode.transform.parent;
+				transform.localPosition = controlNode.transform.localPosition;
 			}
 			controlVisual.active = true;
-		}
-		else {
 		}
 		
 		instance = this;
@@ -316,8 +314,8 @@ public class FinnMovementHold : Touchable
 		charControllerRef.transform.position = RespawnHandling.Instance.GetInitialSpawn();
 		
 		// Set camera to look at Finn
-		CamFollow temp = (CamFollow)FindObjectOfType(typeof(CamFollow));
-		temp.BringCameraToFinn();
+		CamFollow cam = (CamFollow)FindObjectOfType(typeof(CamFollow));
+		cam.BringCameraToFinn();
 		
 		jumpParticles.transform.parent = null;
 
@@ -359,12 +357,12 @@ public class FinnMovementHold : Touchable
 	
 		if(Input.GetKeyDown(KeyCode.S))
 		{
-			IngameButtonCallbacks it = FindObjectOfType(typeof(IngameButtonCallbacks)) as IngameButtonCallbacks;
+			IngameButtonCallbacks callbacks = FindObjectOfType(typeof(IngameButtonCallbacks)) as IngameButtonCallbacks;
 		
-			if(it)
+			if(callbacks)
 			{
 				Debug.Log("FinnMovement.Update() will call PauseButton()");
-				it.PauseButton ();
+				callbacks.PauseButton ();
 			}
 		}
 
@@ -408,12 +406,12 @@ public class FinnMovementHold : Touchable
 		
 		#endregion
 		
-		gS = isDashing ? 1f : gravityCurve.Evaluate(gravityCurve.keys[gravityCurve.keys.Length - 1].time * (Mathf.Abs(vertical) / Mathf.Abs(jumpSpeed)));
+		gravityScale = isDashing ? 1f : gravityCurve.Evaluate(gravityCurve.keys[gravityCurve.keys.Length - 1].time * (Mathf.Abs(vertical) / Mathf.Abs(jumpSpeed)));
 		
 		#region Gravity
 		
 		if(!isDashing) {
-			vertical += gravity * gS * deltaTime;
+			vertical += gravity * gravityScale * deltaTime;
 			if(!isDashingDown && vertical < fallVelocityCap) vertical = fallVelocityCap;
 		}
 		else dashScale = dashSpeedScale * dashSpeedCurve.Evaluate((dashTime - dashCounter)/dashTime) + 1;
@@ -1765,10 +1763,8 @@ public class FinnMovementHold : Touchable
 			animHolder.SetAnim(AnimationHolder.AnimationHandle.Fall);
 			return;
 		}
-		Vector3 p = hit.point;
-		float pY = p.y;
 		Vector3 cPos = charControllerRef.transform.position;
-		if(pY < cPos.y - Mathf.Max(charControllerRef.height/2, charControllerRef.radius) + charControllerRef.radius)
+		if(hit.point.y < cPos.y - Mathf.Max(charControllerRef.height/2, charControllerRef.radius) + charControllerRef.radius)
 		{
 			if(Vector3.Angle(Vector3.up, hit.normal) < slipLimit || (horizontal != 0f && Vector3.Angle(Vector3.up, hit.normal) < charControllerRef.slopeLimit))
 			{
@@ -1828,11 +1824,11 @@ public class FinnMovementHold : Touchable
 			else
 			{
 				// Re-execute the same as above with second hit
-				CollisionFlags flag = charControllerRef.Move(new Vector3(Mathf.Sign(slipHit.normal.x) * 200f * Time.deltaTime, 0f, 0f));
+				CollisionFlags slide = charControllerRef.Move(new Vector3(Mathf.Sign(slipHit.normal.x) * 200f * Time.deltaTime, 0f, 0f));
 				
-				horizontal = -Mathf.Sign(slipHit.normal.x) * 1f * Time.deltaTime;
+				horizontal = -Mathf.Sign(slipHit.normal.x) * Time.deltaTime;
 
-				if(flag != 0)
+				if(slide != 0)
 				{
 					floor = slipHit.collider;
 				}

@@ -11,13 +11,13 @@ public class HideInScene : MonoBehaviour {
 	
 	void OnEnable()
 	{
-		string temp = Application.loadedLevelName;
+		string loadedLevel = Application.loadedLevelName;
 		if(started)
 		if(scenes.Length > 0)
 		{
-			foreach(string str in scenes)
+			foreach(string scene in scenes)
 			{
-				if(str == temp)
+				if(scene == loadedLevel)
 				{
 					gameObject.SetActiveRecursively(false);
 				}

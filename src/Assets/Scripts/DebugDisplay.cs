@@ -24,37 +24,37 @@ public class DebugDisplay : MonoBehaviour {
     }
 
     void OnDrawGizmos() {
-        PackedSprite sprt = GetComponent<PackedSprite>();
+        PackedSprite sprite = GetComponent<PackedSprite>();
         Vector3 pos = transform.position;
-        if (sprt != null) {
-            Vector2 sz = new Vector2(sprt.width, sprt.height);
-            sz.x *= transform.lossyScale.x;
-            sz.y *= transform.lossyScale.y;
+        if (sprite != null) {
+            Vector2 size = new Vector2(sprite.width, sprite.height);
+            size.x *= transform.lossyScale.x;
+            size.y *= transform.lossyScale.y;
 
-            switch (sprt.Anchor) {
+            switch (sprite.Anchor) {
             case SpriteRoot.ANCHOR_METHOD.UPPER_LEFT:
-            pos.x += sz.x / 2;
+            pos.x += size.x / 2;
             goto case SpriteRoot.ANCHOR_METHOD.UPPER_CENTER;
             case SpriteRoot.ANCHOR_METHOD.UPPER_RIGHT:
-            pos.x -= sz.x / 2;
+            pos.x -= size.x / 2;
             goto case SpriteRoot.ANCHOR_METHOD.UPPER_CENTER;
             case SpriteRoot.ANCHOR_METHOD.UPPER_CENTER:
-            pos.y -= sz.y / 2;
+            pos.y -= size.y / 2;
             break;
             case SpriteRoot.ANCHOR_METHOD.MIDDLE_LEFT:
-            pos.x += sz.x / 2;
+            pos.x += size.x / 2;
             break;
             case SpriteRoot.ANCHOR_METHOD.MIDDLE_RIGHT:
-            pos.x -= sz.x / 2;
+            pos.x -= size.x / 2;
             break;
             case SpriteRoot.ANCHOR_METHOD.BOTTOM_LEFT:
-            pos.x += sz.x / 2;
+            pos.x += size.x / 2;
             goto case SpriteRoot.ANCHOR_METHOD.BOTTOM_CENTER;
             case SpriteRoot.ANCHOR_METHOD.BOTTOM_RIGHT:
-            pos.x -= sz.x / 2;
+            pos.x -= size.x / 2;
             goto case SpriteRoot.ANCHOR_METHOD.BOTTOM_CENTER;
             case SpriteRoot.ANCHOR_METHOD.BOTTOM_CENTER:
-            pos.y += sz.y / 2;
+            pos.y += size.y / 2;
             break;
             }
         }

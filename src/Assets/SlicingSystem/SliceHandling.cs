@@ -41,9 +41,7 @@ public class SliceHandling : Touchable {
 	private bool sliceActive;
 	private Vector3 lastPoint;
 
-	#region 
 	public float trailAtDepth = -2f;
-	#endregion
 	
 #region colors
 	protected static Color bladeColor = Color.white;
@@ -193,13 +191,10 @@ public class SliceHandling : Touchable {
 			
 		EndCombo();
 			
-		Vector3 vec = Camera.mainCamera.ViewportToWorldPoint(touchRef.Position);
-		vec.z = 0;
-		
 		trailRenderer.emit = false;
 		
-		foreach(EnemyScript name in cachedEnemies)
-		name.Unhit(false);
+		foreach(EnemyScript enemy in cachedEnemies)
+		enemy.Unhit(false);
 
 	}
 	#endregion
@@ -225,15 +220,15 @@ public class SliceHandling : Touchable {
 		StorePoint(vec);
 		SimpleRaycasting(vec);
 		
-		Vector3 v2 = vec;
-		v2.z = 0;
-		PreviousRaycasting(lastPoint, v2, touchRef);
-		deltaMouse = v2 - lastPoint;
+		Vector3 flatPoint = vec;
+		flatPoint.z = 0;
+		PreviousRaycasting(lastPoint, flatPoint, touchRef);
+		deltaMouse = flatPoint - lastPoint;
 		
-		lastPoint = v2;
+		lastPoint = flatPoint;
 		
-		foreach(EnemyScript name in cachedEnemies)
-		name.DetectTouch(vec);
+		foreach(EnemyScript enemy in cachedEnemies)
+		enemy.DetectTouch(vec);
 		
 		if(sliceActive)
 		{
@@ -318,9 +313,9 @@ public class SliceHandling : Touchable {
 	private RaycastHit[] bigHits;
 	private void PreviousRaycasting(Vector3 last, Vector3 current, InputHandler.TouchInfo touchRef = null)
 	{
-		Vector3 vecCurToLast = current - last;
+		Vector3 lastToCurrent = current - last;
 
-		Ray collBox = new Ray(last, vecCurToLast.normalized);
+		Ray sliceRay = new Ray(last, lastToCurrent.normalized);
 		
 		LayerMask mask = 1<<LayerMask.NameToLayer("Destroyable") 
 						| 1<<LayerMask.NameToLayer("Shielded") 
@@ -329,7 +324,7 @@ public class SliceHandling : Touchable {
 						| 1<<LayerMask.NameToLayer("Touchable") ;
 		bool found = false;
 		
-		bigHits = Physics.RaycastAll(collBox, vecCurToLast.magnitude, mask); 
+		bigHits = Physics.RaycastAll(sliceRay, lastToCurrent.magnitude, mask); 
 		
 		System.Array.Sort(bigHits, 
 	                  delegate(RaycastHit a, RaycastHit b) {
@@ -404,8 +399,8 @@ public class SliceHandling : Touchable {
 	{
 		
 		
-		Vector3 playerScreenPos = FinnMovement.Instance.charControllerRef.transform.position;
-		Vector3 wantedPositionOnScreen = Camera.mainCamera.WorldToViewportPoint(playerScreenPos);
+		Vector3 playerPosition = FinnMovement.Instance.charControllerRef.transform.position;
+		Vector3 wantedPositionOnScreen = Camera.mainCamera.WorldToViewportPoint(playerPosition);
 		
 		if(multiplier >= multiplierTripple)
 		{

@@ -70,7 +70,7 @@ public class FinnMovement : Touchable
 	bool skydiving = false;
 	public float skydiveGlideSpeed = 1;
 	public float skydiveDashSpeed = -1;
-	protected float gS = 1;
+	protected float gravityScale = 1;
 	
 	public bool StandsByWall { get { return byWall; } }
 	public bool IsSkydiving { get { return skydiving; } }
@@ -484,16 +484,16 @@ public class FinnMovement : Touchable
 		if(!isDashing)
 		{
 			float t = gravityCurve.keys[gravityCurve.keys.Length-1].time;
-			gS = gravityCurve.Evaluate(t*(Mathf.Abs(vertical)/Mathf.Abs(jumpSpeed)));
+			gravityScale = gravityCurve.Evaluate(t*(Mathf.Abs(vertical)/Mathf.Abs(jumpSpeed)));
 		}
 		else
 		{
-			gS = 1;
+			gravityScale = 1;
 		}
 
 		if(!isDashing)
 		{
-			vertical += gravity*gS*dt;
+			vertical += gravity*gravityScale*dt;
 			if(!isDashingDown && vertical < fallVelocityCap)
 			{
 				vertical = fallVelocityCap;
@@ -792,8 +792,8 @@ public class FinnMovement : Touchable
 	void LateUpdate()
 	{
 		float radius = 5;
-		Vector3 finnPosition2 = charControllerRef.transform.position;
-		Ray finnRay = new Ray(finnPosition2, Vector3.down);
+		Vector3 finnPosition = charControllerRef.transform.position;
+		Ray finnRay = new Ray(finnPosition, Vector3.down);
 
 		int layerMask = 1 << LayerMask.NameToLayer("Collision");
 
@@ -802,13 +802,12 @@ public class FinnMovement : Touchable
 		{
 			if(shadowObject)
 			{
-				float distToGround2 = hit.distance;
-				shadowObject.transform.position = finnPosition2+(distToGround2+radius)*Vector3.down;
+				shadowObject.transform.position = finnPosition+(hit.distance+radius)*Vector3.down;
 			}
 		}
 		else if(shadowObject)
 		{
-			shadowObject.transform.position = finnPosition2+Vector3.down*200;
+			shadowObject.transform.position = finnPosition+Vector3.down*200;
 		}
 	}
 	
@@ -1770,8 +1769,7 @@ public class FinnMovement : Touchable
 		}
 		else
 		{
-			float dt = Time.deltaTime;
-			holdTimer += dt;
+			holdTimer += Time.deltaTime;
 		}
 	}
 	
@@ -1879,7 +1877,7 @@ public class FinnMovement : Touchable
 				tempRot = new Vector3(270, -90, 90);
 				break;
 			case InputDirection.None:
-				float tempScale = visualScale.x - Mathf.Sin((Time.time-startTime)/this.duration*Mathf.PI)*1;
+				float tempScale = visualScale.x - Mathf.Sin((Time.time-startTime)/duration*Mathf.PI);
 				controlVisual.transform.localScale = new Vector3(tempScale, tempScale, tempScale);
 				break;
 			}
@@ -1990,9 +1988,9 @@ public class FinnMovement : Touchable
 			else
 			{
 				// Sliiiiide son
-				CollisionFlags start = charControllerRef.Move(new Vector3(Mathf.Sign(slipHit.normal.x)*200*Time.deltaTime, 0, 0));
-				horizontal = -Mathf.Sign(slipHit.normal.x)*1*Time.deltaTime;
-				if(start != CollisionFlags.None)
+				CollisionFlags slide = charControllerRef.Move(new Vector3(Mathf.Sign(slipHit.normal.x)*200*Time.deltaTime, 0, 0));
+				horizontal = -Mathf.Sign(slipHit.normal.x)*Time.deltaTime;
+				if(slide != CollisionFlags.None)
 				{
 					floor = slipHit.collider;
 				}
@@ -2258,12 +2256,12 @@ public class FinnMovement : Touchable
 	
 	public void SliceAnimMaybe()
 	{
-		Vector2 curNow = SliceHandling.Instance.GetSliceVector.normalized;
-		if(Vector2.Angle(curNow, lastSliceDirection) > 45 || SliceHandling.Instance.newSlice)
+		Vector2 sliceDirection = SliceHandling.Instance.GetSliceVector.normalized;
+		if(Vector2.Angle(sliceDirection, lastSliceDirection) > 45 || SliceHandling.Instance.newSlice)
 		{
 			animHolder.CycleSliceAnim();
 			SoundPlayer.CreateSourceAtPoint(SliceHandling.Instance.sounds.slice, transform, false);
-			lastSliceDirection = SliceHandling.Instance.GetSliceVector.normalized;
+			lastSliceDirection = sliceDirection;
 			SliceHandling.Instance.newSlice = false;
 		}
 	}
