@@ -72,7 +72,7 @@ public class AvoidBehaviour : EnemyScript {
 		Camera cam = Camera.main;
 		Bounds cameraBounds = new Bounds(
 			Vector3.Scale(cam.transform.position, new Vector3(1.0f, 1.0f, 0.0f)),
-			new Vector3(cam.orthographicSize*cam.aspect, cam.orthographicSize, 100.0f) * 1.0f
+			new Vector3(cam.orthographicSize*cam.aspect, cam.orthographicSize, 100.0f)
 		);
 		
 		buzzing = true;

@@ -107,8 +107,7 @@ public class BounceBehaviour : EnemyScript {
 			if (!specializedDataHolder.invulnerable) {
 				bounced = true;
 			}
-			var v = new Vector3(finnReference.currentlyFacing * 120.0f, 100.0f, 0.0f);
-			velocity = v;
+			velocity = new Vector3(finnReference.currentlyFacing * 120.0f, 100.0f, 0.0f);
 			knockSpeed = velocity.magnitude;
 		}
 	}

@@ -27,7 +27,6 @@ public class ShotsHandler : MonoBehaviour {
 	#endregion
 
 	#region Variables
-		int timescalled;
 	[HideInInspector]
 	public List<Projectile> activeProjectiles;
 	private Queue<Projectile> nonActiveProjectiles;
@@ -187,8 +186,7 @@ public class ShotsHandler : MonoBehaviour {
 			Debug.Log("AllocateProjectile() free ones " + nonActiveProjectiles.Count);
 		 	if(nonActiveProjectiles.Count > 0)
 			{
-		 		Projectile toReturn = nonActiveProjectiles.Dequeue();
-		 		return toReturn; 	
+		 		return nonActiveProjectiles.Dequeue();
 			}	
 			return null; 
 		}

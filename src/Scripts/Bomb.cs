@@ -3,9 +3,9 @@ using System.Collections;
 
 public class Bomb : EnemyScript 
 {
-	public Bomb.Sounds sounds;
+	public Sounds sounds;
 
-	public Bomb.BombData data = new BombData();
+	public BombData data = new BombData();
 	
 	public bool lit = false;
 	static float minKnock = 50f, knock = 0.2f, maxKnock = 200f;
@@ -74,11 +74,11 @@ public class Bomb : EnemyScript
     	}
     	if (other.GetComponent<BombKnight>())
 			{
-    			var bomb = other.GetComponent<BombKnight>();
+    			BombKnight knight = other.GetComponent<BombKnight>();
 
 				hits++;
 
-				velocity = new Vector3(bomb.data.throwPower.x, bomb.data.throwPower.y, 0); 
+				velocity = new Vector3(knight.data.throwPower.x, knight.data.throwPower.y, 0); 
 	            StartCoroutine(Explode());
 				
 				
@@ -104,25 +104,25 @@ public class Bomb : EnemyScript
         normal.collider.isTrigger = false;
 		Vector3 force = SliceHandling.Instance.GetSliceVector;
 		force = Vector3.Scale(force, new Vector3(1, 1, 0));
-		float force_magnitude = force.magnitude * knock;
-		if (force_magnitude > maxKnock)
+		float forceMagnitude = force.magnitude * knock;
+		if (forceMagnitude > maxKnock)
 		{
 			velocity = force.normalized * maxKnock;
 		}
-		else if (force_magnitude < minKnock)
+		else if (forceMagnitude < minKnock)
 		{
 
 			velocity = force.normalized * minKnock;
 		}
 		else
 		{
-			velocity = force.normalized * force_magnitude;
+			velocity = force.normalized * forceMagnitude;
 		}
-		if (force_magnitude == 0)
+		if (forceMagnitude == 0)
 		{
 			velocity = Vector3.up * minKnock;
 		}
-		rotateSpeed = force_magnitude;
+		rotateSpeed = forceMagnitude;
 		if (!skipFinnSlice) finnReference.SliceAnimMaybe();
 	}
 	public IEnumerator Explode ()

@@ -86,15 +86,15 @@ public class EnemyGroup : MonoBehaviour {
 
 	public virtual void ControlledStart() {		
 		// Create a new list without nulls.
-		List<EnemyScript> eList = new List<EnemyScript>();
+		List<EnemyScript> nonNullEnemies = new List<EnemyScript>();
 		foreach (EnemyScript enemy in enemies) {
 			if (enemy == null) {
 				Debug.Log("Group " + this.gameObject.name + " has an empty entry!");
 			} else {
-				eList.Add(enemy);
+				nonNullEnemies.Add(enemy);
 			}
 		}
-		enemies = eList.ToArray();
+		enemies = nonNullEnemies.ToArray();
 		enemiesAlive = enemies.Length;
 		
 		// Tell all enemies where their group is.

@@ -231,9 +231,9 @@ public abstract class EnemyScript : MonoBehaviour {
 			
 			if (sliceAnimCount > 0) {
 				// Some weird string concat in c#
-				string sliceAnimTemp = sliceAnimName + " " + (Random.Range(0, sliceAnimCount) + 1).ToString("d");
-				sliced.animation[sliceAnimTemp].speed = 1.0f + Random.Range(-0.2f, 0.2f);
-				sliced.animation.Play(sliceAnimTemp);
+				string sliceAnim = sliceAnimName + " " + (Random.Range(0, sliceAnimCount) + 1).ToString("d");
+				sliced.animation[sliceAnim].speed = 1.0f + Random.Range(-0.2f, 0.2f);
+				sliced.animation.Play(sliceAnim);
 				deathAnimPlaying = true;
 			}
 			
@@ -279,9 +279,6 @@ public abstract class EnemyScript : MonoBehaviour {
 	
 	// Give the Junk to whomever
 	public IEnumerator GiveFinnJunk() {
-		// Kombo
-		int curveValue = SliceHandling.Instance.MultiplierCount;
-		
 		finnReference.CollectedDiamond += junkValue.diamonds;
 		finnReference.CollectedFruit += junkValue.fruit;
 		finnReference.CollectedMetal += junkValue.metal;
@@ -298,8 +295,7 @@ public abstract class EnemyScript : MonoBehaviour {
 		// Display the junk if it's on the screen
 		if (junkValue.diamonds > 0 || junkValue.fruit > 0 || junkValue.metal > 0 || junkValue.candy > 0 || junkValue.soulless > 0) {
 			// First, convert worldspace to viewport coordinate
-			Vector3 worldPos = transform.position;
-			Vector3 viewPos = Camera.mainCamera.WorldToViewportPoint(worldPos);
+			Vector3 viewPos = Camera.mainCamera.WorldToViewportPoint(transform.position);
 			// Is it on screen?
 			if (viewPos.x < -0.1f || viewPos.x > 1.1f || viewPos.y < -0.1f || viewPos.y > 1.1f) {
 				yield break;

@@ -42,8 +42,8 @@ public class FrozenGuest : EndLevelTrigger
 		thawed = GetComponentInChildren<FrozenGuestThawed>();
 		hurtFinnOnContact = false;
 		State = EnemyState.Active;
-		foreach(GameObject ff in IceSpriteProgression)
-			ff.SetActiveRecursively(false);
+		foreach(GameObject iceSprite in IceSpriteProgression)
+			iceSprite.SetActiveRecursively(false);
 		
 		crushed.SetActiveRecursively(false);
 		spriteIndex = 0;
@@ -54,11 +54,11 @@ public class FrozenGuest : EndLevelTrigger
 		// if guestFace is not set, use the first portrait in the dialog that isn't Jake or Finn
 		if(!guestFace)
 		{
-			foreach(DialogContainer.Paragraph pp in dialog.conversation.paragraphs)
+			foreach(DialogContainer.Paragraph paragraph in dialog.conversation.paragraphs)
 			{
-				if(!pp.portraitTransform.name.Contains("Jake") && !pp.portraitTransform.name.Contains("Finn") && pp!=null)
+				if(!paragraph.portraitTransform.name.Contains("Jake") && !paragraph.portraitTransform.name.Contains("Finn") && paragraph!=null)
 				{
-					guestFace = pp.portraitTransform;
+					guestFace = paragraph.portraitTransform;
 					break;
 				}
 			}
@@ -90,9 +90,9 @@ public class FrozenGuest : EndLevelTrigger
 			IceBroken();
 			if(GameCenterHandler.Instance)
 			{
-				string name = GameCenterHandler.Instance.GetAchievementId((int)GameCenterHandler.AchievementType.frozenGuest);
-				GameCenterHandler.Instance.ReportProgress(name, 100.0);
-				Debug.LogWarning("ACHIEVEMENT: " + name);
+				string achievementId = GameCenterHandler.Instance.GetAchievementId((int)GameCenterHandler.AchievementType.frozenGuest);
+				GameCenterHandler.Instance.ReportProgress(achievementId, 100.0);
+				Debug.LogWarning("ACHIEVEMENT: " + achievementId);
 			}
 			else
 			{
@@ -107,16 +107,16 @@ public class FrozenGuest : EndLevelTrigger
 
 		SliceHandling.Instance.DisableTrail();
 
-		foreach(GameObject ff in IceSpriteProgression)
-			ff.SetActiveRecursively(false);
+		foreach(GameObject iceSprite in IceSpriteProgression)
+			iceSprite.SetActiveRecursively(false);
 		
 		// set crushed to active
 		crushed.SetActiveRecursively(true);
 		crushed.GetComponent<RealTimeAnimation>().AnimStart();
 		
 		// disable main collider box
-		foreach(Collider cc in GetComponentsInChildren<Collider>())
-			cc.enabled = false;
+		foreach(Collider col in GetComponentsInChildren<Collider>())
+			col.enabled = false;
 		
 		// set current low tide's RESCUED variable
 		if(SettingsContainer.GetGuestRescuedState(guestNumber) <= 0)
@@ -129,7 +129,7 @@ public class FrozenGuest : EndLevelTrigger
 		PersistantData.Instance.Write();
 		finnReference.LockMovement();
 		
-		// if it's the end of the levey, go to a map. otherwise, go through a dialog.
+		// if it's the end of the level, go to a map. otherwise, go through a dialog.
 		if(isEndOfLevel)
 		{
 			SoundPlayer.CreateSourceAtPoint(sounds.finish, finnReference.transform, false);
@@ -140,9 +140,9 @@ public class FrozenGuest : EndLevelTrigger
 			StartCoroutine(StartDialog());
 			if(GameCenterHandler.Instance)
 			{
-				string name = GameCenterHandler.Instance.GetAchievementId((int)GameCenterHandler.AchievementType.rescuedGuest);
-				GameCenterHandler.Instance.ReportProgress(name, 100.0);
-				Debug.LogWarning("ACHIEVEMENT: " + name);
+				string achievementId = GameCenterHandler.Instance.GetAchievementId((int)GameCenterHandler.AchievementType.rescuedGuest);
+				GameCenterHandler.Instance.ReportProgress(achievementId, 100.0);
+				Debug.LogWarning("ACHIEVEMENT: " + achievementId);
 			}
 			else
 			{
@@ -163,14 +163,14 @@ public class FrozenGuest : EndLevelTrigger
 		base.Restart ();
 		StopAllCoroutines();
 		State = EnemyState.Active;
-		foreach(GameObject ff in IceSpriteProgression)
-			ff.SetActiveRecursively(false);
+		foreach(GameObject iceSprite in IceSpriteProgression)
+			iceSprite.SetActiveRecursively(false);
 		
 		crushed.SetActiveRecursively(false);
 		spriteIndex = 0;
 		IceSpriteProgression[0].SetActiveRecursively(true);
-		foreach(Collider cc in GetComponentsInChildren<Collider>())
-			cc.enabled = true;
+		foreach(Collider col in GetComponentsInChildren<Collider>())
+			col.enabled = true;
 		thawed.Reset ();
 		finished = false;
 		crushed.SetActiveRecursively(false);

@@ -8,14 +8,13 @@ public class HeartPickup : MonoBehaviour
 	{
 		if(other.tag == "Player")
 		{
-			foreach(Transform cc in transform)
+			foreach(Transform child in transform)
 			{
-				cc.gameObject.SetActiveRecursively(false);
+				child.gameObject.SetActiveRecursively(false);
 			}
 			collider.enabled = false;
 			
-			Vector3 worldSpace = transform.position;
-			Vector3 heartPos = Camera.mainCamera.WorldToViewportPoint(worldSpace);
+			Vector3 heartPos = Camera.mainCamera.WorldToViewportPoint(transform.position);
 			
 			// play sound
 			SoundPlayer.CreateSourceAtPoint(pickupSound, transform, false);

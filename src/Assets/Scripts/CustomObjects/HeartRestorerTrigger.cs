@@ -9,10 +9,10 @@ public class HeartRestorerTrigger : MonoBehaviour
 		if(other.tag == "Player")
 		{
 			heart.collider.enabled = true;
-			foreach(Transform cc in heart.transform)
+			foreach(Transform child in heart.transform)
 			{
-				if(!cc.audio)
-					cc.gameObject.SetActiveRecursively(true);
+				if(!child.audio)
+					child.gameObject.SetActiveRecursively(true);
 			}
 		}
 	}

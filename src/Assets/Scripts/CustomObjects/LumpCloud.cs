@@ -54,13 +54,13 @@ public class LumpCloud : EnemyScript
 		else if(!preBaked)
 		{
 			adjacentClouds = new List<LumpCloud>();
-			foreach(LumpCloud ll in Group.enemies)
+			foreach(LumpCloud cloud in Group.enemies)
 			{
-				if(Vector2.Distance(ll.transform.position, transform.position) < 
+				if(Vector2.Distance(cloud.transform.position, transform.position) < 
 				   (GetComponent<SphereCollider>().radius * 2) && 
-				   ll != this)
+				   cloud != this)
 				{
-					adjacentClouds.Add(ll);
+					adjacentClouds.Add(cloud);
 				}
 			}
 		}
@@ -105,15 +105,15 @@ public class LumpCloud : EnemyScript
 		
 		HandleLumpSlice(skipFinnSlice);
 		
-		foreach(LumpCloud l in adjacentClouds)
+		foreach(LumpCloud cloud in adjacentClouds)
 		{
-			if(l == null)
+			if(cloud == null)
 				continue;
 			
-			if(contagious && l.normal.active)
-				l.Invoke("HandleSlice", 0.5f);
+			if(contagious && cloud.normal.active)
+				cloud.Invoke("HandleSlice", 0.5f);
 			else
-				l.HandleLumpSlice(skipFinnSlice);
+				cloud.HandleLumpSlice(skipFinnSlice);
 		}
 		finnReference.SliceAnimMaybe();
 	}
@@ -173,9 +173,9 @@ public class LumpCloud : EnemyScript
 	
 	bool ConnectedToLiveLump()
 	{
-		foreach(LumpCloud l in adjacentClouds)
+		foreach(LumpCloud cloud in adjacentClouds)
 		{
-			if(l != null && l.normal.active)
+			if(cloud != null && cloud.normal.active)
 				return true;
 		}
 		

@@ -116,7 +116,6 @@ public class SleepingBehaviour : EnemyScript
 		normal.SetActiveRecursively(false);
 		sliced.SetActiveRecursively(true);
 		
-		CamFollow cam = (CamFollow)FindObjectOfType(typeof(CamFollow));
 		float t = 0;
 		while(t < data.riseTime)
 		{
@@ -126,12 +125,12 @@ public class SleepingBehaviour : EnemyScript
 		}
 		Vector3 targetDirection = (finnReference.charControllerRef.transform.position - transform.position).normalized;
 		attacking = true;
-		float a = 0;
-		while(a < 500/data.attackSpeed)
+		float attackTimer = 0;
+		while(attackTimer < 500/data.attackSpeed)
 		{
 			transform.position += targetDirection * data.attackSpeed * Time.deltaTime;
 			yield return 0;
-			a += Time.deltaTime;
+			attackTimer += Time.deltaTime;
 		}
 		
 		if(!hasHurtFinn)

@@ -154,12 +154,12 @@ public class Spider : EnemyScript
 			cam.targetOffset = cam.OriginalOffset;
 			locked = false;
 			
-			CameraTrigger[] ct = (CameraTrigger[])FindObjectsOfType(typeof(CameraTrigger));
-			foreach(CameraTrigger c in ct)
+			CameraTrigger[] cameraTriggers = (CameraTrigger[])FindObjectsOfType(typeof(CameraTrigger));
+			foreach(CameraTrigger camTrigger in cameraTriggers)
 			{
-				if(c.collider.bounds.Intersects(finnReference.charControllerRef.bounds))
+				if(camTrigger.collider.bounds.Intersects(finnReference.charControllerRef.bounds))
 				{
-					c.OnTriggerEnter(finnReference.charControllerRef);
+					camTrigger.OnTriggerEnter(finnReference.charControllerRef);
 				}
 			}
 			
@@ -181,10 +181,10 @@ public class Spider : EnemyScript
 	{
 		float escapeTime = 1;
 		normal.transform.parent = null;
-		float diff = Vector3.Distance(transform.position, startPoint + Vector3.up * 300);
+		float distance = Vector3.Distance(transform.position, startPoint + Vector3.up * 300);
 		for(float t = 0; t < escapeTime; t += Time.deltaTime)
 		{
-			transform.localPosition += new Vector3(0, diff/escapeTime, 0) * Time.deltaTime;
+			transform.localPosition += new Vector3(0, distance/escapeTime, 0) * Time.deltaTime;
 			yield return 0;
 		}
 	}
@@ -213,8 +213,7 @@ public class Spider : EnemyScript
 		SoundPlayer.StopLoop(transform, sounds.grabFinn);
 		SoundPlayer.StopLoop(cam.transform, sounds.nearKillLoop);
 		normal.animation.Play("Spider_Start");
-		CamFollow cf = (CamFollow)FindObjectOfType(typeof(CamFollow));
-		cf.removeFixYOnFall = true;
+		cam.removeFixYOnFall = true;
 	}
 	
 	[System.Serializable]

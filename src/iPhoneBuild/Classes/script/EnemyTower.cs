@@ -144,7 +144,7 @@ public class EnemyTower : EnemyGroup {
             // Move tower
             gravity += 2;
             CollisionFlags c = charControl.Move(new Vector3(walkSpeed, -gravity, 0) * Time.deltaTime);
-            if ((c & (CollisionFlags.CollidedBelow)) != (CollisionFlags)0)
+            if ((c & CollisionFlags.CollidedBelow) != CollisionFlags.None)
             {
                 gravity = 0;
             }
@@ -182,7 +182,7 @@ public class EnemyTower : EnemyGroup {
             {
                 walkSpeed = -Mathf.Abs(walkSpeed);
             }
-            else if ((c & (CollisionFlags.CollidedSides)) != (CollisionFlags)0)
+            else if ((c & CollisionFlags.CollidedSides) != CollisionFlags.None)
             {
                 walkSpeed = -walkSpeed;
             }

@@ -46,9 +46,9 @@ public class FollowAttackBehaviour : EnemyScript {
 	private float localGhostWaitTimeAtEnd;
 
     // Store these for easy set off after reading the data once
-    private float WaitToStartDiffRef;
-    private float WaitToPositionDiffRef;
-    private int IndexRef;
+    private float waitToStartDiffRef;
+    private float waitToPositionDiffRef;
+    private int indexRef;
 	
 	public Vector2 entranceVector;
     //===================================================================
@@ -80,10 +80,10 @@ public class FollowAttackBehaviour : EnemyScript {
 			LocalChargeTime = data.chargeTime;
 			LocalAttackTime = data.attackTime;
 
-            WaitToStartDiffRef = data.waitToStartDiff;
-            WaitToPositionDiffRef = data.waitToPositionDiff;
+            waitToStartDiffRef = data.waitToStartDiff;
+            waitToPositionDiffRef = data.waitToPositionDiff;
             localGhostWaitTimeAtEnd = data.ghostWaitTimeAtEnd;
-            IndexRef = index;
+            indexRef = index;
 			
 			State = EnemyState.FollowAttackingHard;
 			StartCoroutine( FollowCamAndPerformHardAttack(player) );
@@ -125,7 +125,7 @@ public class FollowAttackBehaviour : EnemyScript {
         Vector3 oldWantedPos = CameraPosition() + Group.followCamOffset;
 		Vector3 newWantedPos = CameraPosition() + Group.followCamOffset;
 		float moveSpeed = Mathf.PI / LocalMoveTime;
-		//Whait to enter
+		//Wait to enter
 		{ float time = LocalWaitToPosition; while (time > 0) { yield return 0; time -= Time.deltaTime; } }
 		
 		//Move towards position
@@ -215,8 +215,8 @@ public class FollowAttackBehaviour : EnemyScript {
 	
 	public void RearrangeTiming() {
         int index = Array.IndexOf(Group.enemies, this); //Index not guaranteed for ghost flock.
-        int movement = index - IndexRef;
-        LocalWaitToStart += movement * (WaitToStartDiffRef + WaitToPositionDiffRef);
+        int movement = index - indexRef;
+        LocalWaitToStart += movement * (waitToStartDiffRef + waitToPositionDiffRef);
 	}
 	public override void Restart() {
 		StopAllCoroutines();

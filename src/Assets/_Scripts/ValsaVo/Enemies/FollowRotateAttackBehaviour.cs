@@ -94,17 +94,17 @@ public class FollowRotateAttackBehaviour : EnemyScript
 			{
 				SoundPlayer.CreateSourceAtPoint(sounds.appear, player, false, 1, 1);
 			}
-			FollowRotateAttackData specializedDataHolder = (FollowRotateAttackData)enemyData;
-			LocalWaitToStart = specializedDataHolder.waitToStart + index * specializedDataHolder.waitToStartDiff;
-			LocalWaitToPosition = index * specializedDataHolder.waitToPositionDiff;
-			LocalMoveTime = specializedDataHolder.moveTime;
-			LocalRotationSize = specializedDataHolder.rotationSize;
-			LocalRotationTime = specializedDataHolder.rotationTime;
-			LocalAttackTime = specializedDataHolder.attackTime;
-			LocalNumberOfShots = specializedDataHolder.numberOfShots;
+			FollowRotateAttackData followData = (FollowRotateAttackData)enemyData;
+			LocalWaitToStart = followData.waitToStart + index * followData.waitToStartDiff;
+			LocalWaitToPosition = index * followData.waitToPositionDiff;
+			LocalMoveTime = followData.moveTime;
+			LocalRotationSize = followData.rotationSize;
+			LocalRotationTime = followData.rotationTime;
+			LocalAttackTime = followData.attackTime;
+			LocalNumberOfShots = followData.numberOfShots;
 			if (ghostScript)
 			{
-				localEscapeDelay = specializedDataHolder.ghostEscapeDelay;
+				localEscapeDelay = followData.ghostEscapeDelay;
 			}
 			State = EnemyState.FollowShooting;
 			StopAllCoroutines();

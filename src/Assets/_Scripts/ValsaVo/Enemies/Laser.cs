@@ -22,10 +22,10 @@ public class Laser : Hurter
 	[HideInInspector]
 	public bool updatedFromHandler;
 	
-	public void FireUp (GameObject Shooter)
+	public void FireUp (GameObject shooter)
 	{
 		beam.gameObject.SetActiveRecursively(true);
-		myShooter = Shooter;
+		myShooter = shooter;
 		lastRotation = myShooter.transform.rotation;
 		lastPosition = myShooter.transform.position;
 		firing = true;

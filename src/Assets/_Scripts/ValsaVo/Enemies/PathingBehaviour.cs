@@ -56,11 +56,11 @@ public class PathingBehaviour : EnemyScript
 	{
 		if (State == EnemyState.Active)
 		{
-			PathingData specializedDataHolder = (PathingData)enemyData;
-			LocalWaitToStart = specializedDataHolder.waitToStart + index * specializedDataHolder.waitToStartDiff;
-			LocalMoveTime = specializedDataHolder.moveTime;
-			LocalFromPos = specializedDataHolder.fromPos.position;
-			LocalToPos = specializedDataHolder.toPos.position;
+			PathingData pathingData = (PathingData)enemyData;
+			LocalWaitToStart = pathingData.waitToStart + index * pathingData.waitToStartDiff;
+			LocalMoveTime = pathingData.moveTime;
+			LocalFromPos = pathingData.fromPos.position;
+			LocalToPos = pathingData.toPos.position;
 			State = EnemyState.Pathing;
 			StartCoroutine(Pathing(player));
 		}

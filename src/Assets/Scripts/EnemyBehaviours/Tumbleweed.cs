@@ -32,12 +32,12 @@ public class Tumbleweed : EnemyScript
 		control.Move(vel * Time.deltaTime);
 	}
 	
-	void OnControllerColliderHit(ControllerColliderHit h)
+	void OnControllerColliderHit(ControllerColliderHit hit)
 	{
 		if(control.collisionFlags != CollisionFlags.Above)
 			Jump();
 		
-		if((control.collisionFlags & CollisionFlags.Sides) != 0 && h.normal.x != 0)
+		if((control.collisionFlags & CollisionFlags.Sides) != 0 && hit.normal.x != 0)
 		{
 			vel.x = -vel.x;
 		}
