@@ -145,13 +145,10 @@ public class Ash : EnemyScript {
 		
 		if (moving)
 		{
-			Vector3 finnDiff = new Vector3(
-				finnReference.charControllerRef.transform.position.x - transform.parent.position.x, -70, transform.localPosition.z);
-			
-			finnDiff = new Vector3(
+			Vector3 wantedPosition = new Vector3(
 				transform.localPosition.x, Camera.main.transform.position.y - transform.parent.position.y + positionYOffset, transform.localPosition.z);
 			
-			transform.localPosition = Vector3.Lerp(transform.localPosition, finnDiff, Time.deltaTime * currentStage.moveSpeed);
+			transform.localPosition = Vector3.Lerp(transform.localPosition, wantedPosition, Time.deltaTime * currentStage.moveSpeed);
 		}
 	}
 	
@@ -297,7 +294,6 @@ public class Ash : EnemyScript {
 		Camera cam = Camera.main;
 		CamFollow camFollow = cam.GetComponent<CamFollow>();
 		float duration = 0.5f;
-		Vector3 startOffset = cam.transform.position;
 		float startSize = cam.orthographicSize;
 		
 		camFollow.enabled = true;
@@ -359,24 +355,24 @@ public class Ash : EnemyScript {
 		canWarp = false;
 		moving = false;
 		
-		float randomX = UnityEngine.Random.Range(0.5f, 1f)*80;
-		randomX = 80;
+		float warpX = UnityEngine.Random.Range(0.5f, 1f)*80;
+		warpX = 80;
 		if (transform.position.x != startX)
 		{
-			randomX = startX - transform.parent.position.x;
+			warpX = startX - transform.parent.position.x;
 		}
 		else
 		{
 			if (finnReference.transform.position.x < transform.position.x)
-				randomX = -randomX;
-			randomX += 20;
+				warpX = -warpX;
+			warpX += 20;
 		}
 		
-		transform.localPosition = new Vector3(randomX, transform.localPosition.y, 0);
+		transform.localPosition = new Vector3(warpX, transform.localPosition.y, 0);
 
 		yield return new WaitForSeconds(0.3f);
 		
-		transform.localPosition = new Vector3(randomX, transform.localPosition.y, 0);
+		transform.localPosition = new Vector3(warpX, transform.localPosition.y, 0);
 		
 		appearParticles.transform.position = transform.position;
 		appearParticles.Play();

@@ -58,8 +58,8 @@ public class FH_Collection : MonoBehaviour {
         stages = new FH_Stage[stageCount];
         for (int i = 0; i < stageCount; i++)
         {
-            FH_Stage temp = transform.GetChild(i).GetComponent<FH_Stage>();
-            stages[temp.stageIndex] = temp;
+            FH_Stage stage = transform.GetChild(i).GetComponent<FH_Stage>();
+            stages[stage.stageIndex] = stage;
         }
 
 

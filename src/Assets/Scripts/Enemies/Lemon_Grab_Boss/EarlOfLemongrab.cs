@@ -99,11 +99,11 @@ public class EarlOfLemongrab : EnemyScript {
         }
 
         //Giving a pointer to the other Lemongrab
-        foreach (EarlOfLemongrab elg in (EarlOfLemongrab[])FindObjectsOfType(typeof(EarlOfLemongrab)))
+        foreach (EarlOfLemongrab lemongrab in (EarlOfLemongrab[])FindObjectsOfType(typeof(EarlOfLemongrab)))
         {
-            if (elg != this)
+            if (lemongrab != this)
             {
-                clone = elg;
+                clone = lemongrab;
             }
         }
 
@@ -285,14 +285,14 @@ public class EarlOfLemongrab : EnemyScript {
                 rockShot.SetActiveRecursively(false);
                 clone.soundWave.SetActiveRecursively(false);
                 clone.rockShot.SetActiveRecursively(false);
-                Vector3 tempPos = transform.position;                
-                tempPos.y = -120;
-                transform.position = tempPos;
+                Vector3 deadPosition = transform.position;                
+                deadPosition.y = -120;
+                transform.position = deadPosition;
                 transform.rotation = Quaternion.identity;
                 
-                tempPos = clone.transform.position;
-                tempPos.y = -120;
-                clone.transform.position = tempPos;
+                deadPosition = clone.transform.position;
+                deadPosition.y = -120;
+                clone.transform.position = deadPosition;
                 clone.transform.rotation = Quaternion.identity;
 
                 anim.Play("LemonDeadIdle");

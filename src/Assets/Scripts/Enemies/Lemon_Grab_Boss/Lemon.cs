@@ -17,7 +17,7 @@ public class Lemon : EnemyScript {
 
     public LemonData specializedDataHolder = new LemonData();
     public override EnemyData DataHolder { get { return specializedDataHolder; } }
-    public LemonData TypedDataHolder { get { return (LemonData)specializedDataHolder; } }
+    public LemonData TypedDataHolder { get { return specializedDataHolder; } }
 
 
     public Vector3 velocity;
@@ -70,7 +70,7 @@ public class Lemon : EnemyScript {
 
     public override void HandleSlice(bool skipFinnSlice = false)
     {
-        Debug.Log("Leaf.HandleSlice() " + name);
+        Debug.Log("Lemon.HandleSlice() " + name);
         SoundPlayer.CreateSourceAtPoint(sounds.slice, transform, false, 1, 1);
         State = EnemyState.Dead;
 

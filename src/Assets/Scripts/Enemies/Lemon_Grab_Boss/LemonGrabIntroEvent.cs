@@ -50,9 +50,9 @@ public class LemonGrabIntroEvent : MonoBehaviour
 
 
 
-        foreach (EarlOfLemongrab elg in (EarlOfLemongrab[])FindObjectsOfType(typeof(EarlOfLemongrab)))
+        foreach (EarlOfLemongrab lemongrab in (EarlOfLemongrab[])FindObjectsOfType(typeof(EarlOfLemongrab)))
         {
-            elg.anim.Play("LemonStandIdle");
+            lemongrab.anim.Play("LemonStandIdle");
         }
         yield return StartCoroutine(dialog2.DialogPlayer());
         FinnMovement.Instance.UnlockMovement();

@@ -33,20 +33,20 @@ public class LemonHandler : MonoBehaviour {
         
         for (int i = 0; i < numberOfLemons; i++)
         {
-            GameObject temp = (GameObject)Instantiate(lemonPrefab, transform.position, Quaternion.identity);
-            temp.name += " " + i;
-            temp.transform.parent = transform;
-            temp.transform.localPosition = Vector3.down * 200;
-            nonActiveLemons.Enqueue(temp.GetComponent<Lemon>());
+            GameObject lemonObject = (GameObject)Instantiate(lemonPrefab, transform.position, Quaternion.identity);
+            lemonObject.name += " " + i;
+            lemonObject.transform.parent = transform;
+            lemonObject.transform.localPosition = Vector3.down * 200;
+            nonActiveLemons.Enqueue(lemonObject.GetComponent<Lemon>());
         }
 
 	}
 
     void Update()
     {
-        foreach (Lemon leaf in activeLemons)
+        foreach (Lemon lemon in activeLemons)
         {
-            leaf.ControlledUpdate();
+            lemon.ControlledUpdate();
         }
     }
 	
@@ -63,10 +63,10 @@ public class LemonHandler : MonoBehaviour {
     public Lemon AssignLemon()
     {
         
-        Lemon temp = AllocateLemon();
-        activeLemons.Add(temp);
+        Lemon lemon = AllocateLemon();
+        activeLemons.Add(lemon);
 
-        return temp;
+        return lemon;
 
 
     }
@@ -79,9 +79,7 @@ public class LemonHandler : MonoBehaviour {
     private Lemon AllocateLemon()
     {
         Debug.Log("nonActiveLemons:" + nonActiveLemons.Count);
-        Lemon leaf = nonActiveLemons.Dequeue();
-
-        return leaf;
+        return nonActiveLemons.Dequeue();
     }
 
 
@@ -94,12 +92,12 @@ public class LemonHandler : MonoBehaviour {
     {
         while (activeLemonsToRemove.Count > 0)
         {
-            Lemon l = activeLemonsToRemove.Pop();
-            activeLemons.Remove(l);
-            nonActiveLemons.Enqueue(l);
+            Lemon lemon = activeLemonsToRemove.Pop();
+            activeLemons.Remove(lemon);
+            nonActiveLemons.Enqueue(lemon);
 
-            l.transform.parent = transform;
-            l.transform.localPosition = Vector3.down * 200;
+            lemon.transform.parent = transform;
+            lemon.transform.localPosition = Vector3.down * 200;
         }
     }
 }

@@ -55,9 +55,9 @@ public class LemongrabSettings : MonoBehaviour
         animation.Play("Boss_B_StartFall");
         yield return new WaitForSeconds(animation["Boss_B_StartFall"].length);
 
-        foreach (EarlOfLemongrab elg in lemonGrabs)
+        foreach (EarlOfLemongrab lemongrab in lemonGrabs)
         {
-            elg.ControlledStart();
+            lemongrab.ControlledStart();
         }
     }
 

@@ -36,9 +36,9 @@ public class SkydiveTrigger : MonoBehaviour
             {
                 lemonGrabs.StartCoroutine(lemonGrabs.StartBehaviour());
             }
-            foreach (EarlOfLemongrab elg in (EarlOfLemongrab[])FindObjectsOfType(typeof(EarlOfLemongrab)))
+            foreach (EarlOfLemongrab lemongrab in (EarlOfLemongrab[])FindObjectsOfType(typeof(EarlOfLemongrab)))
             {
-                elg.anim.Play("LemonIdleFly");
+                lemongrab.anim.Play("LemonIdleFly");
             }
         }
     }

@@ -53,14 +53,14 @@ public class HydraGroup : EnemyScript
 		}
 	}
 	
-	public void ReportDeath (HydraHead h)
+	public void ReportDeath (HydraHead head)
 	{
-		headsToRegrow.Add(h);
+		headsToRegrow.Add(head);
 		if (hiddenHeads.Count != 0)
 		{
-			HydraHead h2 = hiddenHeads.Dequeue();
-			headsToRegrow.Add(h2);
-			heads.Add(h2);
+			HydraHead hiddenHead = hiddenHeads.Dequeue();
+			headsToRegrow.Add(hiddenHead);
+			heads.Add(hiddenHead);
 		}
 		
 		lastHeadKill = Time.time;

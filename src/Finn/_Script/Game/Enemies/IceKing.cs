@@ -38,16 +38,16 @@ public class IceKing : MonoBehaviour {
 		transform.parent.parent = settings.iceCube;
 		StartCoroutine("AttackLoop");
 		finn = FinnMovement.Instance;
-		foreach(Snowball s in snowballs) {
-			s.transform.parent = icicleHolder;
-			s.gameObject.SetActiveRecursively(false);
+		foreach(Snowball snowball in snowballs) {
+			snowball.transform.parent = icicleHolder;
+			snowball.gameObject.SetActiveRecursively(false);
 		}
 	}
 
-	public void OnTriggerStay(Collider c) {
-		BounceBehaviour p = (BounceBehaviour)Helper.FindComponentInParents(typeof(BounceBehaviour), c.transform); 
-		if(!vulnerable && p) {
-			settings.KillPenguin(p);
+	public void OnTriggerStay(Collider other) {
+		BounceBehaviour penguin = (BounceBehaviour)Helper.FindComponentInParents(typeof(BounceBehaviour), other.transform); 
+		if(!vulnerable && penguin) {
+			settings.KillPenguin(penguin);
 			GetHit();
 		}
 	}
@@ -267,10 +267,10 @@ public class IceKing : MonoBehaviour {
 	}
 	
 	public void PickUpOldIcicles(Bounds camBounds) {
-		foreach(Transform t in icicles) {
-			if(!camBounds.Contains(t.position) && t.parent == icicleHolder) {
-				t.parent = settings.transform;
-				t.transform.position -= new Vector3(500, 0, 0);
+		foreach(Transform icicle in icicles) {
+			if(!camBounds.Contains(icicle.position) && icicle.parent == icicleHolder) {
+				icicle.parent = settings.transform;
+				icicle.transform.position -= new Vector3(500, 0, 0);
 			}
 		}
 	}
@@ -280,12 +280,12 @@ public class IceKing : MonoBehaviour {
 		snowballIndex++;
 		if(snowballIndex >= snowballs.Length)
 			snowballIndex = 0;
-		Snowball s = snowballs[snowballIndex];
-		s.gameObject.SetActiveRecursively(true);
+		Snowball snowball = snowballs[snowballIndex];
+		snowball.gameObject.SetActiveRecursively(true);
 		
-		s.transform.position = transform.position;
-		s.Start();
-		while(s.gameObject.active)
+		snowball.transform.position = transform.position;
+		snowball.Start();
+		while(snowball.gameObject.active)
 			yield return 0;
 	}
 }

@@ -14,7 +14,7 @@ public class IceKingDrum : EnemyScript
 	public AnimationCurve shakeCurve;
 	
 	Vector3 velocity;
-	float rotvelocity = 100;
+	float rotationVelocity = 100;
 	float gravity = -100;
 
 	public void Start() 
@@ -33,7 +33,7 @@ public class IceKingDrum : EnemyScript
 		health--;
 		SoundPlayer.CreateSourceAtPoint(sound, transform, false, 1, 1);
 		if(health <= 0) {
-			State = EnemyState.Active; // Control it for a tick to prevent slice behaviout EnemyScript.HandleSlice.
+			State = EnemyState.Active; // Control it for a tick to prevent slice behaviour EnemyScript.HandleSlice.
 			StartCoroutine(GiveFinnJunk());
 			settings.LevelUp();
 		}
@@ -58,7 +58,7 @@ public class IceKingDrum : EnemyScript
 		if(State == EnemyState.Dead) {
 			velocity.y += gravity * Time.deltaTime;
 			graphics.transform.parent = transform;
-			graphics.transform.Rotate(new Vector3(0, rotvelocity * Time.deltaTime, 0));
+			graphics.transform.Rotate(new Vector3(0, rotationVelocity * Time.deltaTime, 0));
 			transform.position += velocity * Time.deltaTime;
 			if(graphics.transform.position.y < -1000) {
 				enabled = false;	

@@ -142,8 +142,8 @@ public class IceKingSettings : MonoBehaviour
 		
 		float duration = 5;
 		
-		Vector3 velocity = new Vector3(0,120,0);
-		float gravity = 90;
+		Vector3 fallVelocity = new Vector3(0,120,0);
+		float fallGravity = 90;
 		
 		Animation anim = transform.FindChild("IceBussBoss").animation;
 		anim.Stop();
@@ -151,8 +151,8 @@ public class IceKingSettings : MonoBehaviour
 		{
 		float t = 0;
 		while(t < duration) {
-			velocity += Vector3.down * gravity * Time.deltaTime;
-			king.transform.parent.position += velocity * Time.deltaTime;
+			fallVelocity += Vector3.down * fallGravity * Time.deltaTime;
+			king.transform.parent.position += fallVelocity * Time.deltaTime;
 			king.transform.parent.Rotate(0, (360 * Time.deltaTime), 0);
 			yield return 0;
 			t += Time.deltaTime;
@@ -194,8 +194,8 @@ public class IceKingSettings : MonoBehaviour
 			penguin.Restart();
 		}
 		else {
-			GameObject g = (GameObject)GameObject.Instantiate(penguinPrefab);
-			penguin = g.GetComponent<BounceBehaviour>();
+			GameObject penguinObject = (GameObject)GameObject.Instantiate(penguinPrefab);
+			penguin = penguinObject.GetComponent<BounceBehaviour>();
 			penguins.Add(penguin);
 			eGroup.enemies = penguins.ToArray();
 			penguin.Group = eGroup;
@@ -203,7 +203,7 @@ public class IceKingSettings : MonoBehaviour
 			penguin.ControlledStart();
 		}
 		penguin.transform.position = penguinStartPos;
-		penguin.StartBehaviour(finn.transform, (EnemyScript.EnemyData)penguin.specializedDataHolder, 0);
+		penguin.StartBehaviour(finn.transform, penguin.specializedDataHolder, 0);
 		return penguin;
 	}
 	

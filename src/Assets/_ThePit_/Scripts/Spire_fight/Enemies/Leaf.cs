@@ -86,30 +86,30 @@ public class Leaf : EnemyScript
 
     public void ControlledUpdate()
     {
-        float time1 = FH_Collection.Instance.GetFormationTime(StateBase.StaticWitchRef.CurrentNoseIndex);
-        float time2 = FH_Collection.Instance.GetChargeTime(StateBase.StaticWitchRef.CurrentNoseIndex);
-        float time3 = FH_Collection.Instance.GetAttackTime(StateBase.StaticWitchRef.CurrentNoseIndex);
+        float formationTime = FH_Collection.Instance.GetFormationTime(StateBase.StaticWitchRef.CurrentNoseIndex);
+        float chargeTime = FH_Collection.Instance.GetChargeTime(StateBase.StaticWitchRef.CurrentNoseIndex);
+        float attackTime = FH_Collection.Instance.GetAttackTime(StateBase.StaticWitchRef.CurrentNoseIndex);
 
         if (ghostScript && ghostScript.sliced.active)
         {
             return;
         }
 
-        if (Timer < time1)
+        if (Timer < formationTime)
         {
-            float lerp = Timer / time1;
+            float lerp = Timer / formationTime;
 
             Vector3 localSpaceTarget = FormationPosition;
             Vector3 patchedTarget = StateBase.StaticWitchRef.FormationPos + Vector3.Scale(localSpaceTarget, new Vector3(StateBase.StaticWitchRef.Direction, 1f, 0));
             transform.position = Vector3.Lerp(NosePosition, patchedTarget, EaseInOut(lerp))
                 - Vector3.right * Mathf.Sin(lerp * Mathf.PI) * 50f;
         }
-        else if (Timer < time2 + time1)
+        else if (Timer < chargeTime + formationTime)
         {
             hurting = true;
             if (!ghostScript)
             {
-                transform.Rotate(0, 0, Time.deltaTime * (Timer - time1) * LeavesHandler.spinSpeed);
+                transform.Rotate(0, 0, Time.deltaTime * (Timer - formationTime) * LeavesHandler.spinSpeed);
             }
 
             Vector3 localSpaceTarget = FormationPosition;
@@ -117,13 +117,13 @@ public class Leaf : EnemyScript
 
             transform.position = Vector3.Lerp(transform.position, patchedTarget, .5f);
         }
-        else if (Timer < 2f * time3 + time2 + time1)
+        else if (Timer < 2f * attackTime + chargeTime + formationTime)
         {
             if (!ghostScript)
             {
-                transform.Rotate(0, 0, Time.deltaTime * time2 * LeavesHandler.spinSpeed);
-                float startOffset = -(Index+0.00000f) * time3 / FH_Collection.Instance.GetLeafCount(StateBase.StaticWitchRef.CurrentNoseIndex, StateBase.StaticWitchRef.RandomFormationIndex);
-                float attackTimer = (startOffset + Timer - (time2 + time1)) / time3;
+                transform.Rotate(0, 0, Time.deltaTime * chargeTime * LeavesHandler.spinSpeed);
+                float startOffset = -Index * attackTime / FH_Collection.Instance.GetLeafCount(StateBase.StaticWitchRef.CurrentNoseIndex, StateBase.StaticWitchRef.RandomFormationIndex);
+                float attackTimer = (startOffset + Timer - (chargeTime + formationTime)) / attackTime;
                 float lerp = Mathf.Clamp01(attackTimer);
 
                 Vector3 localSpaceTarget = FormationPosition;

@@ -165,7 +165,6 @@ public class NoseSegment : EnemyScript
                     shakePower *= -1;
                 }
                 pivot.transform.localRotation = Quaternion.Euler(0, shakeCurve.Evaluate(timer / shakeTime) * shakePower, 0);
-                Debug.Log(string.Empty);
 
                 yield return 0;
                 timer += Time.deltaTime;

@@ -35,7 +35,7 @@ public class Witch : EnemyScript
 
     #endregion
     #endregion
-    private bool dialogstarted = false;
+    private bool dialogStarted = false;
     public WitchData specializedDataHolder = new WitchData();
 
     #region Methods
@@ -174,14 +174,14 @@ public class Witch : EnemyScript
             {
                 WitchIsControlling = false;
             }
-            foreach (Leaf l in LeavesHandler.Instance.ActiveList)
+            foreach (Leaf leaf in LeavesHandler.Instance.ActiveList)
             {
-                if (l == null)
+                if (leaf == null)
                 {
                     continue;
                 }
 
-                l.ControlledUpdate();
+                leaf.ControlledUpdate();
             }
         }
     }
@@ -403,7 +403,7 @@ public class Witch : EnemyScript
         float stepping = 0;
         for (int i = 0; i < numberOfLeaves; i++)
         {
-            stepping = (float)i / (float)numberOfLeaves;
+            stepping = (float)i / numberOfLeaves;
 
             int index = Mathf.FloorToInt(Mathf.Lerp(0, totalLeafPositions, stepping));
             int noseIndex = 0;
@@ -435,8 +435,7 @@ public class Witch : EnemyScript
                 Debug.Break();
             }
 
-            Transform result = nose[noseIndex].leafPositions[actualIndex];
-            options[i] = result;
+            options[i] = nose[noseIndex].leafPositions[actualIndex];
         }
 
         return options;
@@ -460,9 +459,9 @@ public class Witch : EnemyScript
     public void DeathDialog()
     {
         DialogContainer.skipDialog = false;
-        if (!dialogstarted)
+        if (!dialogStarted)
         {
-            dialogstarted = true;
+            dialogStarted = true;
             StartCoroutine(DeathRoutine());
         }
     }

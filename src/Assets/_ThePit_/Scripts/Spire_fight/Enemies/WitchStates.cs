@@ -127,7 +127,7 @@ public class StateFollowAndUnrollNose : StateBase
     #region Runtime Methods
     public StateFollowAndUnrollNose()
     {
-        Debug.Log("StateFollowAndWaitForLeaves.StateFollowAndUnrollNose()");
+        Debug.Log("StateFollowAndUnrollNose.StateFollowAndUnrollNose()");
         timer = WitchRef.animObject["Boss_A_NoseOut"].length;
         SoundPlayer.CreateSourceAtPoint(WitchRef.sounds.erectNose, WitchRef.transform, false, 1, 1);
         WitchRef.animObject.Play("Boss_A_NoseOut");

@@ -31,9 +31,9 @@ public class StateChangeDirectionAndRollUpNose : StateBase
 {
     private bool goRight;
 
-    public StateChangeDirectionAndRollUpNose(bool GoRight)
+    public StateChangeDirectionAndRollUpNose(bool goRight)
     {
-        goRight = GoRight;
+        this.goRight = goRight;
 
         Debug.Log("StateChangeDirectionAndRollUpNose.StateChangeDirectionAndRollUpNose()");
         timer = 0;
@@ -57,9 +57,9 @@ public class StateChangeDirection : StateBase
 {
     private bool goRight;
 
-    public StateChangeDirection(bool GoRight)
+    public StateChangeDirection(bool goRight)
     {
-        goRight = GoRight;
+        this.goRight = goRight;
 
         Debug.Log("StateChangeDirection.StateChangeDirection()");
         timer = WitchRef.TypedDataHolder.timeChangeDirection;
