@@ -288,11 +288,11 @@ public class ComicHandler : Touchable {
         fadePlane.active = true;
         fadePlane.renderer.material.color = fromColor;
 
-        float cT = 0f;
-        while (cT < time) {
-            fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT / time);
+        float elapsed = 0f;
+        while (elapsed < time) {
+            fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed / time);
             yield return null;
-            cT += Time.deltaTime;
+            elapsed += Time.deltaTime;
         }
         fadePlane.renderer.material.color = toColor;
         fadePlane.active = false;
@@ -303,11 +303,11 @@ public class ComicHandler : Touchable {
         Debug.Log("FadeOut starts.");
         fadePlane.renderer.material.color = fromColor;
         fadePlane.active = true;
-        float cT = 0f;
-        while (cT < time) {
-            fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT / time);
+        float elapsed = 0f;
+        while (elapsed < time) {
+            fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed / time);
             yield return null;
-            cT += Time.deltaTime;
+            elapsed += Time.deltaTime;
         }
         fadePlane.renderer.material.color = toColor;
         Debug.Log("FadeOut done.");

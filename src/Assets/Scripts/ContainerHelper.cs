@@ -4,7 +4,7 @@ public class ContainerHelper : MonoBehaviour {
     public GameObject lockedObject;
     protected GameObject unlockedObject;
 
-    protected UIListItemContainer self;
+    protected UIListItemContainer container;
 
     public bool IsSet {
         get { return unlockedObject != null; }
@@ -15,15 +15,15 @@ public class ContainerHelper : MonoBehaviour {
             return;
         }
         
-        self = GetComponent<UIListItemContainer>();
+        container = GetComponent<UIListItemContainer>();
         unlockedObject = item;
 
         Vector3 pos = unlockedObject.transform.localPosition;
 
-        self.MakeChild( unlockedObject );
+        container.MakeChild( unlockedObject );
         unlockedObject.transform.localPosition = pos;
 
-        self.RemoveChild( lockedObject );
+        container.RemoveChild( lockedObject );
         Destroy( lockedObject );
     }
 }

@@ -32,8 +32,7 @@ public class DeviceCheck : MonoBehaviour {
     }
 
     private DeviceGeneration GetGeneration() {
-        DeviceGeneration gen = staticFake;
-        return gen;
+        return staticFake;
     }
 
     void SetupFaker() {

@@ -8,24 +8,19 @@ public class SimpleMusicPlayer : MonoBehaviour {
 	AudioSource audioSource;
 
 	void Awake () {
-#pragma warning disable 618
 		transform.parent = null;
-#pragma warning restore 618
 		DontDestroyOnLoad(gameObject);	
 	}
 	
 	void Start () {
 		audioSource = audio;
-#pragma warning disable 618
 			if(audioSource)
 			{
 				audioSource.ignoreListenerVolume = true;
 				audioSource.loop = true;
-#pragma warning disable 0618
 				audioSource.volume = PersistantInfo.SoundMusic ? 1f : 0f;
 				audioSource.Play();
 			}
-#pragma warning restore 618
 
 			nativeScene = false;
 	}
@@ -58,12 +53,9 @@ public class SimpleMusicPlayer : MonoBehaviour {
 	
 	public void MusicOnOffUpdate()
 	{
-#pragma warning disable 618
 		if(audioSource)
 		{
-#pragma warning disable 0618
 			audioSource.volume = PersistantInfo.SoundMusic ? 1f : 0f;
-#pragma warning restore 618
 		}
 	}
 }

@@ -112,17 +112,17 @@ using UnityEngine.SocialPlatforms.GameCenter;
 	
 	public int GetIndexOfAchievementId(string achievementID)
 	{
-		int temp = -1;
+		int index = -1;
 		for (int i = 0; i < achievementIdStrings.Length; i++)
 		{
 			if (achievementID == GetAchievementId(i))
 			{
-				temp = i;
+				index = i;
 				break;
 			}
 		}
 		
-		return temp;
+		return index;
 	}
 	
 	public string[] GetCompletedAchievements()

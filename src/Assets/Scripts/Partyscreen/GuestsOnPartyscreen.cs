@@ -12,7 +12,7 @@ public class GuestsOnPartyscreen : MonoBehaviour {
 		PersistantInfo.NewGuest = false;
 	}
 	
-	System.Collections.IEnumerator UpdateGuests()
+	IEnumerator UpdateGuests()
 	{
 		yield return null;
 		
@@ -24,7 +24,7 @@ public class GuestsOnPartyscreen : MonoBehaviour {
 			
 			Debug.Log ("Guest " + (index+1) + ":" + state);
 			
-			guests[index].SetActiveRecursively(!(state==0));
+			guests[index].SetActiveRecursively(state != 0);
 		}
 	}
 }

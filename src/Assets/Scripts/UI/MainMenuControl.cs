@@ -42,8 +42,6 @@ public class MainMenuControl : PanelControl
 		if (optionsControlString != null)
 			optionsControlStringBase = optionsControlString.Text;
 
-		bool firstVersion = (PoorManPush.Instance == null);
-
 		int candy;
 		PersistantData.Instance.GetData(PersistantData.Save.Candy, out candy);
 		int diamonds;
@@ -52,20 +50,20 @@ public class MainMenuControl : PanelControl
 		PersistantData.Instance.GetData(PersistantData.Save.Fruits, out fruits);
 		int metal;
 		PersistantData.Instance.GetData(PersistantData.Save.Metal, out metal);
-		int soluless;
-		PersistantData.Instance.GetData(PersistantData.Save.Soulless, out soluless);
-		if (candy < 0 || diamonds < 0 || fruits < 0 || metal < 0 || soluless < 0)
+		int soulless;
+		PersistantData.Instance.GetData(PersistantData.Save.Soulless, out soulless);
+		if (candy < 0 || diamonds < 0 || fruits < 0 || metal < 0 || soulless < 0)
 		{
 			candy		= Mathf.Max(0, candy);
 			diamonds	= Mathf.Max(0, diamonds);
 			fruits		= Mathf.Max(0, fruits);
 			metal		= Mathf.Max(0, metal);
-			soluless	= Mathf.Max(0, soluless);
+			soulless	= Mathf.Max(0, soulless);
 			PersistantData.Instance.SetData(PersistantData.Save.Candy, candy);
 			PersistantData.Instance.SetData(PersistantData.Save.Diamonds, diamonds);
 			PersistantData.Instance.SetData(PersistantData.Save.Fruits, fruits);
 			PersistantData.Instance.SetData(PersistantData.Save.Metal, metal);
-			PersistantData.Instance.SetData(PersistantData.Save.Soulless, soluless);
+			PersistantData.Instance.SetData(PersistantData.Save.Soulless, soulless);
 			PersistantData.Instance.Write();
 		}
 
@@ -391,9 +389,9 @@ public class MainMenuControl : PanelControl
 
 			if (webview == null)
 			{
-				GameObject webviewgameobject = new GameObject("UniWebView");
-				webviewgameobject.AddComponent<UniWebView>();
-				webview = webviewgameobject.GetComponent<UniWebView>();
+				GameObject webviewObject = new GameObject("UniWebView");
+				webviewObject.AddComponent<UniWebView>();
+				webview = webviewObject.GetComponent<UniWebView>();
 			}
 	
 			webview.insets = new UniWebViewEdgeInsets(0, 0, 0, 0);
@@ -408,19 +406,19 @@ public class MainMenuControl : PanelControl
 		}
 	}
 	
-	void OnReceivedMessage(UniWebView _webView, UniWebViewMessage message) {
+	void OnReceivedMessage(UniWebView webView, UniWebViewMessage message) {
 		if (string.Equals(message.path, "close")) {
-			_webView.Hide();
-			Destroy(_webView);
-			_webView.OnReceivedMessage -= OnReceivedMessage;
-			_webView.OnLoadComplete -= OnLoadComplete;
-			_webView.OnWebViewShouldClose -= OnWebViewShouldClose;
+			webView.Hide();
+			Destroy(webView);
+			webView.OnReceivedMessage -= OnReceivedMessage;
+			webView.OnLoadComplete -= OnLoadComplete;
+			webView.OnWebViewShouldClose -= OnWebViewShouldClose;
 			webview = null;
 		}
 	}
 	
-	bool OnWebViewShouldClose(UniWebView _webView) {
-		if (_webView == webview) {
+	bool OnWebViewShouldClose(UniWebView webView) {
+		if (webView == webview) {
 			webview = null;
 			return true;
 		} else {
@@ -545,12 +543,12 @@ public class MainMenuControl : PanelControl
 		Debug.Log("FadeIn starts. " + time);
 		fadePlane.active = true;
 		fadePlane.renderer.material.color = fromColor;
-		float cT = 0f;
-		while (cT < time)
+		float elapsed = 0f;
+		while (elapsed < time)
 		{
-			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT / time);
+			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed / time);
 			yield return null;
-			cT += Time.deltaTime;
+			elapsed += Time.deltaTime;
 		}
 		fadePlane.renderer.material.color = toColor;
 		fadePlane.active = false;
@@ -562,12 +560,12 @@ public class MainMenuControl : PanelControl
 		Debug.Log("FadeOut starts. " + time);
 		fadePlane.renderer.material.color = fromColor;
 		fadePlane.active = true;
-		float cT = 0f;
-		while (cT < time)
+		float elapsed = 0f;
+		while (elapsed < time)
 		{
-			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT / time);
+			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed / time);
 			yield return null;
-			cT += Time.deltaTime;
+			elapsed += Time.deltaTime;
 		}
 		fadePlane.renderer.material.color = toColor;
 		Debug.Log("FadeOut done.");

@@ -349,12 +349,12 @@ public class MapMenuControl : PanelControl
 		Debug.Log("FadeIn starts. " + time);
 		fadePlane.active = true;
 		fadePlane.renderer.material.color = fromColor;
-		float cT = 0f;
-		while (cT < time)
+		float elapsed = 0f;
+		while (elapsed < time)
 		{
-			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT / time);
+			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed / time);
 			yield return null;
-			cT += Time.deltaTime;
+			elapsed += Time.deltaTime;
 		}
 		fadePlane.renderer.material.color = toColor;
 		fadePlane.active = false;
@@ -366,12 +366,12 @@ public class MapMenuControl : PanelControl
 		Debug.Log("FadeOut starts. " + time);
 		fadePlane.renderer.material.color = fromColor;
 		fadePlane.active = true;
-		float cT = 0f;
-		while (cT < time)
+		float elapsed = 0f;
+		while (elapsed < time)
 		{
-			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT / time);
+			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed / time);
 			yield return null;
-			cT += Time.deltaTime;
+			elapsed += Time.deltaTime;
 		}
 		fadePlane.renderer.material.color = toColor;
 		Debug.Log("FadeOut done.");

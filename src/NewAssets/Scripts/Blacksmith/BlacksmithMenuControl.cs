@@ -85,7 +85,7 @@ public class BlacksmithMenuControl : PanelControl
 		}
 	}
 	
-	System.Collections.IEnumerator Hello()
+	IEnumerator Hello()
 	{
 		yield return new WaitForSeconds(1.0f);
 		
@@ -423,24 +423,24 @@ public class BlacksmithMenuControl : PanelControl
 
 	void ScrollListItemSnapped(IUIListObject item)
 	{
-		UIListItemContainer tcon = blades.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = blades.SnappedItem as UIListItemContainer;	
 		
-		int tIndex = tcon.Index;
+		int index = snappedItem.Index;
 		
-		if((tIndex+1)>=blades.Count)
+		if((index+1)>=blades.Count)
 		{
 			nextBladeBtn.SetActive(false);
 		}
-		else if((tIndex+1)<blades.Count)
+		else if((index+1)<blades.Count)
 		{
 			nextBladeBtn.SetActive(true);
 		}
 		
-		if(tIndex==0)
+		if(index==0)
 		{
 			prevBladeBtn.SetActive(false);
 		}
-		else if(tIndex>0)
+		else if(index>0)
 		{
 			prevBladeBtn.SetActive(true);
 		}
@@ -450,26 +450,26 @@ public class BlacksmithMenuControl : PanelControl
 	
 	void ScrollListItemSnappedForHilt(IUIListObject item)
 	{
-		UIListItemContainer tcon = hilts.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = hilts.SnappedItem as UIListItemContainer;	
 		
 		
 		
-		int tIndex = tcon.Index;
+		int index = snappedItem.Index;
 		
-		if((tIndex+1)>=hilts.Count)
+		if((index+1)>=hilts.Count)
 		{
 			nextHiltBtn.SetActive(false);
 		}
-		else if((tIndex+1)<hilts.Count)
+		else if((index+1)<hilts.Count)
 		{
 			nextHiltBtn.SetActive(true);
 		}
 		
-		if(tIndex==0)
+		if(index==0)
 		{
 			prevHiltBtn.SetActive(false);
 		}
-		else if(tIndex>0)
+		else if(index>0)
 		{
 			prevHiltBtn.SetActive(true);
 		}
@@ -622,77 +622,76 @@ public class BlacksmithMenuControl : PanelControl
 	
 	public void NextBladeButton()
 	{
-		UIListItemContainer tcon = blades.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = blades.SnappedItem as UIListItemContainer;	
 		
-		int tIndex = tcon.Index+1;
+		int index = snappedItem.Index+1;
 		
-		if(tIndex < blades.Count)
+		if(index < blades.Count)
 		{
-			blades.ScrollToItem(blades.GetItem(tIndex), 1.0f);
+			blades.ScrollToItem(blades.GetItem(index), 1.0f);
 		}
 		
 	}
 	
 	public void PreviousBladeButton()
 	{
-		UIListItemContainer tcon = blades.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = blades.SnappedItem as UIListItemContainer;	
 
-		int tIndex = tcon.Index-1;
+		int index = snappedItem.Index-1;
 		
-		if(tIndex >= 0)
+		if(index >= 0)
 		{
-			blades.ScrollToItem(blades.GetItem(tIndex), 1.0f);
+			blades.ScrollToItem(blades.GetItem(index), 1.0f);
 		}
 	}
 	
 	
 	public void NextHiltButton()
 	{
-		UIListItemContainer tcon = hilts.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = hilts.SnappedItem as UIListItemContainer;	
 
-		int tIndex = tcon.Index+1;
+		int index = snappedItem.Index+1;
 		
-		if(tIndex < hilts.Count)
+		if(index < hilts.Count)
 		{
-			hilts.ScrollToItem(hilts.GetItem(tIndex), 1.0f);
+			hilts.ScrollToItem(hilts.GetItem(index), 1.0f);
 		}
 		
 	}
 	
 	public void PreviousHiltButton()
 	{
-		UIListItemContainer tcon = hilts.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = hilts.SnappedItem as UIListItemContainer;	
 
-		int tIndex = tcon.Index-1;
+		int index = snappedItem.Index-1;
 		
-		if(tIndex >= 0)
+		if(index >= 0)
 		{
-			hilts.ScrollToItem(hilts.GetItem(tIndex), 1.0f);
+			hilts.ScrollToItem(hilts.GetItem(index), 1.0f);
 		}
 	}
 	
 	public void BuildButton()
 	{
 		int indexOfBlade = -1;
-		UIListItemContainer tcon = blades.SnappedItem as UIListItemContainer;	
+		UIListItemContainer snappedItem = blades.SnappedItem as UIListItemContainer;	
 		string wannaBuildName = "<Noname>";
-		if(tcon != null)
+		if(snappedItem != null)
 		{
-			indexOfBlade =  BlacksmithDB.Instance.GetBladeTableIndexOfIndex(tcon.Index);
-			wannaBuildName = tcon.transform.GetChild(0).name + "(" + tcon.Index + ")(" + indexOfBlade + ")";
+			indexOfBlade =  BlacksmithDB.Instance.GetBladeTableIndexOfIndex(snappedItem.Index);
+			wannaBuildName = snappedItem.transform.GetChild(0).name + "(" + snappedItem.Index + ")(" + indexOfBlade + ")";
 		}
 		
 		int indexOfHilt = -1;
-		tcon = hilts.SnappedItem as UIListItemContainer;
+		snappedItem = hilts.SnappedItem as UIListItemContainer;
 		string wannaBuildWithName = "<Noname>";
-		if(tcon != null)
+		if(snappedItem != null)
 		{
-			indexOfHilt =  BlacksmithDB.Instance.GetHiltTableIndexOfIndex(tcon.Index);
-			wannaBuildWithName = tcon.transform.GetChild(0).name + "(" + tcon.Index + ")(" + indexOfHilt + ")";
+			indexOfHilt =  BlacksmithDB.Instance.GetHiltTableIndexOfIndex(snappedItem.Index);
+			wannaBuildWithName = snappedItem.transform.GetChild(0).name + "(" + snappedItem.Index + ")(" + indexOfHilt + ")";
 		}
 		
-		string txt = "Building sword: " + wannaBuildName + " von " + wannaBuildWithName;
-		Debug.LogWarning(txt);
+		Debug.LogWarning("Building sword: " + wannaBuildName + " von " + wannaBuildWithName);
 		
 		if(indexOfBlade >= 0 && indexOfHilt >= 0)
 		{
@@ -719,10 +718,10 @@ public class BlacksmithMenuControl : PanelControl
 		int wannaHaveHilt = -1;
 		int toDisplayIndexOfBlade=-1;
 		int toDisplayIndexOfHilt = -1;
-		UIListItemContainer tcon = blades.SnappedItem as UIListItemContainer;	
-		if(tcon != null)
+		UIListItemContainer snappedItem = blades.SnappedItem as UIListItemContainer;	
+		if(snappedItem != null)
 		{
-			toDisplayIndexOfBlade = tcon.Index;
+			toDisplayIndexOfBlade = snappedItem.Index;
 			wannaHaveBlade =  BlacksmithDB.Instance.GetBladeTableIndexOfIndex(toDisplayIndexOfBlade);
 		}
 		else
@@ -730,10 +729,10 @@ public class BlacksmithMenuControl : PanelControl
 			Debug.LogWarning("No UIListItemContainer found for blades.");
 		}
 		
-		tcon = hilts.SnappedItem as UIListItemContainer;
-		if(tcon != null)
+		snappedItem = hilts.SnappedItem as UIListItemContainer;
+		if(snappedItem != null)
 		{
-			toDisplayIndexOfHilt =  tcon.Index;
+			toDisplayIndexOfHilt =  snappedItem.Index;
 			wannaHaveHilt = BlacksmithDB.Instance.GetHiltTableIndexOfIndex(toDisplayIndexOfHilt);
 		}
 		else
@@ -814,13 +813,13 @@ public class BlacksmithMenuControl : PanelControl
 				
 		fadePlane.active = true;
 		fadePlane.renderer.material.color = fromColor;
-		float cT = 0;
+		float elapsed = 0;
 		
-		while(cT < time)
+		while(elapsed < time)
 		{
-			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT/time);
+			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed/time);
 			yield return null;
-			cT += Time.deltaTime;
+			elapsed += Time.deltaTime;
 		}
 		
 		fadePlane.renderer.material.color = toColor;
@@ -837,13 +836,13 @@ public class BlacksmithMenuControl : PanelControl
 		fadePlane.renderer.material.color = fromColor;
 		fadePlane.active = true;
 		
-		float cT = 0;
+		float elapsed = 0;
 		
-		while(cT < time)
+		while(elapsed < time)
 		{
-			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, cT/time);
+			fadePlane.renderer.material.color = Color.Lerp(fromColor, toColor, elapsed/time);
 			yield return null;
-			cT += Time.deltaTime;
+			elapsed += Time.deltaTime;
 		}
 		
 		fadePlane.renderer.material.color = toColor;

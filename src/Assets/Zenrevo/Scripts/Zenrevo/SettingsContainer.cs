@@ -183,10 +183,7 @@ public static class SettingsContainer
 		}
 		
 		
-		int resultState = (rescued[guestIndex] - '0');
-
-
-		return resultState;
+		return rescued[guestIndex] - '0';
 	}
 	
 	private static void CacheFromPersistant()
@@ -216,7 +213,7 @@ public static class SettingsContainer
 		else 
 		{
 			rescued = found.ToCharArray();
-			Debug.Log("CFP rescued poulated with " + rescued.Length + " chars");
+			Debug.Log("CFP rescued populated with " + rescued.Length + " chars");
 		}
 		
 		// the Bama is always there
