@@ -1859,31 +1859,31 @@ public class FinnMovement : Touchable
 		while(Time.time < startTime+duration)
 		{
 			HighlightVisual(true);
-			Vector3 tempPos = controlVisual.transform.localPosition;
-			Vector3 tempRot = controlVisual.transform.eulerAngles;
+			Vector3 position = controlVisual.transform.localPosition;
+			Vector3 rotation = controlVisual.transform.eulerAngles;
 			
 			switch(dir)
 			{
 			case InputDirection.Down:
-				tempRot = new Vector3(0, -90, 90);
+				rotation = new Vector3(0, -90, 90);
 				break;
 			case InputDirection.Up:
-				tempRot = new Vector3(180, -90, 90);
+				rotation = new Vector3(180, -90, 90);
 				break;
 			case InputDirection.Right:
-				tempRot = new Vector3(90, -90, 90);
+				rotation = new Vector3(90, -90, 90);
 				break;
 			case InputDirection.Left:
-				tempRot = new Vector3(270, -90, 90);
+				rotation = new Vector3(270, -90, 90);
 				break;
 			case InputDirection.None:
-				float tempScale = visualScale.x - Mathf.Sin((Time.time-startTime)/duration*Mathf.PI);
-				controlVisual.transform.localScale = new Vector3(tempScale, tempScale, tempScale);
+				float scale = visualScale.x - Mathf.Sin((Time.time-startTime)/duration*Mathf.PI);
+				controlVisual.transform.localScale = new Vector3(scale, scale, scale);
 				break;
 			}
 			
-			controlVisual.transform.localPosition = tempPos;
-			controlVisual.transform.eulerAngles = tempRot;
+			controlVisual.transform.localPosition = position;
+			controlVisual.transform.eulerAngles = rotation;
 			yield return 0;
 		}
 		controlVisual.transform.localPosition = visualPos;
